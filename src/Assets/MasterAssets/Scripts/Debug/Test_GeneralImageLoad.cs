@@ -1,0 +1,7 @@
+using UnityEngine;
+using Network;
+using UI;
+
+public class Test_GeneralImageLoad : MonoBehaviour
+{
+}

@@ -1,0 +1,33 @@
+using UnityEngine;
+using System.Collections;
+using Adv.Data.Chapter;
+
+namespace Adv
+{
+	namespace Commands
+	{
+		public class SelCondition : Base
+		{
+			private string	name;		// パラメータ名
+			private int		num;		// パラメータが効果を発揮する値
+
+			public SelCondition()
+				:base()
+			{
+			}
+
+			public override void	SetCommand(Command cmd)
+			{
+				name = ArgNext(cmd, string.Empty);
+				num = ArgNextInt(cmd, 0);
+
+				main.AddSelectCondition(name, num);
+			}
+
+			public override IEnumerator		Exec()
+			{
+				yield break;
+			}
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using UnityEngine;
+using System.Collections;
+using Adv.Data.Chapter.Sns;
+
+namespace Adv
+{
+	namespace Commands
+	{
+		public class SnsReaded : Base
+		{
+			public SnsReaded()
+				:base()
+			{
+			}
+
+			public override void	SetCommand(Command cmd)
+			{
+			}
+
+			public override IEnumerator		Exec()
+			{
+				if (main.SnsViewController != null) {
+					main.SnsViewController.SetReadedAll();
+				}
+				yield break;
+			}
+		}
+	}
+}

@@ -1,0 +1,37 @@
+using UnityEngine;
+using System.Collections;
+using Adv.Data.Chapter.Sel;
+using Adv.Data.Chapter;
+
+namespace Adv
+{
+	namespace Commands
+	{
+		public class StartCharaselBase : Base
+		{
+			private string	customCharId;
+			private string	text;
+			private int		choiceNumber;
+
+			public StartCharaselBase()
+				:base()
+			{
+			}
+
+			public override void	SetCommand(Command cmd)
+			{
+				customCharId = ArgNext(cmd, string.Empty);
+				text = ArgNext(cmd, string.Empty);
+				choiceNumber = cmd.choiceNumber;
+
+				main.SetCache();
+			}
+
+			public override IEnumerator		Exec()
+			{
+				yield return main.RemoveChara(customCharId);
+				main.ResetCurrentSelect(SelectInfo.SelectType.CharaBase, choiceNumber, 0, text, customCharId);
+			}
+		}
+	}
+}

@@ -1,0 +1,14 @@
+namespace Adv.Commands
+{
+    public class WaitBgAnim : Base
+    {
+        public WaitBgAnim()
+        {
+        }
+
+        public override System.Collections.IEnumerator Exec()
+        {
+            yield break;
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+namespace Network.Api
+{
+	/// <summary>
+	/// サーバーURL取得
+	/// </summary>
+	public class SystemGetUrl : Base
+	{
+		/// <summary> Single only</summary>
+		public SystemGetUrl()
+		{
+		}
+		/// <summary> POST Properties. </summary>
+		public PostData post_data = new PostData();
+
+		/// <summary> RESPONSE Properties. </summary>
+		public ResponseData response_data = new ResponseData();
+
+		/// <summary> POST Data. </summary>
+		[Serializable]
+		public class PostData : PostBase
+		{
+			
+		}
+		/// <summary> RESPONSE Data. </summary>
+		[Serializable]
+		public class ResponseData : ResponseBase
+		{
+			public Url url = new Url();
+			public Cdn cdn = new Cdn();
+		}
+
+		[Serializable]
+		public class Url
+		{
+			public List[] list;
+		}
+		[Serializable]
+		public class List
+		{
+			public int id;
+			public string url;
+		}
+		[Serializable]
+		public class Cdn
+		{
+			public string version;
+		}
+
+		/// <summary> API Path. </summary>
+		public override string ApiPath { get { return "system/getUrl"; } }
+
+		/// <summary>  Post ｸﾗｽﾌﾟﾛﾊﾟﾃｨ</summary>
+		public override PostBase Post { get { return post_data; } }
+
+		/// <summary>  Response ｸﾗｽﾌﾟﾛﾊﾟﾃｨ</summary>
+		public override ResponseBase Response { get { return response_data; } }
+
+		/// <summary>
+		/// JSON変換
+		/// </summary>
+		public override string PostToJson()
+		{
+			return JsonUtility.ToJson(post_data);
+		}
+
+		/// <summary>
+		/// Json を PostData にキャストする
+		/// </summary>
+		public override void PostFromJson(string json)
+		{
+			post_data = JsonUtility.FromJson<PostData>(json);
+		}
+
+		/// <summary>
+		/// Json を ResponseData にキャストする
+		/// </summary>
+		public override void ResponseFromJson(string json)
+		{
+			response_data = JsonUtility.FromJson<ResponseData>(json);
+		}
+	}
+}

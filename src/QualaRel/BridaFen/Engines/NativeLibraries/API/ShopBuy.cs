@@ -1,0 +1,150 @@
+using System;
+using UnityEngine;
+
+namespace Network.Api
+{
+    public class ShopBuy : Base
+    {
+        public PostData post_data = new PostData();
+
+        public ResponseData response_data = new ResponseData();
+
+        public override void OnFinish(Error error, long responseCode)
+        {
+            if (error == Error.None)
+            {
+                if (this.response_data.server_time != null)
+                {
+                    //キー回復の時間を保存
+                    Home.KeyRecoveryManager.SetServerTimeParameter(
+                        this.response_data.server_time
+                    );
+
+                    //ローカルプッシュ用の時間をここでシステムに保存しておく
+                    Notification.Local.Manager.LastKeyRecoveryChache =
+                        this.response_data.server_time;
+                } 
+                if (this.response_data.item == null) { return; }
+                if (this.response_data.item.list == null) { return; }
+
+                foreach (var item in this.response_data.item.list)
+                {
+                    switch (item.id)
+                    {
+                        case (int)ItemId.Diamond:
+                            DiaParam.SetDiaParameters(item.free_count, item.paid_count);
+                            break;
+
+                        case (int)ItemId.Key:
+                            KeyParam.SetKeyParameters(item.free_count, item.paid_count);
+                            break;
+
+                        case (int)ItemId.NoAd:
+                            NoADParam.SetNoAD(item.free_count + item.paid_count);
+                            break;
+
+                        case (int)ItemId.KeyRecoveryCount:
+                            //こちらは参照のみ
+                            break;
+
+                        default:
+                            //存在しない可能性がある
+                            //うまくいけば例外処理不要
+                            break;
+                    }
+                }
+            }
+            base.OnFinish(error, responseCode);
+        }
+
+
+        public override string ApiPath { get { return "shop/buy"; } }
+
+        public override PostBase Post { get { return this.post_data; } }
+
+        public override ResponseBase Response { get { return this.response_data; } }
+
+        public override string PostToJson()
+        {
+            var json = JsonUtility.ToJson(this.post_data); return json;
+        }
+
+        public override void PostFromJson(string json)
+        {
+            this.post_data = JsonUtility.FromJson<PostData>(json);
+        }
+
+        public override void ResponseFromJson(string json)
+        {
+            this.response_data = JsonUtility.FromJson<ResponseData>(json);
+        }
+
+        #region REQUEST
+
+        [Serializable]
+        public class PostData : PostBase
+        {
+            //ShopType
+            //1:Key,2:Diamond
+            /// <summary>
+            /// shop_item_id
+            /// </summary>
+            public int shop_item_id;
+
+            /// <summary>
+            /// country_id
+            /// </summary>
+            public int country_id;
+
+            /// <summary>
+            /// product_id
+            /// </summary>
+            public string product_id;
+
+            /// <summary>
+            /// receipt
+            /// </summary>
+            public string receipt;
+
+            /// <summary>
+            /// signature
+            /// </summary>
+            public string signature;
+
+            /// <summary>
+            /// signature_items
+            /// </summary>
+            public string signature_items;
+
+            public string purchase_items;
+
+            public string transaction_id;
+        }
+
+        #endregion
+
+        #region RESPONSE
+
+        [Serializable]
+        public class ResponseData : ResponseBase
+        {
+            public Item item = new Item();
+        }
+
+        [Serializable]
+        public class Item
+        {
+            public List[] list;
+        }
+
+        [Serializable]
+        public class List
+        {
+            public int id;
+            public int paid_count;
+            public int free_count;
+        }
+
+        #endregion
+    }
+}

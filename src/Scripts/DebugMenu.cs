@@ -1,0 +1,414 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class DebugMenu : UIBase
+{
+	private static DebugMenu __instance;
+
+	[SerializeField]
+	private GameObject debugMenuItemPrefab;
+	[SerializeField]
+	private GameObject debugMenuInputFieldItemPrefab;
+	[SerializeField]
+	private GameObject debugTimeInputItemPrefab;
+
+	[SerializeField, ObjectSet("scrollView")]
+	private UIScrollView scrollView;
+	[SerializeField, ObjectSet("grid")]
+	private UIGrid grid;
+	[SerializeField, ObjectSet("AdvParameter")]
+	private AdvDebug.ParameterViewController paramVC;
+	[SerializeField, ObjectSet("DebugLog")]
+	private DebugLog debugLog;
+
+	private List<DebugMenuItem> items = new List<DebugMenuItem>();
+	private List<DebugMenuInputFieldItem> inputItems = new List<DebugMenuInputFieldItem>();
+
+	int inputBookId = -1;
+	int inputChapterId = -1;
+
+	public static DebugMenu Instance
+	{
+		get { return __instance; }
+	}
+
+	struct MenuItem
+	{
+		public string text;
+		public EventDelegate.Callback callback;
+		public MenuItem(string _text, EventDelegate.Callback _callback)
+		{
+			text = _text;
+			callback = _callback;
+		}
+	}
+
+	private struct MenuInputFieldItem
+	{
+		public string text;
+		public EventDelegate.Callback callback;
+
+		public MenuInputFieldItem(string _text, EventDelegate.Callback _callback)
+		{
+			text = _text;
+			callback = _callback;
+		}
+	}
+
+	/// <summary>
+	/// 初期化
+	/// </summary>
+	public void Init()
+	{
+	}
+
+	/// <summary>
+	/// ログ追加
+	/// </summary>
+	public void AddLog(string text)
+	{
+
+	}
+
+	void Awake()
+	{
+		if (__instance != null && __instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
+		__instance = this;
+		DontDestroyOnLoad(gameObject);
+
+		Init();
+	}
+
+	protected override void OnDestroy()
+	{
+		if(__instance == this)
+		{
+			__instance = null;
+		}
+	}
+
+	void MakeSceneChange()
+	{
+		var list = new List<MenuItem>();
+
+		foreach (SceneId dest in System.Enum.GetValues(typeof(SceneId)))
+		{
+			list.Add(new MenuItem(dest.ToString(), () =>
+			{
+				SceneManager.LoadAsync(dest);
+				Init();
+			}));
+		}
+		list.Add(new MenuItem("Back", Init));
+		Make(list);
+	}
+
+	void MakeUserData()
+	{
+		var list = new List<MenuItem>();
+		list.Add(new MenuItem("プレイヤーID:" + Network.Manager.PlayerId, () =>
+		{
+		}));
+
+		list.Add(new MenuItem("ローカルのダイヤ所持数-10", () =>
+		{
+			DiaParam.UseDiamond(10);
+		}));
+
+		list.Add(new MenuItem("ローカルのパス所持数-10", () =>
+		{
+			KeyParam.UseKey(10);
+		}));
+
+		list.Add(new MenuItem("無料ポイント所持数+10", () =>
+		{
+			Network.Api.ShopGetList.Point shopPoint = new Network.Api.ShopGetList.Point();
+			shopPoint.cost_point = FreePointParam.CostPoint;
+			shopPoint.gain_count = FreePointParam.GainCount;
+			shopPoint.point_count = (int)FreePointParam.FreePoint + 10;
+			FreePointParam.SetFreePointParameter(shopPoint);
+		}));
+
+		list.Add(new MenuItem("ローカルのダイヤ所持数を０にする", () =>
+		{
+			DiaParam.UseDiamond((int)DiaParam.TotalDia);
+		}));
+
+		list.Add(new MenuItem("ローカルのパス所持数を０にする", () =>
+		{
+			KeyParam.UseKey((int)KeyParam.TotalKey);
+		}));
+
+		list.Add(new MenuItem("ローカルの無料ポイント所持数を０にする", () =>
+		{
+			Network.Api.ShopGetList.Point shopPoint = new Network.Api.ShopGetList.Point();
+			shopPoint.cost_point = FreePointParam.CostPoint;
+			shopPoint.gain_count = FreePointParam.GainCount;
+			shopPoint.point_count = 0;
+			FreePointParam.SetFreePointParameter(shopPoint);
+		}));
+
+		list.Add(new MenuItem("新規ユーザーにする", () =>
+		{
+			Home.SaveData.Home.Manager.Delete();
+			SgpPlugin.Delete();
+			SceneManager.Load(SceneId.SceneReboot);
+			Init();
+		}));
+
+		list.Add(new MenuItem("Back", Init));
+		Make(list);
+	}
+
+	void MakeConnectServer()
+	{
+		var list = new List<MenuItem>();
+
+		foreach (Network.ServerConfig.ServerKind kind in System.Enum.GetValues(typeof(Network.ServerConfig.ServerKind)))
+		{
+			var item = new MenuItem();
+			item.text = string.Empty;
+			if (Network.ServerConfig.Kind.Equals (kind)) {
+				item.text += "✔";
+			}
+			item.text += kind;
+			item.callback = () =>
+			{
+				Network.ServerConfig.SetDefaultApiUrl(kind);
+				SceneManager.Load(SceneId.SceneReboot);
+				Init();
+			};
+			list.Add(item);
+		}
+		list.Add(new MenuItem("Back", Init));
+		Make(list);
+	}
+
+	void MakeDebugLog()
+	{
+		if(debugLog == null)
+		{
+			Init();
+			return;
+		}
+
+		var list = new List<MenuItem>();
+
+		list.Add(new MenuItem("表示" + (debugLog.gameObject.activeSelf ? "ON" : "OFF") + "→" + (debugLog.gameObject.activeSelf ? "OFF" : "ON"), () =>
+		{
+			BehaviourBase.SetActive(debugLog, !debugLog.gameObject.activeSelf);
+			if (debugLog.gameObject.activeSelf)
+			{
+				debugLog.Alpha = 1.0f;
+			}
+		}));
+
+		list.Add(new MenuItem("クリア", () =>
+		{
+			if (debugLog != null)
+			{
+				debugLog.Clear();
+			}
+		}));
+
+		list.Add(new MenuItem("Back", Init));
+		Make(list);
+	}
+
+	void MakeCrashlytics()
+	{
+		var list = new List<MenuItem>();
+
+		list.Add(new MenuItem("Crash", () =>
+		{
+			Fabric.Crashlytics.Crashlytics.Crash();
+		}));
+
+		list.Add(new MenuItem("ThrowNonFatal", () =>
+		{
+			Fabric.Crashlytics.Crashlytics.ThrowNonFatal();
+		}));
+
+		list.Add(new MenuItem("Back", Init));
+		Make(list);
+	}
+
+	void MakeTimeDebug()
+	{
+		ClearItems();
+		ClearInputItems();
+
+		var item = BehaviourBase.Instantiate<DebugTimeInputItem>(debugTimeInputItemPrefab, grid.transform);
+		items.Add(item);
+
+		var item2 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		item2.Init("決定", () =>
+		{
+			PlayerPrefs.SetInt("kDebugTimerSet", 1);
+			PlayerPrefs.Save();
+			SceneManager.Load(SceneId.SceneReboot);
+			Init();
+		});
+		items.Add(item2);
+
+		item2 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		item2.Init("現在時間に戻す", () =>
+		{
+			PlayerPrefs.DeleteKey("kDebugTimerSet");
+			PlayerPrefs.Save();
+			SceneManager.Load(SceneId.SceneReboot);
+			Init();
+		});
+		items.Add(item2);
+
+		var item3 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		item3.Init("Back", () =>
+		{
+			Init();
+		});
+		items.Add(item3);
+
+		if (grid != null)
+		{
+			grid.repositionNow = true;
+		}
+		if (scrollView != null)
+		{
+			scrollView.RestrictWithinBounds(false);
+		}
+	}
+
+	void ToAdvChapter()
+	{
+		ClearItems();
+		ClearInputItems();
+
+		var item = BehaviourBase.Instantiate<DebugMenuInputFieldItem>(debugMenuInputFieldItemPrefab, grid.transform);
+		item.Init("ブックIDを入力してください", (int value) =>
+		{
+			inputBookId = value;
+		});
+		inputItems.Add(item);
+
+		var item2 = BehaviourBase.Instantiate<DebugMenuInputFieldItem>(debugMenuInputFieldItemPrefab, grid.transform);
+		item2.Init("チャプターIDを入力してください", (int value) =>
+		{
+			inputChapterId = value;
+		});
+		inputItems.Add(item2);
+
+		var item4 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		item4.Init("章を指定再生", () =>
+		{
+			var homeData = global::Network.InGamePollingManager.HomeDataChache;
+			var book =  homeData.GetBook(inputBookId);
+			if (book == null)
+			{
+				return;
+			}
+			var chapter = book.GetChapter(inputChapterId);
+			if(chapter == null)
+			{
+				return;
+			}
+			StartCoroutine(DebugRequestStartChapter());
+		});
+		items.Add(item4);
+
+		var item7 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		item7.Init("Back", () =>
+		{
+			Init();
+		});
+		items.Add(item7);
+		
+		if (grid != null)
+		{
+			grid.repositionNow = true;
+		}
+		if (scrollView != null)
+		{
+			scrollView.RestrictWithinBounds(false);
+		}
+	}
+	private IEnumerator DebugRequestStartChapter()
+	{
+		SceneAdv.ClearChapterData( inputChapterId );
+		var req = new global::Network.Api.BookStartChapter();
+		req.post_data.chapter_id = inputChapterId;
+		req.OnRequestFinish = delegate(Network.Api.Base _)
+		{
+			string code = string.Empty;
+			if(global::Network.InGamePollingManager.BookMetaChache != null)
+			{
+				var chapter = global::Network.InGamePollingManager.BookMetaChache.GetChapter(inputChapterId);
+				if (chapter != null)
+				{
+					code = chapter.code;
+				}
+			}
+			Home.SceneHome.ToAdvScene(inputBookId, inputChapterId, -1, code);
+		};
+		yield return req.Send();
+	}
+	
+	private IEnumerator DebugRequestBookComplete()
+	{
+		var book = Network.InGamePollingManager.HomeDataChache.GetBook(inputChapterId);
+		foreach (var chapter in book.chapter)
+		{
+			yield return Home.Book.Manager.Instance.RequestStartChapter(chapter.id, null);
+			var end_req = new Network.Api.BookEndChapter();
+			end_req.post_data.chapter_id = chapter.id;
+			end_req.post_data.book_parameter = null;
+			yield return end_req.Send();
+		}
+		SceneManager.LoadAsync(SceneId.SceneHome);
+	}
+
+	void Make(List<MenuItem> list)
+	{
+		ClearItems();
+		ClearInputItems();
+
+		foreach (var param in list)
+		{
+			var item = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+			item.Init(param.text, param.callback);
+			items.Add(item);
+		}
+		if (grid != null)
+		{
+			grid.repositionNow = true;
+		}
+		if (scrollView != null)
+		{
+			scrollView.RestrictWithinBounds(false);
+		}
+	}
+
+	void ClearItems()
+	{
+		if (items == null)	return;
+		foreach (var item in items)
+		{
+			if (item.gameObject)
+				Destroy(item.gameObject);
+		}
+		items.Clear();
+	}
+
+	void ClearInputItems()
+	{
+		foreach (var item in inputItems)
+		{
+			Destroy(item.gameObject);
+		}
+		inputItems.Clear();
+	}
+}

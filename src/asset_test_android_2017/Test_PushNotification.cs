@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// PushNotificationによる通知テスト
+/// </summary>
+public class Test_PushNotification : MonoBehaviour
+{
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Webviewテスト
+/// </summary>
+public class Test_Webview : MonoBehaviour
+{
+}
