@@ -61,7 +61,7 @@ public class GameTimer : BehaviourSingleton<GameTimer>
 		Network.Api.SystemGetServerStatus api = new global::Network.Api.SystemGetServerStatus();
 		api.IsDisplayModalIfFailed = false;
 		yield return api.Send();
-		if(api.Error == Network.ErrorCode.None)
+		if(api.Error == Network.Api.Error.None)
 		{
 			if (api.response_data != null &&
 				api.response_data.server_time != null)

@@ -21,7 +21,7 @@ namespace Common.Modal
 			return modalControllerCmp.SetTitleAndText( title, text );
 		}
 
-		public static Object OpenOneButton( string title, string text, string buttonText, EventDelegate.Callback onClick )
+		public static Object OpenOneButton( string title, string text, string buttonText, EventDelegate.Callback onClick = null )
 		{
 			var modal = Open( string.IsNullOrEmpty( title ) ? "Common/Modal_YN_NoTitle" : "Common/Modal_YN", title, text, null );
 			if( modal == null ) { return null; }

@@ -56,7 +56,7 @@ namespace Network.Api
         {
             if (error == Error.None && !IsIgnoreSetup && response_data != null)
             {
-                Network.Api.SystemConfigs.Setup(response_data);
+                SystemConfigs.Setup(response_data);
                 if (response_data.server_time != null)
                 {
                     //サーバー時間設定

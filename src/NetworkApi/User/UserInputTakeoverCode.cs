@@ -26,6 +26,10 @@ namespace Network.Api
 			public int takeover_type;
 			public string term_id;
 			public UserConfig[] user_config;
+
+			// user_config[].id / value
+			public enum UserConfigId { Notification = 3 }
+			public enum UserConfigValue { Disable = 0, Enable = 1 }
 		}
 		[Serializable]
 		public class UserConfig

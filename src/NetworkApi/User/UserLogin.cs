@@ -207,9 +207,9 @@ namespace Network.Api
 					//サーバー時間設定
 					Home.KeyRecoveryManager.SetServerTimeParameter(response_data.server_time);
 
-					Network.Api.Messages.Set(response_data);
-					Network.Api.UserConfigs.Setup(response_data.user_config);
-					Network.Api.UrlConfigs.Setup(response_data.server_url);
+					Network.Messages.Set(response_data);
+					UserConfigs.Setup(response_data.user_config);
+					UrlConfigs.Setup(response_data.server_url);
 					Notification.Local.Manager.LastPushChache = response_data.push;
 					Notification.Local.Manager.LastUserChache = response_data.user;
 					Notification.Local.Manager.LastKeyRecoveryChache = response_data.server_time;

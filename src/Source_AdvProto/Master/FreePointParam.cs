@@ -1,6 +1,4 @@
-using Network.Api.Base;
-using Network.Api.UserLogin;
-using Network.Api.ShopGetList;
+using static Network.Api.ShopGetList;
 
 /// <summary>
 /// フリーポイント 交換アイテム管理

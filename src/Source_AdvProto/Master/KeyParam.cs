@@ -1,6 +1,4 @@
 using System;
-using Network.Api.Base;
-using Network.Api.UserLogin;
 
 public class KeyParam : Singleton<KeyParam>
 {

@@ -1,6 +1,6 @@
 using Network;
-using Network.Api.Base;
-using Network.Api.UserLogin;
+using static Network.Api.Base;
+using static Network.Api.UserLogin;
 using System.Collections.Generic;
 
 public class UrlConfigs : Singleton<UrlConfigs>

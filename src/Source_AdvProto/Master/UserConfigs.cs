@@ -1,5 +1,5 @@
 using Network;
-using Network.Api.UserLogin;
+using static Network.Api.UserLogin;
 
 public class UserConfigs : Singleton<UserConfigs>
 {

@@ -59,7 +59,7 @@ namespace Network.Api
 
 		public override void OnFinish( Error error ,long responseCode )
 		{
-			if( response_data != null )
+			if( error == Error.None && response_data != null )
 			{
 				// BookIDを取得
 				int bookId = -1;

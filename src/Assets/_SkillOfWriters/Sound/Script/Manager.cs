@@ -9,6 +9,11 @@ namespace Sound
 	[RequireComponent(typeof(AudioListener))]
 	public class Manager : BehaviourSingleton<Manager>
 	{
+		public enum SEType
+		{
+			SYSTEM_AND_BACK = 5,
+		}
+
 		public AudioClip[] defaultClips;
 		
 		private List<SoundObject> loopSes = new List<SoundObject>();

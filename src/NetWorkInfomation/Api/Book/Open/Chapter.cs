@@ -74,7 +74,7 @@ namespace Network.Api
 
 							switch( list.id )
 							{
-							case (int)global::Item.ItemId.INGAME_DIA:
+							case (int)ItemId.Diamond:
 								{
 									long before = DiaParam.TotalDia;
 
@@ -89,12 +89,12 @@ namespace Network.Api
 										Ad.Event.Manager.UseDiamond( bookId ,post_data.chapter_id ,(int)(before - DiaParam.TotalDia ) );
 
 										// クエストの進捗更新
-										QuestManager.UpdateItemQuestProgress( (int)global::Item.ItemId.INGAME_DIA );
+										QuestManager.UpdateItemQuestProgress( (int)ItemId.Diamond );
 									}
 								}
 								break;
 
-							case (int)global::Item.ItemId.KEY:
+							case (int)ItemId.Key:
 								{
 									long before = KeyParam.TotalKey;
 
@@ -104,21 +104,14 @@ namespace Network.Api
 									if( KeyParam.TotalKey < before )
 									{
 										// クエストの進捗更新
-										QuestManager.UpdateItemQuestProgress( (int)global::Item.ItemId.KEY );
+										QuestManager.UpdateItemQuestProgress( (int)ItemId.Key );
 									}
 								}
 								break;
 
-							case (int)global::Item.ItemId.VIP:
+							case (int)ItemId.NoAd:
 							{
 								NoADParam.SetNoAD( list.free_count + list.paid_count );
-							}
-							break;
-
-							case (int)global::Item.ItemId.FAVORED_GIFT:
-							{
-								// 好感度アイテムのためここでは処理しない
-
 							}
 							break;
 

@@ -204,12 +204,12 @@ namespace Network.Api {
 
                 foreach (var genre in this.book_list.genre) 
                 {
-                    if (genre == null)
+                    if (genre == null || genre.book == null)
                         continue;
                     
                     foreach (var book in genre.book)
                     {
-                        if (book == null)
+                        if (book == null || book.chapter == null)
                             continue;
 
                         var dirty_list = new List<int>();

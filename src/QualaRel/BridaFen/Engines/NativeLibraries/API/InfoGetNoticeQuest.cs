@@ -17,7 +17,10 @@ namespace Network.Api
             {
                 if (this.response_data != null)
                 {
-                    InGamePollingManager.HomeDataChache.quest = this.ConvertTo(this.response_data.quest);
+                    if (InGamePollingManager.HomeDataChache != null)
+                    {
+                        InGamePollingManager.HomeDataChache.quest = this.ConvertTo(this.response_data.quest);
+                    }
 
                     if (this.response_data.item != null &&
                         this.response_data.item.list != null)

@@ -24,11 +24,11 @@ namespace Network.Api
                     Notification.Local.Manager.LastKeyRecoveryChache =
                         this.response_data.server_time;
                 } 
-                if (this.response_data.item == null) { return; }
-                if (this.response_data.item.list == null) { return; }
+                var list = (this.response_data.item != null) ? this.response_data.item.list : null;
 
-                foreach (var item in this.response_data.item.list)
+                foreach (var item in list ?? new List[0])
                 {
+                    if (item == null) { continue; }
                     switch (item.id)
                     {
                         case (int)ItemId.Diamond:

@@ -9,10 +9,10 @@ namespace Network.Api {
 
         public override void OnFinish(Error error, long responseCode) {
             if (error == Error.None) {
-                if (this.response_data.item == null) { return; }
-                if (this.response_data.item.list == null) { return; }
+                var list = (this.response_data.item != null) ? this.response_data.item.list : null;
 
-                foreach (var item in this.response_data.item.list) {
+                foreach (var item in list ?? new List[0]) {
+                    if (item == null) { continue; }
                     switch (item.id) {
                     case (int)ItemId.Diamond:
                         DiaParam.SetDiaParameters(item.free_count, item.paid_count);

@@ -1,0 +1,109 @@
+// The start: starts the stand-in server (unless BOK_SERVER_URL names a running one), registers the scenes
+// and prefabs, loads SceneRoot and runs frames. Stands in for the touch screen and the display: reads
+// `tap <path>`, `wait <seconds>`, `screen`, `quit` from standard input when given.
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			float limit = args.Length > 0 && float.TryParse(args[0], out var s) ? s : 300f;
+			GameServer.Server server = null;
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BOK_SERVER_URL")))
+			{
+				server = new GameServer.Server(0);
+				server.Start();
+				Environment.SetEnvironmentVariable("BOK_SERVER_URL", server.BaseUrl);
+				Console.WriteLine("stand-in server at " + server.BaseUrl);
+			}
+			Engine.SceneLoaded += name => Console.WriteLine("scene " + name);
+			Start();
+
+			var commands = new BlockingCollection<string>();
+			var reader = new Thread(() =>
+			{
+				string line;
+				while ((line = Console.In.ReadLine()) != null) commands.Add(line);
+				commands.CompleteAdding();
+			}) { IsBackground = true };
+			reader.Start();
+
+			var quit = false;
+			while (!quit && !Engine.IsQuitRequested && Time.realtimeSinceStartup < limit)
+			{
+				if (commands.TryTake(out var line, commands.IsCompleted ? 0 : 20)) quit = Execute(line);
+				else Engine.Update();
+			}
+			server?.Dispose();
+			return 0;
+		}
+
+		public static void Start()
+		{
+			Builder.RegisterAll();
+			SceneManagerLoad("SceneRoot");
+		}
+
+		static void SceneManagerLoad(string name) { UnityEngine.SceneManagement.SceneManager.LoadScene(name); }
+
+		// runs one command; true on quit
+		public static bool Execute(string line)
+		{
+			var words = line.Trim().Split(new[] { ' ' }, 2);
+			switch (words[0])
+			{
+				case "tap":
+					var go = Find(words.Length > 1 ? words[1] : "");
+					if (go == null) Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : ""));
+					else UICamera.Notify(go, "OnClick", null);
+					Engine.Update();
+					break;
+				case "wait":
+					Engine.RunSeconds(words.Length > 1 && float.TryParse(words[1], out var t) ? t : 1f);
+					break;
+				case "screen":
+					Console.Write(Screen());
+					break;
+				case "quit":
+					return true;
+			}
+			return false;
+		}
+
+		// an active object by its path from a root, e.g. "SceneRoot/Modal/Button"
+		public static GameObject Find(string path)
+		{
+			var parts = path.Split(new[] { '/' }, 2);
+			foreach (var root in Engine.RootObjects().Where(r => r && r.activeInHierarchy && r.name == parts[0]))
+			{
+				var at = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+				if (at != null && at.gameObject.activeInHierarchy) return at.gameObject;
+			}
+			return null;
+		}
+
+		public static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+
+		// the path and content of each active label, sprite and texture
+		public static string Screen()
+		{
+			var text = new System.Text.StringBuilder();
+			foreach (var widget in UnityEngine.Object.FindObjectsOfType<UIWidget>().Where(w => w.gameObject.activeInHierarchy))
+			{
+				var label = widget as UILabel;
+				var sprite = widget as UISprite;
+				var texture = widget as UITexture;
+				if (label != null) text.AppendLine("label   " + Path(widget.transform) + " : " + label.text);
+				else if (sprite != null) text.AppendLine("sprite  " + Path(widget.transform) + " : " + sprite.spriteName);
+				else if (texture != null) text.AppendLine("texture " + Path(widget.transform) + " : " + (texture.mainTexture != null ? texture.mainTexture.name : ""));
+			}
+			return text.ToString();
+		}
+	}
+}

@@ -1,0 +1,74 @@
+using System;
+using UnityEngine;
+using UnityEngine.Networking;
+
+namespace Network.Api
+{
+	public class BookChoiceChoices : Base
+	{
+		[Serializable]
+		public class PostData : PostBase
+		{
+			public int	chapter_id;
+			public int	choice_number;
+			public int	choice_word_number;
+			public BookParameterValue[]	book_parameter;
+		}
+
+		[Serializable]
+		public class BookParameterValue
+		{
+			public int	id;
+			public int	value;
+		}
+
+		[Serializable]
+		public class ResponseData : ResponseBase
+		{
+			public Item item = new Item();
+		}
+
+		[Serializable]
+		public class Item
+		{
+			public List[] list;
+		}
+
+		[Serializable]
+		public class List
+		{
+			public int id;
+			public int paid_count;
+			public int free_count;
+		}
+
+		public PostData post_data = new PostData();
+		public ResponseData response_data = new ResponseData();
+
+		public override string	ApiPath{ get{ return "book/choiceChoices" ; } }
+		public override PostBase	Post{ get{ return post_data; } }
+		public override ResponseBase	Response{ get{ return response_data; } }
+
+		public override string PostToJson(){ return JsonUtility.ToJson( post_data ); }
+		public override void PostFromJson			( string json ){ post_data = JsonUtility.FromJson<PostData>( json ); }
+		public override void ResponseFromJson	( string json ){ response_data = JsonUtility.FromJson<ResponseData>( json ); }
+
+		public override void OnFinish( Error error ,long responseCode )
+		{
+			// 有料選択肢で減ったダイヤを反映
+			if( error == Error.None && response_data != null && response_data.item != null && response_data.item.list != null )
+			{
+				foreach( List list in response_data.item.list )
+				{
+					if( list == null ) { continue; }
+					switch( list.id )
+					{
+					case (int)ItemId.Diamond:	DiaParam.SetDiaParameters( list.free_count ,list.paid_count );	break;
+					case (int)ItemId.Key:		KeyParam.SetKeyParameters( list.free_count ,list.paid_count );	break;
+					}
+				}
+			}
+			base.OnFinish( error ,responseCode );
+		}
+	}
+}

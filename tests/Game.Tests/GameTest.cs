@@ -1,0 +1,24 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+// Each test: a fresh engine and stand-ins, and its own data folders.
+public abstract class GameTest : IDisposable
+{
+	protected readonly string DataFolder = Path.Combine(Path.GetTempPath(), "bok-tests", Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Engine.Reset();
+		PluginStandIns.Reset();
+		Engine.LogToConsole = false;
+		Application.persistentDataPath = Path.Combine(DataFolder, "persistent");
+		Application.temporaryCachePath = Path.Combine(DataFolder, "cache");
+	}
+
+	public virtual void Dispose()
+	{
+		Engine.Reset();
+		try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+	}
+}

@@ -1,0 +1,86 @@
+using System;
+using System.Linq;
+using Network;
+using Network.Api;
+using Xunit;
+
+// Network.Manager and the request classes against the stand-in server
+public class NetworkTests : ServerTest
+{
+	[Fact]
+	public void LoginMakesAUserAndFillsBalancesAndConfigs()
+	{
+		var login = Login();
+
+		Assert.Equal(Error.None, login.Error);
+		Assert.Equal(1, login.response_data.player.is_created);
+		Assert.Equal(login.response_data.player.id, Manager.PlayerId);
+		Assert.Equal(5, KeyParam.TotalKey);
+		Assert.Equal(10, DiaParam.TotalDia);
+		Assert.Same(login.response_data, UserLogin.LastResponse);
+		Assert.False(string.IsNullOrEmpty(UrlConfigs.GetServerUrl(ServerUrlType.Help)));
+	}
+
+	[Fact]
+	public void HomeAndMetaDataLandInThePollingCaches()
+	{
+		Login();
+		Run(InGamePollingManager.RequestInfoGetHomeData(true));
+		Run(InGamePollingManager.RequestInfoGetMetaData(true));
+
+		Assert.NotNull(InGamePollingManager.HomeDataChache.GetBook(1));
+		Assert.Equal("1_101", InGamePollingManager.BookMetaChache.GetChapter(101).code);
+	}
+
+	[Fact]
+	public void OpeningAKeyChapterChargesKeysAndIsRefusedWhenShort()
+	{
+		var first = Login();
+		var open = Send(new BookOpenChapter { post_data = { chapter_id = 102 } });
+		Assert.Equal(Error.None, open.Error);
+		Assert.Equal(4, KeyParam.TotalKey);
+		Assert.Equal(4, ServerUser(first.response_data.player.id).Count(1));
+
+		var second = Login();
+		lock (Server.State.Sync) ServerUser(second.response_data.player.id).Item(1).free_count = 0;
+		Error reported = Error.None;
+		var refused = new BookOpenChapter { post_data = { chapter_id = 102 } };
+		refused.OnRequestFinish = api => reported = api.Error;
+		Send(refused);
+		Assert.NotEqual(Error.None, reported);
+		Assert.DoesNotContain(102, ServerUser(second.response_data.player.id).OpenedChapters);
+	}
+
+	[Fact]
+	public void TakeoverCodeMovesTheAccountToAnotherDevice()
+	{
+		var first = Login();
+		var code = Send(new UserCreateTakeoverCode()).response_data.takeover[0].code;
+
+		Manager.Reset();
+		var device = Login();
+		Assert.NotEqual(first.response_data.player.id, device.response_data.player.id);
+		var input = new UserInputTakeoverCode();
+		input.post_data.takeover_code = code;
+		input.post_data.takeover_type = (int)TakeoverType.Sid;
+		input.post_data.term_id = device.post_data.term_id;
+		input.post_data.platform_id = 2;
+		Send(input);
+		Assert.Equal(first.response_data.player.id, input.response_data.takeover_user.id);
+
+		Manager.Reset();
+		var again = Login(device.post_data.auth_code, device.post_data.term_id);
+		Assert.Equal(first.response_data.player.id, again.response_data.player.id);
+	}
+
+	[Fact]
+	public void UnreachableServerEndsTheRequestWithAnError()
+	{
+		var port = Server.Port;
+		Server.Stop();
+		var api = new SystemGetUrl();
+		Send(api);
+		Assert.True(api.IsFinished);
+		Assert.NotEqual(Error.None, api.Error);
+	}
+}
