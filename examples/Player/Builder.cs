@@ -9,7 +9,7 @@ using UnityEngine;
 
 namespace Player
 {
-	public static class Builder
+	public static partial class Builder
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -25,10 +25,24 @@ namespace Player
 			{ "Common/Modal_Maintenance", typeof(Common.Modal.Object) },
 		};
 
-		public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type>
+		public static readonly Dictionary<string, Type> Scenes = new Dictionary<string, Type>();
+
+		// components an object built for a class carries beside the one the code declares (a prefab's second
+		// component, a scene object no field names): "<class>" for its root, "<class>:<child path>" for a child
+		public static readonly Dictionary<string, Type[]> Also = new Dictionary<string, Type[]>();
+
+		// each area adds its scenes and prefabs in its own file (Prefabs.<Area>.cs)
+		static partial void AddStartup();
+		static partial void AddHome();
+		static partial void AddModals();
+		static partial void AddShop();
+		static partial void AddReader();
+		static partial void AddDebug();
+
+		static Builder()
 		{
-			// SCENES
-		};
+			AddStartup(); AddHome(); AddModals(); AddShop(); AddReader(); AddDebug();
+		}
 
 		static readonly Dictionary<string, GameObject> prefabAssets = new Dictionary<string, GameObject>();
 
@@ -54,6 +68,11 @@ namespace Player
 			if (parent != null) go.transform.SetParent(parent, false);
 			if (uiRoot) go.AddComponent<UI.Root>();
 			Wire(go.AddComponent(component), 0);
+			foreach (var also in Also.Where(a => a.Key == component.Name || a.Key.StartsWith(component.Name + ":")).ToList())
+			{
+				var at = also.Key == component.Name ? go.transform : (Transform)Child(go.transform, also.Key.Substring(component.Name.Length + 1), typeof(Transform), 0);
+				foreach (var type in also.Value) if (at.GetComponent(type) == null) Wire(at.gameObject.AddComponent(type), 1);
+			}
 			return go;
 		}
 

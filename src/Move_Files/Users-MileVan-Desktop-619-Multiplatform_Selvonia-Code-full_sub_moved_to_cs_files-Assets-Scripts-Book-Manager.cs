@@ -118,7 +118,7 @@ namespace Home.Book
 
             // 現在選択しているwordIdを取得
             string chapter_code = string.Empty;
-            if (Network.InGamePollingManager.BookMetaChache != null)
+            if (Network.InGamePollingManager.HomeDataChache != null)
             {
                 Network.Api.InfoGetHomeData.Book book = Network.InGamePollingManager.HomeDataChache.GetBook(book_id);
                 Network.Api.InfoGetHomeData.Chapter chapter = book.GetCurrentChapter();

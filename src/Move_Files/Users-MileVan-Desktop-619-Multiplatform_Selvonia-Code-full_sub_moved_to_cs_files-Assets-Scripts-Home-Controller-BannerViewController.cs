@@ -40,7 +40,7 @@ namespace Home.Controller
         [SerializeField, ObjectSet("Grid_ListItem_HomeBanner")]
         private UICenterOnChild mCenter = null;
 
-        [SerializeField, ObjectSet("Grid_ListItem_HomeBanenr")]
+        [SerializeField, ObjectSet("Grid_ListItem_HomeBanner")]
         private UIWrapContent mWrapContent = null;
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace Home.Controller
 
             mPageLightCtrl.CreateLights(_bannerCnt, 1);
 
-            yield return new WaitWhile(IsReady);
+            yield return new WaitUntil(IsReady);
 
             // テーブルの再配置を行う
             mParentTable.Reposition();

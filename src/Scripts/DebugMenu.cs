@@ -61,6 +61,15 @@ public class DebugMenu : UIBase
 	/// </summary>
 	public void Init()
 	{
+		var list = new List<MenuItem>();
+		list.Add(new MenuItem("シーン切り替え", MakeSceneChange));
+		list.Add(new MenuItem("ユーザーデータ", MakeUserData));
+		list.Add(new MenuItem("接続サーバー", MakeConnectServer));
+		list.Add(new MenuItem("ログ", MakeDebugLog));
+		list.Add(new MenuItem("Crashlytics", MakeCrashlytics));
+		list.Add(new MenuItem("時間", MakeTimeDebug));
+		list.Add(new MenuItem("章を指定再生", ToAdvChapter));
+		Make(list);
 	}
 
 	/// <summary>
@@ -68,7 +77,10 @@ public class DebugMenu : UIBase
 	/// </summary>
 	public void AddLog(string text)
 	{
-
+		if (debugLog != null)
+		{
+			debugLog.Add(text);
+		}
 	}
 
 	void Awake()

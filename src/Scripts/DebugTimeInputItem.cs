@@ -64,6 +64,12 @@ public class DebugTimeInputItem : DebugMenuItem
 	
 	void OnSubmit()
 	{
+		int y, m, d, h, min, sec;
+		if (TryParse(inputY, out y) && TryParse(inputM, out m) && TryParse(inputD, out d) &&
+			TryParse(inputH, out h) && TryParse(inputMinutes, out min) && TryParse(inputS, out sec))
+		{
+			GameTimer.Now = new DateTime(y, m, d, h, min, sec);
+		}
 	}
 	
 	bool TryParse(DebugTimeInputObject obj, out int ret)

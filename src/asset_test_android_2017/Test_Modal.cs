@@ -65,13 +65,13 @@ public class Test_Modal : MonoBehaviour
 		}
 		else if (GUI.Button(new Rect( 10.0f, 230.0f, 100.0f, 100.0f), "RestartConfirm" ))
 		{
-			Home.Modal.ModalManager.OpenRestartCheckModal( cancelCallback:() => {}, okCallback:() =>
+			Home.Modal.ModalManager.OpenRestartCheckModal( onClick_cancel:() => {}, onClick_ok:() =>
 			{
 			} );
 		}
 		else if (GUI.Button(new Rect( 10.0f, 340.0f, 100.0f, 100.0f), "ReloadRestartConfirm" ))
 		{
-			Home.Modal.ModalManager.OpenReloadRestartCheckModal(999, okCallback:() =>
+			Home.Modal.ModalManager.OpenReloadRestartCheckModal(999, onClick_ok:() =>
 			{
 			} );
 		}
@@ -81,7 +81,7 @@ public class Test_Modal : MonoBehaviour
 		}
 		else if (GUI.Button(new Rect( 120.0f, 10.0f, 100.0f, 100.0f), "BeforeBookWarning" ))
 		{
-			Home.Modal.ModalManager.OpenPrevBookModal( "Book_Test", 99, cancelCallback:() => {},	okCallback:() => {});
+			Home.Modal.ModalManager.OpenPrevBookModal( "Book_Test", 99, onClick_cancel:() => {},	onClick_ok:() => {});
 		}
 		else if (GUI.Button(new Rect( 120.0f, 120.0f, 100.0f, 100.0f), "AdCofirm" ))
 		{

@@ -59,7 +59,7 @@ public class Test_Prototype : UIBase
 			ope = AssetBundles.Manager.DownloadManifest();
 			yield return ope;
 
-			if( ope.Error != AssetBundles.AssetBundleError.Nothing )
+			if( ope.Error != AssetBundles.AssetBundleError.None )
 			{
 				SetText( labelCation, "アセットリストダウンロード失敗" );
 				yield break;

@@ -121,6 +121,7 @@ namespace GameServer
         void ServeGet(HttpListenerResponse res, string path)
         {
             if (path == "") { Send(res, 200, "text/plain", "stand-in game server " + BaseUrl); return; }
+            if (State.AssetsDown && path.StartsWith("assets/")) { Send(res, 503, "text/plain", "down"); return; }
             if (path == "assets/manifest") { Send(res, 200, "application/json", Manifest().ToString(Formatting.None)); return; }
             if (path.StartsWith("assets/bundles/"))
             {

@@ -138,6 +138,7 @@ namespace GameServer
         public Catalogue Catalogue;
         public bool Maintenance;
         public bool ForceUpdate;
+        public bool AssetsDown;       // the CDN answers 503 (tests)
         public TimeSpan TimeOffset;   // tests may move the server clock
         public Dictionary<int, User> Users = new Dictionary<int, User>();
         public HashSet<string> Transactions = new HashSet<string>();

@@ -36,5 +36,7 @@ public static class PluginStandIns
         Share.Reset();
         Fabric.Crashlytics.Crashlytics.ResetStatics();
         SgpPlugin.ResetStatics();
+        SNS.Facebook.AccountForLogin = ""; SNS.Facebook.Logout();
+        Ad.Event.Manager.Events.Clear(); Ad.Event.Manager.BookId = 0;
     }
 }

@@ -283,7 +283,7 @@ public class SceneRoot : BehaviourBase
 		api.post_data.platform_id = 2;
 		yield return api.Send();
 
-		if (api.Error == Network.ErrorType.None && api.response_data != null && api.response_data.pf_user != null)
+		if (api.Error == Network.Api.Error.None && api.response_data != null && api.response_data.pf_user != null)
 		{
 			SgpPlugin.TermId = api.response_data.pf_user.term_id;
 			SgpPlugin.AuthCode = api.response_data.pf_user.auth_code;
@@ -348,7 +348,7 @@ public class SceneRoot : BehaviourBase
 		api.IsDisplayModalIfFailed = true;
 		yield return api.Send();
 
-		if (api.Error == Network.ErrorType.None)
+		if (api.Error == Network.Api.Error.None)
 		{
 			Adv.BreakChapterManager.SendSaveData();
 
@@ -451,7 +451,7 @@ public class SceneRoot : BehaviourBase
 			api.post_data.is_first = 1;
 			yield return api.Send();
 
-			if (api.Error == Network.ErrorType.None)
+			if (api.Error == Network.Api.Error.None)
 			{
 				Network.Api.InfoGetMetaData.Chapter metaChapter = ((InGamePollingManager.BookMetaChache != null) ? InGamePollingManager.BookMetaChache.GetChapter(chapterId) : null);
 

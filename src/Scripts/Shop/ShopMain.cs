@@ -552,21 +552,30 @@ namespace Shop
 		{
 			mLaPointExplainLbl.text = LocalizeManager.GetUi("MODAL_MSG_FREE_DIAMOND");
 			Adv.Message.GeneralImageManager imageManager = mLaPointExplainLbl.GetComponent<Adv.Message.GeneralImageManager>();
-			imageManager.SetImagePos();
-			yield return imageManager.CreateGeneralImages(false);
-			imageManager.SetActiveAllObjects(true);
+			if (imageManager != null)
+			{
+				imageManager.SetImagePos();
+				yield return imageManager.CreateGeneralImages(false);
+				imageManager.SetActiveAllObjects(true);
+			}
 
 			mConvertInfoButtonOnLbl.text = mConvertInfoButtonOffLbl.text = LocalizeManager.GetUi("BUT_FREE_CONVERTINTO");
 
 			Adv.Message.GeneralImageManager cnv_on_imageManager = mConvertInfoButtonOnLbl.GetComponent<Adv.Message.GeneralImageManager>();
-			cnv_on_imageManager.SetImagePos();
-			yield return cnv_on_imageManager.CreateGeneralImages(false);
-			cnv_on_imageManager.SetActiveAllObjects(true);
+			if (cnv_on_imageManager != null)
+			{
+				cnv_on_imageManager.SetImagePos();
+				yield return cnv_on_imageManager.CreateGeneralImages(false);
+				cnv_on_imageManager.SetActiveAllObjects(true);
+			}
 
 			Adv.Message.GeneralImageManager cnv_off_imageManager = mConvertInfoButtonOffLbl.GetComponent<Adv.Message.GeneralImageManager>();
-			cnv_off_imageManager.SetImagePos();
-			yield return cnv_off_imageManager.CreateGeneralImages(false);
-			cnv_off_imageManager.SetActiveAllObjects(true);
+			if (cnv_off_imageManager != null)
+			{
+				cnv_off_imageManager.SetImagePos();
+				yield return cnv_off_imageManager.CreateGeneralImages(false);
+				cnv_off_imageManager.SetActiveAllObjects(true);
+			}
 
 			SetPossesionLAPoint(FreePointParam.FreePoint);
 			SetLAPointRate(FreePointParam.CostPoint, FreePointParam.GainCount);
@@ -580,14 +589,14 @@ namespace Shop
 
 				List<ShopItemInfo> paths = PurchaseManager.GetShopItemInfoList(Network.ShopType.Key);
 				List<ShopItemInfo> free_paths = PurchaseManager.GetFreeShopItemInfoList(Network.ShopType.Key);
-				if (free_paths != null)
-				{
-					paths.AddRange(free_paths);
-				}
-				paths = paths.OrderBy(path => path.ShopItem.asc_order).ToList();
-
 				if (paths != null)
 				{
+					if (free_paths != null)
+					{
+						paths.AddRange(free_paths);
+					}
+					paths = paths.OrderBy(path => path.ShopItem.asc_order).ToList();
+
 					BehaviourBase.SetActive(mPathsViewCtrl, true);
 					mPathsViewCtrl.Initialize(paths.ToArray(), new Action<Network.Api.ShopGetList.ShopItem>(OnPurchase));
 					while (!mPathsViewCtrl.IsReady())
@@ -604,14 +613,14 @@ namespace Shop
 
 				List<ShopItemInfo> diaes = PurchaseManager.GetShopItemInfoList(Network.ShopType.Diamond);
 				List<ShopItemInfo> free_diaes = PurchaseManager.GetFreeShopItemInfoList(Network.ShopType.Diamond);
-				if (free_diaes != null)
-				{
-					diaes.AddRange(free_diaes);
-				}
-				diaes = diaes.OrderBy(dia => dia.ShopItem.asc_order).ToList();
-
 				if (diaes != null)
 				{
+					if (free_diaes != null)
+					{
+						diaes.AddRange(free_diaes);
+					}
+					diaes = diaes.OrderBy(dia => dia.ShopItem.asc_order).ToList();
+
 					BehaviourBase.SetActive(mDiamondViewCtrl, true);
 					mDiamondViewCtrl.Initialize(diaes.ToArray(), new Action<Network.Api.ShopGetList.ShopItem>(OnPurchase));
 					while (!mDiamondViewCtrl.IsReady())
@@ -628,14 +637,14 @@ namespace Shop
 
 				List<ShopItemInfo> specials = PurchaseManager.GetShopItemInfoList(Network.ShopType.Special);
 				List<ShopItemInfo> free_specials = PurchaseManager.GetFreeShopItemInfoList(Network.ShopType.Special);
-				if (free_specials != null)
-				{
-					specials.AddRange(free_specials);
-				}
-				specials = specials.OrderBy(special => special.ShopItem.asc_order).ToList();
-
 				if (specials != null)
 				{
+					if (free_specials != null)
+					{
+						specials.AddRange(free_specials);
+					}
+					specials = specials.OrderBy(special => special.ShopItem.asc_order).ToList();
+
 					if (specials != null && specials.Count() > 0)
 					{
 						if (!mTabSpecialToggle.gameObject.activeSelf)

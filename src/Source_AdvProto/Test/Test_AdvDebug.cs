@@ -88,6 +88,7 @@ public class Test_AdvDebug : UIBase
 
 	void Start ()
 	{
+		ExecuteAssetSelect();
 	}
 
 	void ClearItems()
@@ -323,7 +324,7 @@ public class Test_AdvDebug : UIBase
 					ope = AssetBundles.Manager.DownloadManifest();
 					yield return ope;
 
-					if (ope.Error != AssetBundles.AssetBundleError.Success)
+					if (ope.Error != AssetBundles.AssetBundleError.None)
 					{
 						MakeMenu("アセットリストダウンロード失敗", new List<Menu>());
 						yield break;
@@ -363,7 +364,7 @@ public class Test_AdvDebug : UIBase
 
 		yield return ope;
 
-		if (ope.Error != AssetBundles.AssetBundleError.Success)
+		if (ope.Error != AssetBundles.AssetBundleError.None)
 		{
 			var menues = new List<Menu>();
 			Menu menu = new Menu();
@@ -415,7 +416,7 @@ public class Test_AdvDebug : UIBase
 
 		if (bRemoveBookData)
 		{
-            SceneAdv.ClearBookData(bookId);
+            SceneAdv.ClearBookData(SceneAdv.Option.bookId);
 		}
 
 		SceneManager.LoadAsync(SceneId.SceneAdv, false);

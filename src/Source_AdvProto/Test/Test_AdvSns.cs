@@ -22,7 +22,7 @@ public class Test_AdvSns : BehaviourBase
 			yield return snsView.AddText("sns_profile_00001", string.Empty, "えええええええええええええええ", true);
 			yield return snsView.AddText("sns_profile_00002", string.Empty, "おっけー\n[img id=1]\n[img id=1]\n[img id=1]", true);
 			yield return snsView.AddText("sns_profile_00001", string.Empty, "次は写真です。タップで拡大します。", true);
-			yield return snsView.AddImage("sns_profile_00002", string.Empty, "0004", ImageType.Picture, true);
+			yield return snsView.AddImage("sns_profile_00002", string.Empty, "0004", ImageType.Photo, true);
 			yield return snsView.AddImage("sns_profile_00001", string.Empty, "0003", ImageType.Stamp, true);
 
 			yield return snsView.AddText("sns_profile_00002", string.Empty, "つぎは既読OFF", false);

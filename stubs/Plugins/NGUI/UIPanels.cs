@@ -371,6 +371,7 @@ public class SpringPanel : MonoBehaviour
     }
 }
 
+[RequireComponent(typeof(UIPanel))]
 public class UIScrollView : MonoBehaviour
 {
     public enum Movement { Horizontal, Vertical, Unrestricted, Custom }

@@ -55,8 +55,8 @@ namespace Adv
 			bSameChapterVersion = Home.SaveData.Book.Manager.IsMatchVersion (bookId, chapterId, chapterVersion);
 			queue.Clear ();
 			bFinishLoopRequest = false;
-			StopCoroutine (Loop ());
-			StartCoroutine (Loop ());
+			StopCoroutine ("Loop");
+			StartCoroutine ("Loop");
 		}
 
 		public void StartDownloadLoop (ScriptData _script, int _bookId, int _chapterId)
@@ -68,8 +68,8 @@ namespace Adv
 				CheckedProgress = script.Progress;
 			}
 
-			StopCoroutine (AssetDownloadLoop ());
-			StartCoroutine (AssetDownloadLoop ());
+			StopCoroutine ("AssetDownloadLoop");
+			StartCoroutine ("AssetDownloadLoop");
 		}
 
 		/// <summary>

@@ -71,7 +71,7 @@ namespace Shop
 
 			yield return api.Send();
 
-			if (api.Error == Network.ErrorType.None)
+			if (api.Error == Network.Api.Error.None)
 			{
 				foreach (ShopGetList.ShopType a in api.response_data.shop.shop_type){
                     if (a == null) continue;

@@ -73,7 +73,7 @@ namespace Home.Controller
 			_started				= false;
 			_isInitialized			= false;
 
-			Home.HomeMain.ResetBookView -= ResetScrollView;
+			HomeMain.ResetBookView -= ResetScrollView;
 
 			base.OnDestroy();
 		}

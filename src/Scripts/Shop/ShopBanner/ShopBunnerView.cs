@@ -13,6 +13,7 @@ namespace Shop
 
 		private UIScrollView mScrollView;
 
+		[ObjectSet("PageLight")]
 		public Home.Controller.PageLightController mPageLightCtrl;
 
 		[SerializeField,ObjectSet("Grid_ShopBanner")]

@@ -224,17 +224,23 @@ namespace Shop
 			{
 				mWarningWordLbl.text = string.Format(LocalizeManager.GetUi("MODAL_MSG_NEED_KEY"), Settings.needCount);
 				Adv.Message.GeneralImageManager imageManager = mWarningWordLbl.GetComponent<Adv.Message.GeneralImageManager>();
-				imageManager.SetImagePos();
-				yield return imageManager.CreateGeneralImages(false);
-				imageManager.SetActiveAllObjects(true);
+				if (imageManager != null)
+				{
+					imageManager.SetImagePos();
+					yield return imageManager.CreateGeneralImages(false);
+					imageManager.SetActiveAllObjects(true);
+				}
 			}
 			else if (Settings.shopType == Network.ShopType.Diamond)
 			{
 				mWarningWordLbl.text = string.Format(LocalizeManager.GetUi("MODAL_MSG_NEED_DIAMOND"), Settings.needCount);
 				Adv.Message.GeneralImageManager imageManager = mWarningWordLbl.GetComponent<Adv.Message.GeneralImageManager>();
-				imageManager.SetImagePos();
-				yield return imageManager.CreateGeneralImages(false);
-				imageManager.SetActiveAllObjects(true);
+				if (imageManager != null)
+				{
+					imageManager.SetImagePos();
+					yield return imageManager.CreateGeneralImages(false);
+					imageManager.SetActiveAllObjects(true);
+				}
 			}
 
 			yield return new WaitWhile(() => { return this._started == false; });

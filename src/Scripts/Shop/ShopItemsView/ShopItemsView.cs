@@ -10,12 +10,12 @@ namespace Shop
 		[SerializeField]
 		private GameObject shopItemPrefab;
 
-		[SerializeField]
+		[SerializeField, ObjectSet("ScrollView")]
 		private UIScrollView mScrollView;
 
-		[SerializeField]
+		[SerializeField, ObjectSet("ScrollView/Table")]
 		private UITable mTable;
-		[SerializeField]
+		[SerializeField, ObjectSet("ScrollView/Table/Grid")]
 		private UIGrid mGrid;
 
 		private bool mInitialized = false;

@@ -107,6 +107,7 @@ namespace Adv.Modal
 					}
 
 					Destroy(gameObject);
+					Fabric.Crashlytics.Crashlytics.PopView();
 				} );
 			}
 

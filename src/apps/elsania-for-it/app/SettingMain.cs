@@ -26,7 +26,7 @@ namespace Home.Setting
 		
 		[SerializeField, ObjectSet("set/anime/Label_Notification"),]
 		UILabel mNotificationLbl;
-		[SerializeField, ObjectSet("set/anime/Button_Notification "),]
+		[SerializeField, ObjectSet("set/anime/Button_Notification"),]
 		SettingToggleButton mNotificationToggle;
 		
 		[SerializeField, ObjectSet("set/anime/Label_Language")]

@@ -313,7 +313,7 @@ namespace Home.Modal {
 		private void Update()
 		{
 			// データがあれば時間表示を更新する
-			if (_boostData != null && !_chapterData.IsClear()) {
+			if (_boostData != null && _chapterData != null && !_chapterData.IsClear()) {
 				UpdateBoostTermInfo(_boostData);
 			}
 		}
@@ -1141,8 +1141,8 @@ namespace Home.Modal {
 			//　ここからローディング
 			yield return LoadingAdvOn();
 
-			SceneAdv.ClearBookData(_bookData.id);
 			Home.Book.Manager.Instance.RequestRestartBook(_bookData.id, null);
+			SceneAdv.ClearBookData(_bookData.id);
 
 			_bookData = Network.InGamePollingManager.HomeDataChache.GetBook( _bookData.id ).ResetAllChapter();
 			_chapterData = _bookData.GetCurrentChapter();

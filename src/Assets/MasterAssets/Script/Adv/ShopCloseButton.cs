@@ -42,7 +42,7 @@ namespace Adv
 		/// </summary>
 		public IEnumerator End()
 		{
-			yield return this.PlayTweensAndWait(this.tweens, 2);
+			yield return PlayTweensAndWait(this.tweens, 2);
 			Object.Destroy(this.gameObject);
 			yield break;
 		}

@@ -60,9 +60,9 @@ namespace Adv
 				yield return this.generalImageManager.CreateGeneralImages(false);
 				this.generalImageManager.SetActiveAllObjects(true);
 			}
-			yield return this.PlayTweensAndWait(this.tweens, 1);
+			yield return PlayTweensAndWait(this.tweens, 1);
 			yield return new WaitForSeconds(5f);
-			yield return this.PlayTweensAndWait(this.tweens, 2);
+			yield return PlayTweensAndWait(this.tweens, 2);
 			Object.Destroy(this.gameObject);
 			yield break;
 		}

@@ -166,6 +166,7 @@ public class Test_Api : BehaviourBase
 				// フィニッシュ処理登録
 				api.OnRequestFinish = (_) =>
 				{ 
+					Debug.Log(api.ApiPath + " " + api.Error + " " + JsonUtility.ToJson(api.Response));
 				};
 			}
 		);

@@ -4,6 +4,7 @@ using UnityEngine;
 using AssetBundles;
 using System.IO;
 using Network;
+using Manager = AssetBundles.Manager;
 
 public class Test_Assetbundle : MonoBehaviour {
 	// Use this for initialization

@@ -39,7 +39,7 @@ public class Test_Message : BehaviourBase
 					+ "[c][0000ff]青[-][/c]" + '\u3000'
 					+ "[i][c][ff0000]イ[-][/c][c][00ff00]タ[-][/c]リック[/i]" + '\u3000'
 					+ "[b]太字[/b]";
-				this.message.StartMessage(string.Empty, text, Character.DisplayPos.Left);
+				this.message.StartMessage(string.Empty, text, Adv.Character.DisplayPos.Left, FrameType.Normal);
 				yield return this.message.WaitMessage();
 
 				yield return null;
@@ -51,7 +51,7 @@ public class Test_Message : BehaviourBase
 					+ "画像表示" + '\n'
 					+ "画像[img id=1]表示" + '\n'
 					+ "画像表示";
-				this.message.StartMessage(string.Empty, text, Character.DisplayPos.Left, FrameType.Psychological);
+				this.message.StartMessage(string.Empty, text, Adv.Character.DisplayPos.Left, FrameType.Psychological);
 				yield return this.message.WaitMessage();
 
 				yield return null;
@@ -63,7 +63,7 @@ public class Test_Message : BehaviourBase
 					+ "[shake]震える[/shake]" + '\n'
 					+ "会いたくて会いたくて[shake]震える[/shake]" + '\n'
 					+ "震える[shake][i]イタリック[/i][/shake]";
-				this.message.StartMessage(string.Empty, text, Character.DisplayPos.Left);
+				this.message.StartMessage(string.Empty, text, Adv.Character.DisplayPos.Left, FrameType.Normal);
 				yield return this.message.WaitMessage();
 
 				yield return null;
@@ -75,7 +75,7 @@ public class Test_Message : BehaviourBase
 					+ "か[small]き[/small]く[big]け[/big]こ[big]さ[/big]" + '\n'
 					+ "[small]あああああああああ[/small]" + '\n'
 					+ "いいいいいいいい";
-				this.message.StartMessage(string.Empty, text, Character.DisplayPos.Left);
+				this.message.StartMessage(string.Empty, text, Adv.Character.DisplayPos.Left, FrameType.Normal);
 				yield return this.message.WaitMessage();
 
 				yield return null;
@@ -85,7 +85,7 @@ public class Test_Message : BehaviourBase
 			{
 				string text = "タップまちになります。[tap]" + '\n'
 					+ "タップされました。";
-				this.message.StartMessage(string.Empty, text, Character.DisplayPos.Left);
+				this.message.StartMessage(string.Empty, text, Adv.Character.DisplayPos.Left, FrameType.Normal);
 				yield return this.message.WaitMessage();
 
 				yield return null;

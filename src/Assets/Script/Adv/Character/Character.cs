@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-using CharaPartType = CharaPartInfo.CharaPartType;
+using CharaPartType = Adv.Character.CharaPartType;
 
 namespace Adv.Character
 {

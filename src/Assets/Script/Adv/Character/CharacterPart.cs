@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using CharaPartType = CharaPartInfo.CharaPartType;
+using CharaPartType = Adv.Character.CharaPartType;
 
 namespace Adv.Character
 {
@@ -81,8 +81,9 @@ namespace Adv.Character
 
 			var ope = Loader.LoadCharaParts(charaId, partType, baseId, partId);
 			yield return ope;
-			if (ope.Error != AssetBundles.Operation.ErrorEnum.NoError)
+			if (ope.Error != AssetBundles.AssetBundleError.None)
 			{
+				IsError = true;
 			}
 			else
 			{

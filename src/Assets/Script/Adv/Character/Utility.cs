@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using CharaPartType = CharaPartInfo.CharaPartType;
+using CharaPartType = Adv.Character.CharaPartType;
 
 namespace Adv.Character
 {

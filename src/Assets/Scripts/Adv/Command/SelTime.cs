@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Adv.Data.Chapter.Sel;
 
 namespace Adv
 {
@@ -99,12 +98,12 @@ namespace Adv
 
 			public override IEnumerator		Exec()
 			{
-				Data.Chapter.ScriptData		script = main.script;
+				ScriptData		script = main.script;
 				if (script == null) {
 					yield break;
 				}
 
-				Commands.Command	nextCommand = script.Get(script.Progress + 1);
+				Command	nextCommand = script.Get(script.Progress + 1);
 				if (nextCommand == null) {
 					yield break;
 				}

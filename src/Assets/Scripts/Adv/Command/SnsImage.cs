@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Adv.Sns;
-using Adv.Data.Chapter.Sns;
 
 namespace Adv
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Adv.Data.Chapter.Sel;
 using Adv.Data.Chapter;
 
 namespace Adv

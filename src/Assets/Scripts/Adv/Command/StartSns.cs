@@ -20,7 +20,7 @@ namespace Adv.Commands
 
             main.CurrentSnsHeaderText = headerText;
             
-            Sns snsData = main.chapterDataManager.SnsData;
+            Data.Chapter.Sns snsData = main.chapterDataManager.SnsData;
             var data = snsData.GetOrCreate(headerText);
             data.RightCharaProfileId = rightCharaId;
             data.BgGeneralImageId = bgGeneralImageId;

@@ -11,7 +11,7 @@ namespace Adv.Commands
 		string name;
 		string text;
 		bool bReaded;
-		Message.FrameType frameType;
+		Adv.Message.FrameType frameType;
         // テキスト表示時に、表示位置から見て表示したいキャラのスクロール値を取る為に使います.
         Character.DisplayPos charaPos;
         Data.Chapter.Bg.CharaPos bgCharaPos;
@@ -31,7 +31,7 @@ namespace Adv.Commands
             this.name = ArgNext(cmd, string.Empty);
             this.text = ArgNext(cmd, string.Empty);
             this.bReaded = ArgNextBool(cmd, true);
-            this.frameType = (Message.FrameType)ArgNextInt(cmd);
+            this.frameType = (Adv.Message.FrameType)ArgNextInt(cmd);
 
             if (main.IsSnsVisible) {
                 var snsData = main.chapterDataManager.SnsData.GetOrCreate(main.CurrentSnsHeaderText);
@@ -191,7 +191,7 @@ namespace Adv.Commands
                 yield return new WaitWhile(() => twCharaRoot.enabled);
             }
             main.SetCache();
-            Message.Message message = main.CreateMessage();
+            Adv.Message.Message message = main.CreateMessage();
             {
                 Command next = main.script != null ? main.script.NextCommand : null;
                 message.IsNextSelect = next != null && ScriptData.IsSelectStartCommand(next.commandName);
@@ -224,9 +224,9 @@ namespace Adv.Commands
                 this.name = ArgNext(cmd, string.Empty);
                 this.text = ArgNext(cmd, string.Empty);
                 this.bReaded = ArgNextBool(cmd, true);
-                this.frameType = (Message.FrameType)ArgNextInt(cmd);
+                this.frameType = (Adv.Message.FrameType)ArgNextInt(cmd);
                 CharaFrame chara = main.charaFrames.ContainsKey(id) ? main.charaFrames[id] : null;
-                Message.Message message = main.CreateMessage();
+                Adv.Message.Message message = main.CreateMessage();
                 if(chara != null)
                 {
                     message.transform.position = chara.GetMessageAnchor(pos);

@@ -6,6 +6,10 @@ namespace Adv.Commands
         {
         }
 
+        public override void SetCommand(Command cmd)
+        {
+        }
+
         public override System.Collections.IEnumerator Exec()
         {
             yield break;

@@ -16,7 +16,7 @@ namespace Adv.Commands {
         }
 
         public override IEnumerator Exec () {
-            Direction.Manager dm = main.directionManager;
+            Adv.Direction.Manager dm = main.directionManager;
             if (dm.IsOneShot(id)) {
                 yield return new WaitWhile(() => dm.IsExecute(id));
             }

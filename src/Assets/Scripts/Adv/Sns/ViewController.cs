@@ -87,9 +87,9 @@ namespace Adv
 					panelScrollView.baseClipRegion = region;
 				}
 
-				tweenSets = GetComponents<TweenPosition>(goSet);
-				tweenAnimeButtons = GetComponents<TweenPosition>(goAnimeButton);
-				tweenAnimeScrollViews = GetComponents<TweenPosition>(goAnimeScrollView);
+				tweenSets = GetComponents<TweenPosition>(goSet, true);
+				tweenAnimeButtons = GetComponents<TweenPosition>(goAnimeButton, true);
+				tweenAnimeScrollViews = GetComponents<TweenPosition>(goAnimeScrollView, true);
 
 				// 初期状態
 				if (tweenSets != null)

@@ -25,7 +25,7 @@ namespace Home.Modal
 		private UIButton mOkButton;
         [SerializeField, ObjectSet("Screen_cover_anime")]
 		private GameObject mFadeObj;
-		[SerializeField, ObjectSet("Screen_covera_anime/Screen_cover")]
+		[SerializeField, ObjectSet("Screen_cover_anime/Screen_cover")]
 		private UIButton mFadeButton;
         [SerializeField, ObjectSet("Base_Title")]
         private UISprite spriteTitle;

@@ -1,7 +1,7 @@
 namespace Home.Modal
 {
 	using UnityEngine;
-	using Network.Api.InfoGetHomeData;
+	using static Network.Api.InfoGetHomeData;
 	
 	public class QuestItem : BehaviourBase
 	{

@@ -3,7 +3,7 @@ namespace Home.Modal
     using UnityEngine;
     using System;
     using System.Text;
-    using Network.Api.InfoGetHomeData;
+    using static Network.Api.InfoGetHomeData;
 
     public class QuestListItem : UIBase
     {

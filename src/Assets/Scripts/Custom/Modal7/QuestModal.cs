@@ -3,7 +3,7 @@ namespace Home.Modal
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
-    using Network.Api.InfoGetHomeData;
+    using static Network.Api.InfoGetHomeData;
     using Common.Modal;
     using UnityEngine;
 
@@ -261,7 +261,7 @@ namespace Home.Modal
 
             var panel = mScrollView.GetComponent<UIPanel>();
             // 何故かリストの高さが70大きくなってしまうので-70
-            panel.baseClipRegion = new Vector4(panel.baseClipRegion.x, panel.baseClipRegion.y, panel.baseClipRegion.w, (height - 70));
+            panel.baseClipRegion = new Vector4(panel.baseClipRegion.x, panel.baseClipRegion.y, panel.baseClipRegion.z, (height - 70));
             
             mModalSprite.height = height;
         }

@@ -209,9 +209,9 @@ namespace Sound
 			var tw = TweenAudioVolume.Begin(bgm, fadeTime, 0f);
 			yield return new WaitWhile(() => tw.enabled);
 			
-			currentBgm.Stop();
+			bgm.Stop();
 			if (bDestroy)
-			{ GameObject.Destroy(currentBgm.gameObject); }
+			{ GameObject.Destroy(bgm.gameObject); }
 		}
 
 		private IEnumerator _PauseBGM(float fadeTime)
@@ -225,7 +225,7 @@ namespace Sound
 			var tw = TweenAudioVolume.Begin(bgm, fadeTime, 0f);
 			yield return new WaitWhile(() => tw.enabled);
 
-			currentBgm.Pause();
+			bgm.Pause();
 		}
 		private IEnumerator _UnPauseBGM(float fadeTime)
 		{

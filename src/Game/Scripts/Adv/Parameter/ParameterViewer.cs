@@ -82,7 +82,7 @@ namespace Adv.Parameter
 				yield return new WaitWhile(() => { return !bFinished; });
 			}
 			
-			Adv.Sound.Manager.PlaySE(7);
+			Sound.Manager.PlaySE(7);
 			
 			foreach(UITweener tween in tweens)
 			{

@@ -45,77 +45,77 @@ namespace Home.Modal {
 
         public static ChapterStartModal GetChapterStartModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.questModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.questModalPrefab, manager.transform);
             ChapterStartModal modal = go.GetComponent<ChapterStartModal>();
             return modal;
         }
 
         public static RestartModal GetRestartModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.restartModalPrfab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.restartModalPrfab, manager.transform);
             RestartModal modal = go.GetComponent<RestartModal>();
             return modal;
         }
 
         public static TrophyModal GetTrophyModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.trophyModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.trophyModalPrefab, manager.transform);
             TrophyModal modal = go.GetComponent<TrophyModal>();
             return modal;
         }
 
         public static QuestModal GetQuestModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.missionModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.missionModalPrefab, manager.transform);
             QuestModal modal = go.GetComponent<QuestModal>();
             return modal;
         }
 
         public static QuestCompleteModal GetQuestCompleteModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.missionCompleteModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.missionCompleteModalPrefab, manager.transform);
             QuestCompleteModal modal = go.GetComponent<QuestCompleteModal>();
             return modal;
         }
 
         public static DataTransferModal GetDataTransferModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.dataTransferModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.dataTransferModalPrefab, manager.transform);
             var modal = go.GetComponent<DataTransferModal>();
             return modal;
         }
 
         public static PasswordIssueModal GetPasswordIssueModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.passwordIssueModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.passwordIssueModalPrefab, manager.transform);
             var modal = go.GetComponent<PasswordIssueModal>();
             return modal;
         }
 
         public static PasswordDisplayModal GetPasswordDisplayModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.passwordDisplayModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.passwordDisplayModalPrefab, manager.transform);
             var modal = go.GetComponent<PasswordDisplayModal>();
             return modal;
         }
 
         public static Shop.ShopItemShortage GetItemShortageModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.itemShortagePrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.itemShortagePrefab, manager.transform);
             var modal = go.GetComponent<Shop.ShopItemShortage>();
             return modal;
         }
 
         public static OfficialNoticeModal GetOfficialNoticeModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.officialNoticeModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.officialNoticeModalPrefab, manager.transform);
             var modal = go.GetComponent<OfficialNoticeModal>();
             return modal;
         }
         
         public static SurveyModal GetSurveyModal() {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.SurveyModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.SurveyModalPrefab, manager.transform);
             var modal = go.GetComponent<SurveyModal>();
             return modal;
         }
@@ -123,14 +123,14 @@ namespace Home.Modal {
         public static DownloadApplicationModal GetDownloadApplicationModal()
         {
             ModalManager manager = ModalManager.Instance;
-            GameObject go = BehaviourBase.Instantiate<GameObject>(manager.DownloadApplicationModalPrefab, manager.transform);
+            GameObject go = Object.Instantiate<GameObject>(manager.DownloadApplicationModalPrefab, manager.transform);
             var modal = go.GetComponent<DownloadApplicationModal>();
             return modal;
         }
 		
 		public static ItemCheckModal GetItemCheckModal() {
 			ModalManager manager = ModalManager.Instance;
-			GameObject go = BehaviourBase.Instantiate<GameObject>(manager.itemCheckModalPrefab, manager.transform);
+			GameObject go = Object.Instantiate<GameObject>(manager.itemCheckModalPrefab, manager.transform);
 			var modal = go.GetComponent<ItemCheckModal>();
 			return modal;
 		}

@@ -170,17 +170,17 @@ namespace Home.Modal {
                 InGamePollingManager.HomeDataChache.book_list != null) {
                 // FACEBOOK
                 {
-                    bool result = (InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(SnsId.Facebook) != null);
+                    bool result = !string.IsNullOrEmpty(InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(SnsId.Facebook));
                     BehaviourBase.SetActive(mFacebookBtn, result);
                 }
                 // TWITTER
                 {
-                    bool result = (InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(SnsId.Twitter) != null);
+                    bool result = !string.IsNullOrEmpty(InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(SnsId.Twitter));
                     BehaviourBase.SetActive(mTwitterBtn, result);
                 }
                 // INSTAGRAM
                 {
-                    bool result = (InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(SnsId.Instagram) != null);
+                    bool result = !string.IsNullOrEmpty(InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(SnsId.Instagram));
                     BehaviourBase.SetActive(mInstagramBtn, result);
                 }
             }

@@ -121,7 +121,7 @@ namespace Home
 
                 if (mTweens != null)
                 {
-                    PlayTweensAndWait(mTweens, 1);
+                    yield return PlayTweensAndWait(mTweens, 1);
                 }
             }
 
@@ -151,7 +151,10 @@ namespace Home
                     yield return null;
 
                 if (is_cancel)
+                {
+                    this.PushedBtnReverseAnimation(mDownloadBtnOnObj);
                     yield break;
+                }
 
                 Application.OpenURL(this.downloadUrl);
 

@@ -5,8 +5,6 @@ using UnityEngine;
 using Network.Api;
 using Network;
 using GeneralImage;
-using Master;
-using Common.Multilingual;
 using Common.Modal;
 
 
@@ -77,7 +75,7 @@ namespace Home.Modal
 		private UILabel		mCancelBtnOffLbl		= null;
 
 
-		[SerializeField, ObjectSet( "Modal/Button_RestartBook /base_on" )]
+		[SerializeField, ObjectSet( "Modal/Button_RestartBook/base_on" )]
 		private	GameObject	mRestartBookBtnOn	= null;
 
 		[SerializeField, ObjectSet( "Screen_cover_anime/Screen_cover" )]

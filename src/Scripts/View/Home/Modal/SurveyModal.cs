@@ -134,9 +134,9 @@ namespace Home.Modal
 			if( !String.IsNullOrEmpty(enquete.image) )
 			{
 				// 画像
- 				Manager.Load( enquete.image, delegate(Texture2D tex) {
+ 				GeneralImage.Manager.Load( enquete.image, delegate(Texture2D tex) {
  					mTexture.mainTexture	= tex;
- 				}, Manager.LoadType.LoadOrDownload, string.Empty, false );
+ 				}, GeneralImage.Manager.LoadType.LoadOrDownload, string.Empty, false );
 			}
 
 			// アンケートURLをストック
@@ -174,7 +174,7 @@ namespace Home.Modal
 
 			if( mTweens!= null )
 			{
-				PlayTweensAndWait( mTweens, 1 );
+				yield return PlayTweensAndWait( mTweens, 1 );
 			}
 		}
 

@@ -69,7 +69,7 @@ namespace Home.Modal
 			{
 				return;
 			}
-			Manager.Load( image, delegate ( Texture2D tex )
+			GeneralImage.Manager.Load( image, delegate ( Texture2D tex )
 			{
 				mTrophyTexture.mainTexture = tex;
 				if( is_achieved ){
@@ -77,7 +77,7 @@ namespace Home.Modal
 				}else{
 					SetTrophyBackSprite( BASE_NOT_ACHIEVED_SPRITE );
 				}
-			}, Manager.LoadType.LoadOrDownload, string.Empty, false );
+			}, GeneralImage.Manager.LoadType.LoadOrDownload, string.Empty, false );
 		}
 
 		public void RegistOnClickEvent( Action handler )

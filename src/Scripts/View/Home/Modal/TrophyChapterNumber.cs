@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Network.Api;
 using Network;
-using Master;
 
 namespace Home.Modal
 {

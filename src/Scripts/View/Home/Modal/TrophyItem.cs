@@ -2,7 +2,6 @@ using UnityEngine;
 using GeneralImage;
 using Network.Api;
 using Network;
-using Master;
 
 namespace Home.Modal
 {

@@ -8,7 +8,9 @@ namespace Adv.Direction.Object
 	{
 		private IEnumerator Start ()
 		{
-			initialPos = main.bg.Root.localPosition;
+			if (main != null && main.bg != null) {
+				initialPos = main.bg.Root.localPosition;
+			}
 			Coroutine co = StartCoroutine (ExecuteShake ());
 			if (time <= 0.0f) {
 				time = 1.0f;

@@ -10,9 +10,9 @@ namespace Adv.Direction.Object
 		{
 			if (main != null && main.bg != null) {
 				main.bg.transform.localScale = new Vector3 (1.2f, 1.2f, 1f);
+				initialPos = main.bg.Root.localPosition;
 			}
 
-			initialPos = main.bg.Root.localPosition;
 			StartCoroutine (TimeCountup ());
 			StartCoroutine (Shake ());
 		}

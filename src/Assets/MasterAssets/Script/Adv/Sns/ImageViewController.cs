@@ -89,7 +89,7 @@ namespace Adv.Sns
 			texH = Mathf.RoundToInt(texH * screenW / (float)texW);
 			if (texH > screenH)
 			{
-				texW = Mathf.RoundToInt(texW * screenH / (float)texH);
+				texW = Mathf.RoundToInt(screenW * screenH / (float)texH);
 				texH = screenH;
 			}
 			else

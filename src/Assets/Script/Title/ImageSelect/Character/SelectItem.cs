@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Adv.Character;
-using Adv.Data.Book.CustomCharacter;
 using Adv.Select.Image;
 
 namespace Adv.Select.Character

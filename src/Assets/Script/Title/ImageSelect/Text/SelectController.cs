@@ -40,6 +40,7 @@ namespace Adv.Select.Text
         if( string.IsNullOrEmpty( data.cmd.Text))
         {
           // 文章が無ければ 有料アイテムも無い
+          BehaviourBase.SetActive( view.items[i], false);
           continue;
         }
 

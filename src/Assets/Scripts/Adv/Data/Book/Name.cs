@@ -87,7 +87,7 @@ namespace Adv.Data.Book
                 var str = text.Substring(pos, data.Id.Length);
                 if (str == data.Id)
                 {
-                    start = pos;
+                    start = builder.Length;
                     end = data.Name.Length + start;
                     builder.Append(data.Name);
 

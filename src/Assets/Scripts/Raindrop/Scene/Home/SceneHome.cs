@@ -90,7 +90,7 @@ namespace Home
 		//-----------------------------------------------------------------------
 		private IEnumerator Start()
 		{
-			Common.Loading.Manager.On(IsFade: false);
+			Common.Loading.Manager.On(false);
 
 			float remaining = 0.0f;
 
@@ -165,7 +165,7 @@ namespace Home
 			HomeMain.CloseHelpView += CloseHelp;
 			Modal.ChapterStartModal.OpenShopEvent = OpenShop;
 
-			Fade.In();
+			Fade.In(0.3f);
 
 			if (null != progress)
 			{
@@ -281,7 +281,7 @@ namespace Home
 			SceneAdv.Option.NextScene = SceneId.SceneHome;
 			SceneAdv.Option.chapterCode = chapterCode;
 
-			SceneBase.SceneManager.LoadAsync(SceneId.SceneAdv);
+			SceneManager.LoadAsync(SceneId.SceneAdv);
 		}
 
 		//-------------------------------------------------------------------
@@ -364,13 +364,13 @@ namespace Home
 		private IEnumerator ProcessingOpenAchievedQuest()
 		{
 			// 一応ロード出し
-			Common.Loading.Manager.On(IsFade: false);
+			Common.Loading.Manager.On(false);
 
 			// 通知クエストを取る
 			InfoGetNoticeQuest api = new InfoGetNoticeQuest();
 			api.IsDisplayModalIfFailed = true;
 			yield return api.Send();
-			if(api.Error == Network.ErrorCode.SUCCESS)
+			if(api.Error == Network.Api.Error.None)
 			{
 				// 通信できたらロード閉じて
 				Common.Loading.Manager.Off();

@@ -21,11 +21,11 @@ namespace Home.Controller
 		private BookViewController mBookViewCtrl;
 		[SerializeField, ObjectSet("set/ScrollView_MyBookshelf")]
 		private MyBookshelfViewController mMyBookshelfCtrl;
-		[SerializeField, ObjectSet("set/ScrollView_Home/Table_Listem_Genre/00_Banner")]
+		[SerializeField, ObjectSet("set/ScrollView_Home/Table_Listitem_Genre/00_Banner")]
 		private BannerViewController mHomeBannerViewCtrl;
 		[SerializeField, ObjectSet("set/ScrollView_MyBookshelf/Table/00_Banner")]
 		private BannerViewController mMyBookshelfBannerViewCtrl;
-		[SerializeField, ObjectSet("set/ScrollView_Home/Table_Listem_Genre/00_Banner_Pattern_B")]
+		[SerializeField, ObjectSet("set/ScrollView_Home/Table_Listitem_Genre/00_Banner_Pattern_B")]
 		private BannerViewController mHomeBannerViewCtrlTypeB;
 		[SerializeField, ObjectSet("set/ScrollView_MyBookshelf/Table/00_Banner_Pattern_B")]
 		private BannerViewController mMyBookshelfBannerViewCtrlTypeB;
@@ -268,7 +268,7 @@ namespace Home.Controller
 			// クエストモーダル前回表示時刻取得
 			DateTime now = GameTimer.Now;
 			DateTime open_time;
-			if ( DateTime.TryParse(Manager.GetOpenQuestModalLastTime(), out open_time) )
+			if ( DateTime.TryParse(Home.SaveData.Home.Manager.GetOpenQuestModalLastTime(), out open_time) )
 			{
 				open_time = open_time.AddSeconds( SystemConfigs.QuestRepopTime );
 				if( now < open_time )
@@ -289,8 +289,8 @@ namespace Home.Controller
 				modal.QuestData = quests;
 				yield return modal.In();
 
-				Manager.SetOpenQuestModalLastTime( GameTimer.Now.ToString() );
-				Manager.Save();
+				Home.SaveData.Home.Manager.SetOpenQuestModalLastTime( GameTimer.Now.ToString() );
+				Home.SaveData.Home.Manager.Save();
 			}
 		}
 
@@ -310,7 +310,7 @@ namespace Home.Controller
 
 			var api = new InfoGetRecommends();
 			yield return api.Send();
-			if( api.Error == Network.ApiRequestBase.ErrorCode.COMMON_SUCCESS && api.response_data.book_list != null && api.response_data.book_list.recommend != null )
+			if( api.Error == Network.Api.Error.None && api.response_data.book_list != null && api.response_data.book_list.recommend != null )
 			{
 				recommends = api.response_data.book_list.recommend.OrderBy( recommend => recommend.asc_order ).ToList();
 			}

@@ -9,7 +9,7 @@ namespace Adv
 	/// <summary>ADVのキャラ表示用フレーム</summary>
 	public class CharaFrame : UIBase
 	{
-		public UnityEngine.Texture2D[] textureMasks = null;
+		public UnityEngine.Texture2D[] textureMasks = new UnityEngine.Texture2D[2];	// my, opponent (as the prefab holds them)
 
 		[UnityEngine.SerializeField, ObjectSet("chara")] private Adv.Character.Character chara = null;
 		[UnityEngine.SerializeField, ObjectSet("chara_root")] private UnityEngine.GameObject goCharaRoot = null;

@@ -223,12 +223,16 @@ namespace Adv.Select.Text
 			if (this.tweenInOut != null)
 			{
 				this.tweenInOut.delay = 0;
+				this.tweenInOut.PlayReverse();
+				this.tweenInOut.SetOnFinished(() =>
+				{
+					BehaviourBase.SetActive(this.gameObject, false);
+				});
 			}
-			this.tweenInOut.PlayReverse();
-			this.tweenInOut.SetOnFinished(() =>
+			else
 			{
 				BehaviourBase.SetActive(this.gameObject, false);
-			});
+			}
 			this.IsOut = true;
 		}
 

@@ -128,6 +128,8 @@ namespace Adv.Select.Time
 				time = this.selectData.LimitSeconds - left;
 				foreach (Adv.Select.Text.SelectItem item in this.view.items)
 				{
+					if (item.Data == null)
+						continue;
 					var cmd = item.Data.cmd;
 					if (time >= cmd.Time)
 					{

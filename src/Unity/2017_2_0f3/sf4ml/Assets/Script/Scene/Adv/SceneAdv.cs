@@ -210,7 +210,7 @@ public class SceneAdv : SceneBase
         if (this.loader != null)
         {
             //読み込み中はこのシーンの上にAdv用Loadingを出しておく
-            Common.Loading.Manager.AdvOn();
+            Common.Loading.Manager.AdvOn(Common.Loading.Manager.AdvTexture);
             this.loader.Init(Option);
 
             AssetData skin = null;

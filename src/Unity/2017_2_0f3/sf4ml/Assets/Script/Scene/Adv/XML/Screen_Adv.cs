@@ -23,7 +23,7 @@ public class Screen_Adv : UIBase
 
         if (buttonAuto != null)
         {
-            Destroy(buttonAuto.transform.parent.gameObject);
+            Destroy(buttonAuto.gameObject);
         }
     }	
 

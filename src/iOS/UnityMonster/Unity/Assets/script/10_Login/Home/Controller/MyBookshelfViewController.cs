@@ -381,12 +381,12 @@ namespace Home.Controller
         private IEnumerator CoUpdateMyBookshelfView()
         {
             // ロード開始
-            Loading.Manager.On(false);
+            Common.Loading.Manager.On(false);
 
             List<InfoGetRecommends.Recommend> recommends = new List<InfoGetRecommends.Recommend>();
             InfoGetRecommends api = new InfoGetRecommends();
             yield return api.Send();
-            if (api.Error == P31RestKit.ErrorCode.NO_ERROR)
+            if (api.Error == Network.Api.Error.None)
             {
                 if (api.response_data.book_list != null && api.response_data.book_list.recommend != null)
                 {
@@ -402,7 +402,7 @@ namespace Home.Controller
             Initialize(recommends.ToArray());
 
             // ロード終了
-            Loading.Manager.Off();
+            Common.Loading.Manager.Off();
         }
     }
 

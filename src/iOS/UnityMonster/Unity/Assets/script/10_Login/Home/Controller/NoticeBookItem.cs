@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using C31x;
 using Home.Modal;
 
 using InfoGetHomeData = Network.Api.InfoGetHomeData;

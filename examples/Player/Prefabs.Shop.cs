@@ -1,0 +1,18 @@
+// The shop's prefabs: the shop item button, the banner (a texture; ShopBunner is added at runtime), the
+// free-diamond modal the point trade opens, and the item-shortage prompt (ShopMain itself sits in SceneHome).
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class Builder
+	{
+		static partial void AddShop()
+		{
+			Prefabs["ShopMain.getFreePrefab"] = typeof(Common.Modal.GetFreeItemModal);
+			Prefabs["ShopItemsView.shopItemPrefab"] = typeof(Shop.ShopItemButton);
+			Prefabs["ShopBunnerView.shopBunnerPrefab"] = typeof(UITexture);
+			Prefabs["ModalManager.itemShortagePrefab"] = typeof(Shop.ShopItemShortage);
+			Prefabs["EndChapter.modalItemShortagePrefab"] = typeof(Shop.ShopItemShortage);
+		}
+	}
+}

@@ -1,0 +1,31 @@
+using System;
+using UnityEngine;
+
+namespace Network.Api
+{
+	// 記念品 (trophy) の獲得
+	public class BookGetTrophy : Base
+	{
+		[Serializable]
+		public class PostData : PostBase
+		{
+			public string	code;
+		}
+
+		[Serializable]
+		public class ResponseData : ResponseBase
+		{
+		}
+
+		public PostData post_data = new PostData();
+		public ResponseData response_data = new ResponseData();
+
+		public override string	ApiPath{ get{ return "book/getTrophy" ; } }
+		public override PostBase	Post{ get{ return post_data; } }
+		public override ResponseBase	Response{ get{ return response_data; } }
+
+		public override string PostToJson(){ return JsonUtility.ToJson( post_data ); }
+		public override void PostFromJson			( string json ){ post_data = JsonUtility.FromJson<PostData>( json ); }
+		public override void ResponseFromJson	( string json ){ response_data = JsonUtility.FromJson<ResponseData>( json ); }
+	}
+}

@@ -1,0 +1,9 @@
+namespace Adv.Message
+{
+	// メッセージ枠
+	public enum FrameType
+	{
+		Normal,
+		Psychological,
+	}
+}

@@ -1,0 +1,71 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// SceneRoot's start-up through the Player's builders, against the stand-in server
+public class StartupTests : ServerTest
+{
+	static bool InScene(string name) { return Engine.CurrentScene == name && !SceneManager.IsLoading; }
+
+	static Common.Modal.Object OpenModal() { return Object.FindObjectsOfType<Common.Modal.Object>().FirstOrDefault(m => m.IsOpen); }
+
+	GameServer.User ReturningUser()
+	{
+		lock (Server.State.Sync)
+		{
+			var user = Server.State.CreateUser("auth-returning", "term-returning");
+			user.GenreSelected = true;
+			user.Item(2).free_count = 33;
+			return user;
+		}
+	}
+
+	[Fact]
+	public void ReturningPlayerLogsInAndReachesHome()
+	{
+		var user = ReturningUser();
+		SgpPlugin.AuthCode = user.AuthCode;
+		SgpPlugin.TermId = user.TermId;
+
+		Player.Program.Start();
+		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
+
+		Assert.Equal(user.Id, Network.Manager.PlayerId);
+		Assert.Equal(33, DiaParam.TotalDia);
+		Assert.NotNull(Network.InGamePollingManager.HomeDataChache);
+		Assert.NotNull(Network.InGamePollingManager.BookMetaChache);
+	}
+
+	[Fact]
+	public void NewPlayerPicksAGenreAndItsFirstChapterStarts()
+	{
+		Player.Program.Start();
+		const string genre = "SceneRoot/modalSelectGenrePrefab(Clone)/Button_Genre_02";
+		Assert.True(Engine.Run(() => Player.Program.Find(genre) != null, 120f));
+
+		UICamera.Notify(Player.Program.Find(genre), "OnClick", null);
+		Assert.Equal(0, ServerUser(Network.Manager.PlayerId).StartedChapters.Count);
+		UICamera.Notify(Player.Program.Find(genre), "OnClick", null);
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv", 120f));
+		Assert.Contains(301, ServerUser(Network.Manager.PlayerId).StartedChapters);
+	}
+
+	[Fact]
+	public void ManifestFailureOpensTheRetryDialogUntilTheCdnIsBack()
+	{
+		var user = ReturningUser();
+		SgpPlugin.AuthCode = user.AuthCode;
+		SgpPlugin.TermId = user.TermId;
+		Server.State.AssetsDown = true;
+
+		Player.Program.Start();
+		Assert.True(Engine.Run(() => OpenModal() != null, 120f));
+		var modal = OpenModal();
+		Engine.RunSeconds(2f);
+		Assert.Equal("SceneRoot", Engine.CurrentScene);
+
+		Server.State.AssetsDown = false;
+		UICamera.Notify(modal.transform.Find("Button_Text_Center").gameObject, "OnClick", null);
+		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
+	}
+}
