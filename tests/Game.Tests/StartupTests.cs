@@ -68,4 +68,19 @@ public class StartupTests : ServerTest
 		UICamera.Notify(modal.transform.Find("Button_Text_Center").gameObject, "OnClick", null);
 		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
 	}
+
+	[Fact]
+	public void AnEndOfChapterThatFailedIsSentAfterTheNextLogin()
+	{
+		var user = ReturningUser();
+		SgpPlugin.AuthCode = user.AuthCode;
+		SgpPlugin.TermId = user.TermId;
+		var unsent = new Network.Api.BookEndChapter();
+		unsent.post_data.chapter_id = 101;
+		Adv.BreakChapterManager.Save(unsent);
+
+		Player.Program.Start();
+		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
+		Assert.Contains(101, ServerUser(user.Id).ReadChapters);
+	}
 }

@@ -849,6 +849,8 @@ namespace Adv
 				api.post_data.book_parameter = bookDataManager.GetPostParameter();
 				api.post_data.book_value = bookDataManager.GetPostBookValue();
 				yield return api.Send();
+				// 送れなかった分は次の起動で送る
+				if (api.Error != Network.Api.Error.None) { BreakChapterManager.Save(api); }
 			}
 
 			// 章の途中データは消して、作品のデータは残す
