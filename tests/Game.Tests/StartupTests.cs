@@ -44,7 +44,7 @@ public class StartupTests : ServerTest
 		Assert.True(Engine.Run(() => Player.Program.Find(genre) != null, 120f));
 
 		UICamera.Notify(Player.Program.Find(genre), "OnClick", null);
-		Assert.Equal(0, ServerUser(Network.Manager.PlayerId).StartedChapters.Count);
+		Assert.Empty(ServerUser(Network.Manager.PlayerId).StartedChapters);
 		UICamera.Notify(Player.Program.Find(genre), "OnClick", null);
 		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv", 120f));
 		Assert.Contains(301, ServerUser(Network.Manager.PlayerId).StartedChapters);
