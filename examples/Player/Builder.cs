@@ -67,12 +67,14 @@ namespace Player
 			var go = new GameObject(name);
 			if (parent != null) go.transform.SetParent(parent, false);
 			if (uiRoot) go.AddComponent<UI.Root>();
-			Wire(go.AddComponent(component), 0);
-			foreach (var also in Also.Where(a => a.Key == component.Name || a.Key.StartsWith(component.Name + ":")).ToList())
+			var root = go.AddComponent(component);
+			// the extra components go on first, so that a field declaring a base type is wired to the one the prefab carries
+			foreach (var also in Also.Where(a => a.Key == component.Name || a.Key.StartsWith(component.Name + ":") || a.Key.StartsWith(component.FullName + ":")).ToList())
 			{
-				var at = also.Key == component.Name ? go.transform : (Transform)Child(go.transform, also.Key.Substring(component.Name.Length + 1), typeof(Transform), 0);
+				var at = also.Key == component.Name ? go.transform : (Transform)Child(go.transform, also.Key.Substring(also.Key.IndexOf(':') + 1), typeof(Transform), 0);
 				foreach (var type in also.Value) if (at.GetComponent(type) == null) Wire(at.gameObject.AddComponent(type), 1);
 			}
+			Wire(root, 0);
 			return go;
 		}
 

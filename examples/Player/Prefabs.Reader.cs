@@ -46,6 +46,12 @@ namespace Player
 			Also["SelectView:button_1"] = new[] { typeof(ChoiceInTween) };
 			Also["SelectView:button_2"] = new[] { typeof(ChoiceInTween) };
 			Also["SelectView:button_3"] = new[] { typeof(ChoiceInTween) };
+			// a choice with a parameter condition shows its icon and number, and is locked while the parameter is short
+			foreach (var b in new[] { "button_1", "button_2", "button_3" })
+			{
+				Also["Adv.Select.Text.SelectView:" + b + "/Button_Parameter"] = new[] { typeof(Adv.Select.Text.SelectItemButtonParameterAndDiamond) };
+				Also["Adv.Select.Text.SelectView:" + b + "/Button_Parameter&Diamond"] = new[] { typeof(Adv.Select.Text.SelectItemButtonParameterAndDiamond) };
+			}
 			Also["ViewController:anime_scrollView/bg"] = new[] { typeof(BoxCollider2D) };   // the SNS screen's tap area
 			// the name input's closing tween (group 2)
 			Also["NameSetting"] = new[] { typeof(NameSettingOutTween) };

@@ -130,7 +130,10 @@ namespace UnityEngine
             {
                 if (co.done) continue;
                 if (Object.IsNullOrDestroyed(co.owner) || !co.owner.gameObject.activeInHierarchy) { co.done = true; continue; }
-                if (IsReady(co, phase)) Advance(co);
+                bool ready;
+                try { ready = IsReady(co, phase); }
+                catch (Exception e) { Debug.LogException(e); Finish(co); continue; }   // as Unity: a throwing wait ends its coroutine
+                if (ready) Advance(co);
             }
             running.RemoveAll(c => c.done);
         }

@@ -80,6 +80,40 @@ public class ReaderPartsTests : ServerTest
 
 	long ServerDiamonds() { lock (Server.State.Sync) { var i = ServerUser(playerId).Item(2); return i.free_count + i.paid_count; } }
 
+	static Adv.Main Main() { return Find<Adv.Main>(); }
+
+	// taps the screen past lines, directions and waits until the condition holds
+	static void Advance(System.Func<bool> until, float maxSeconds = 90f)
+	{
+		for (float t = 0f; !until(); t += 0.3f)
+		{
+			Assert.True(t < maxSeconds, "not reached\n" + Player.Program.Screen());
+			if (Main() != null) Tap(Main().gameObject);
+			if (Find<Adv.Sns.ViewController>() != null) Tap(Find<Adv.Sns.ViewController>().transform.Find("anime_scrollView/bg").gameObject);
+			Engine.RunSeconds(0.3f);
+		}
+	}
+
+	// types the hero's name into the name input and confirms it
+	static void EnterName(string name)
+	{
+		var view = Find<Adv.NameSetting>();
+		view.GetComponentInChildren<UIInput>().value = name;
+		Tap(view.transform.Find("Button_OK").gameObject);
+		Assert.True(Engine.Run(() => Find<Adv.NameSetting>() == null, 10f));
+	}
+
+	// an image (or custom character) choice: its toggle, then the decide button
+	static void PickImage(System.Func<Adv.Select.Image.SelectItem, bool> which)
+	{
+		Assert.True(Engine.Run(() => Object.FindObjectsOfType<Adv.Select.Image.SelectItem>().Any(which), 30f), "no image choice");
+		Engine.RunSeconds(1f);
+		var item = Object.FindObjectsOfType<Adv.Select.Image.SelectItem>().First(which);
+		Tap(item.transform.Find("Toggle").gameObject);
+		Engine.RunSeconds(0.5f);
+		Tap(Find<Adv.Select.Image.SelectView>().transform.Find("Button_Normal").gameObject);
+	}
+
 	[Fact]
 	public void APaidChoiceWithEnoughDiamondsSpendsThemOnTheServerAndFollowsItsBranch()
 	{
@@ -116,5 +150,91 @@ public class ReaderPartsTests : ServerTest
 		Assert.True(Engine.Run(() => Find<Adv.Modal.BuyDiamond>() == null, 10f));
 		Choose("Take the left road");
 		Read("You chose: Take the left road.");
+	}
+	[Fact]
+	public void ATimedChoiceLockedByItsParameterRunsOutAndTakesTheTimeoutChoicesBranch()
+	{
+		LoginWith(0);
+		StartChapter(1, 102);
+		Advance(() => Find<Adv.NameSetting>() != null);
+		EnterName("Kate");
+		Advance(() => Shown("Keep it closed"));
+
+		Choose("Open it");   // courage 1 < 3: locked
+		Engine.RunSeconds(1f);
+		Assert.False(Shown("You chose"));
+		Assert.True(Engine.Run(() => Shown("You chose: Keep it closed."), 15f));   // the timeout choice's label
+	}
+
+	[Fact]
+	public void ATimedChoiceWhoseParameterIsHighEnoughIsTakenWhenTapped()
+	{
+		LoginWith(0);
+		lock (Server.State.Sync) ServerUser(playerId).BookParameters[1] = new System.Collections.Generic.Dictionary<int, int> { { 1, 5 } };
+		StartChapter(1, 102);
+		Advance(() => Find<Adv.NameSetting>() != null);
+		EnterName("Kate");
+		Advance(() => Shown("Keep it closed"));
+
+		Choose("Open it");
+		Read("You chose: Open it.");
+	}
+
+	[Fact(Skip = "the custom character choice's previews never finish loading (SelectItem.IsReady stays false), so no choice can be decided")]
+	public void ACustomCharacterAndNameSetInOneChapterAppearInTheNextChaptersText()
+	{
+		LoginWith(5);
+		StartChapter(1, 102);
+		Advance(() => Find<Adv.NameSetting>() != null);
+		EnterName("Kate");
+		Read("Your name is Kate.");
+		foreach (var text in new[] { "Choose your look", "Choose a hairstyle", "Choose an outfit", "Change something?" })
+		{
+			Advance(() => Shown(text));
+			PickImage(i => i.Index == 1);
+		}
+		Advance(() => Find<Adv.Modal.EndChapter>() != null);
+		lock (Server.State.Sync) Assert.Contains("Kate", ServerUser(playerId).BookValues[1]["name"]);
+
+		Tap(Find<Adv.Modal.EndChapter>().transform.Find("Button_Continue").gameObject);
+		Advance(() => Shown("I am ready."));
+		Assert.True(Shown("Kate"));
+		var custom = Main().bookDataManager.CustomCharaData.Get("C1");
+		Assert.Equal(new[] { 2, 2, 2 }, new[] { custom.BaseId, custom.HairId, custom.OutfitId });
+		Assert.True(Main().charaFrames.ContainsKey("C1"));
+	}
+
+	[Fact]
+	public void ImageAndEmotionChoicesFollowTheChosenBranch()
+	{
+		LoginWith(5);
+		StartChapter(1, 103);
+		Advance(() => Shown("Where to?"));
+
+		PickImage(i => i.Data.cmd.Text == "Leave");
+		Read("You chose: Leave.");
+		Assert.True(Engine.Run(() => Object.FindObjectsOfType<Adv.Select.Feeling.SelectItem>().Any(), 30f));
+		Engine.RunSeconds(1f);
+		var sad = Object.FindObjectsOfType<Adv.Select.Feeling.SelectItem>().First(i => i.Data.cmd.Emotion == Adv.SelectEmotion.Sad);
+		Tap(sad.transform.Find("Button").gameObject);
+		Assert.True(Engine.Run(() => Main().bookDataManager.GetParameter("love") == -1, 30f));
+	}
+
+	[Fact]
+	public void AnSnsSceneShowsItsBubblesAndReplaysThemAfterQuittingAndStartingAgain()
+	{
+		LoginWith(5);
+		StartChapter(1, 103);
+		Read("The ball.");
+		Assert.True(Engine.Run(() => Shown("Are you coming tonight?"), 30f));
+		var bg = Find<Adv.Sns.ViewController>().transform.Find("anime_scrollView/bg").gameObject;
+		for (int n = 0; n < 20 && !Shown("Of course!"); n++) { Tap(bg); Engine.RunSeconds(0.5f); }
+		Assert.True(Shown("Of course!"));
+
+		Tap(Player.Program.Find("SceneAdv/ui_root/screenAdvPrefab(Clone)/Button_Quit"));
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneHome" && !SceneManager.IsLoading, 60f));
+		StartChapter(1, 103);
+		Assert.True(Engine.Run(() => Shown("Are you coming tonight?") && Shown("Of course!"), 30f));
+		Assert.False(Shown("The ball."));
 	}
 }

@@ -68,7 +68,8 @@ namespace Adv.Select.Time
 								this.selectData.SelectedIndex = index;
 								foreach (var i in this.view.items)
 								{
-									i.SetTweenPositionXCurrent();
+									if (i.Data != null)
+										i.SetTweenPositionXCurrent();
 								}
 							}
 							else
@@ -94,7 +95,8 @@ namespace Adv.Select.Time
 			this.selectData.SelectedIndex = index;
 			foreach (var i in this.view.items)
 			{
-				i.SetTweenPositionXCurrent();
+				if (i.Data != null)
+					i.SetTweenPositionXCurrent();
 			}
 		}
 
