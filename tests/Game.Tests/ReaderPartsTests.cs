@@ -180,7 +180,7 @@ public class ReaderPartsTests : ServerTest
 		Read("You chose: Open it.");
 	}
 
-	[Fact(Skip = "the custom character choice's previews never finish loading (SelectItem.IsReady stays false), so no choice can be decided")]
+	[Fact]
 	public void ACustomCharacterAndNameSetInOneChapterAppearInTheNextChaptersText()
 	{
 		LoginWith(5);

@@ -645,7 +645,8 @@ namespace Adv
 				{
 					var view = Instantiate<Select.Image.SelectView>(scene.viewImageChoiceButtonPrefab, scene.transUiRoot);
 					goView = view.gameObject;
-					var ctrl = currentSelect.Type == SelectInfo.SelectType.Image ? new Select.Image.SelectController() : new Select.Character.SelectController();
+					var ctrl = currentSelect.Type == SelectInfo.SelectType.Image ? new Select.Image.SelectController()
+						: new Select.Character.SelectController() { CustomCharaData = bookDataManager.CustomCharaData.GetOrCreate(currentSelect.CustomCharaId) };
 					ctrl.Init(this, currentSelect, view);
 					yield return ctrl.Start();
 				}
@@ -675,16 +676,6 @@ namespace Adv
 			if (!chapterDataManager.ChoicedWordIds.Contains(cmd.CommandId))
 			{
 				chapterDataManager.ChoicedWordIds.Add(cmd.CommandId);
-			}
-
-			switch (currentSelect.Type)
-			{
-			case SelectInfo.SelectType.CharaBase:
-			case SelectInfo.SelectType.CharaHair:
-			case SelectInfo.SelectType.CharaOutfit:
-			case SelectInfo.SelectType.CharaHairAndOutfit:
-				DecideCustomChara(cmd);
-				break;
 			}
 
 			// 有料選択肢と選んだ選択肢はサーバーへ
@@ -718,27 +709,6 @@ namespace Adv
 			if (word != null)
 			{
 				word.paid_flag = 1;
-			}
-		}
-
-		void DecideCustomChara(Commands.ISelect cmd)
-		{
-			var custom = bookDataManager.CustomCharaData.GetOrCreate(currentSelect.CustomCharaId);
-			int charaId, baseId;
-			if (Character.Utility.BaseImageIdToCharaIdAndBaseId(cmd.CharaBaseImageId, out charaId, out baseId))
-			{
-				custom.CharaId = charaId;
-				custom.BaseId = baseId;
-			}
-			if (cmd.CharaHairId >= 0)
-			{
-				custom.HairId = custom.GetHairId(cmd.CharaHairId);
-				custom.SaveHair(cmd.CommandId);
-			}
-			if (cmd.CharaOutfitId >= 0)
-			{
-				custom.OutfitId = custom.GetOutfitId(cmd.CharaOutfitId);
-				custom.SaveOutfit(cmd.CommandId);
 			}
 		}
 		#endregion
