@@ -32,6 +32,13 @@ namespace Player
 			Prefabs["SceneAdv.viewShopPrefab"] = typeof(Shop.ShopMain);
 			Prefabs["SceneAdv.viewShopCloseButton"] = typeof(Adv.ShopCloseButton);
 
+			// the direction effects Adv.Direction.Manager loads by id
+			Prefabs["Adv/Direction/Direction_1"] = typeof(Adv.Direction.Object.ShakeBg);
+			Prefabs["Adv/Direction/Direction_2"] = typeof(Adv.Direction.Object.ShakeCharacter);
+			Prefabs["Adv/Direction/Direction_3"] = typeof(Adv.Direction.Object.Slash);
+			Prefabs["Adv/Direction/Direction_4"] = typeof(Adv.Direction.Object.Transition);
+			Prefabs["Adv/Direction/Direction_5"] = typeof(Adv.Direction.Object.Video);
+
 			// prefabs the reader's views hold
 			Prefabs["ViewController.itemPrefab"] = typeof(Adv.Sns.Item);
 			Prefabs["SelectView.listItemImagePrefab"] = typeof(Adv.Select.Image.SelectItem);

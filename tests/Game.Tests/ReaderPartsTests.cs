@@ -237,4 +237,15 @@ public class ReaderPartsTests : ServerTest
 		Assert.True(Engine.Run(() => Shown("Are you coming tonight?") && Shown("Of course!"), 30f));
 		Assert.False(Shown("The ball."));
 	}
+
+	[Fact]
+	public void DirectionsShowTheirEffectsUntilTheyEnd()
+	{
+		LoginWith(5);
+		StartChapter(1, 102);
+		Advance(() => Find<Adv.Direction.Object.ShakeBg>() != null);
+		Advance(() => Find<Adv.NameSetting>() != null);
+		Assert.Null(Find<Adv.Direction.Object.ShakeBg>());
+		Assert.Null(Find<Adv.Direction.Object.ShakeCharacter>());
+	}
 }
