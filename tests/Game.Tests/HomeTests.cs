@@ -208,4 +208,24 @@ public class HomeTests : ServerTest
 		Engine.RunSeconds(1f);
 		Assert.False(string.IsNullOrEmpty(Engine.LastOpenedUrl));
 	}
+
+	[Fact]
+	public void CleaningTheCacheDeletesTheTextBundleAndTheImages()
+	{
+		EnterHome(() =>
+		{
+			// the asset CDN, as start-up's getUrl and manifest steps set it
+			foreach (var url in Send(new Network.Api.SystemGetUrl()).response_data.url.list) if (url.id == 2) Network.ServerConfig.SetAssetUrl(url.url);
+			Run(AssetBundles.Manager.DownloadManifest());
+		});
+		Wait(() => GeneralImage.Manager.IsExistFile("book_thumbnail_1"));
+		Assert.True(AssetBundles.Manager.IsExistFile("localize/ui"));
+		Tap(Footer + "Button_Setting");
+		Wait(() => Of<Home.Setting.SettingMain>().IsOpen);
+		Tap("SettingMain/set/anime/Button_Storage");
+		Wait(() => Find<Common.Modal.Object>() != null);
+		Engine.RunSeconds(1f);
+		UICamera.Notify(Find<Common.Modal.Object>().transform.Find("Button_Text_R").gameObject, "OnClick", null);
+		Wait(() => !GeneralImage.Manager.IsExistFile("book_thumbnail_1") && !AssetBundles.Manager.IsExistFile("localize/ui"));
+	}
 }
