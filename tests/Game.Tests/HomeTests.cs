@@ -217,6 +217,8 @@ public class HomeTests : ServerTest
 			// the asset CDN, as start-up's getUrl and manifest steps set it
 			foreach (var url in Send(new Network.Api.SystemGetUrl()).response_data.url.list) if (url.id == 2) Network.ServerConfig.SetAssetUrl(url.url);
 			Run(AssetBundles.Manager.DownloadManifest());
+			LocalizeManager.Unload("ui");
+			Run(GeneralImage.Manager.ClearCacheAll());
 		});
 		Wait(() => GeneralImage.Manager.IsExistFile("book_thumbnail_1"));
 		Assert.True(AssetBundles.Manager.IsExistFile("localize/ui"));
