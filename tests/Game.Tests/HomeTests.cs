@@ -26,7 +26,7 @@ public class HomeTests : ServerTest
 	string Dot(int page) { return At(Banner + "01_Grid_Page_Dot/01_Grid_Page_Dot/page_0" + page).GetComponent<UISprite>().spriteName; }
 
 	// as SceneRoot leaves things: logged in, texts loaded, home data and metadata cached, then SceneHome; the quest list it may open is closed
-	void EnterHome(Action afterLogin = null)
+	void EnterHome(Action afterLogin = null, int openBook = -1)
 	{
 		userId = Login().response_data.player.id;
 		if (afterLogin != null) afterLogin();
@@ -35,7 +35,7 @@ public class HomeTests : ServerTest
 		bool texts = false;
 		LocalizeManager.Load("ui", () => texts = true);
 		Wait(() => texts);
-		Home.SceneHome.Option = new Home.SceneHome.SceneOption();
+		Home.SceneHome.Option = new Home.SceneHome.SceneOption() { OpenStartChapterModalBookId = openBook };
 		Home.SaveData.Home.Manager.SetOpenQuestModalLastTime("");
 		Player.Builder.RegisterAll();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("SceneHome");
@@ -229,5 +229,13 @@ public class HomeTests : ServerTest
 		Engine.RunSeconds(1f);
 		UICamera.Notify(Find<Common.Modal.Object>().transform.Find("Button_Text_R").gameObject, "OnClick", null);
 		Wait(() => !GeneralImage.Manager.IsExistFile("book_thumbnail_1") && !AssetBundles.Manager.IsExistFile("localize/ui"));
+	}
+
+	[Fact]
+	public void ASceneOptionOpensTheChapterStartModalOfItsBook()
+	{
+		EnterHome(openBook: 2);
+		Wait(() => Find<Home.Modal.ChapterStartModal>() != null
+			&& Find<Home.Modal.ChapterStartModal>().GetComponentsInChildren<UILabel>().Any(l => l.text == "The Sample Book II"));
 	}
 }
