@@ -214,9 +214,7 @@ public class HomeTests : ServerTest
 	{
 		EnterHome(() =>
 		{
-			// the asset CDN, as start-up's getUrl and manifest steps set it
-			foreach (var url in Send(new Network.Api.SystemGetUrl()).response_data.url.list) if (url.id == 2) Network.ServerConfig.SetAssetUrl(url.url);
-			Run(AssetBundles.Manager.DownloadManifest());
+			UseAssetCdn();
 			LocalizeManager.Unload("ui");
 			Run(GeneralImage.Manager.ClearCacheAll());
 		});

@@ -20,31 +20,10 @@ public class ReaderPartsTests : ServerTest
 			user.Item(2).free_count = diamonds;
 		}
 		playerId = Login(user.AuthCode, user.TermId).response_data.player.id;
-		var getUrl = Send(new SystemGetUrl());
-		foreach (var u in getUrl.response_data.url.list) if (u.id == 2) Network.ServerConfig.SetAssetUrl(u.url);
-		Network.ServerConfig.SetVersion(getUrl.response_data.cdn.version);
-		Run(AssetBundles.Manager.DownloadManifest());
+		UseAssetCdn();
 		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
 		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
 		Player.Builder.RegisterAll();
-	}
-
-	void StartChapter(int bookId, int chapterId)
-	{
-		var open = new BookOpenChapter();
-		open.post_data.chapter_id = chapterId;
-		Send(open);
-		var start = new BookStartChapter();
-		start.post_data.chapter_id = chapterId;
-		Send(start);
-		var meta = Network.InGamePollingManager.BookMetaChache.GetChapter(chapterId);
-		SceneAdv.Option.bookId = bookId;
-		SceneAdv.Option.chapterId = chapterId;
-		SceneAdv.Option.ChapterVersion = meta.chapter_version;
-		SceneAdv.Option.NextScene = SceneId.SceneHome;
-		SceneAdv.Option.chapterCode = meta.code;
-		SceneManager.LoadAsync(SceneId.SceneAdv);
-		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv" && !SceneManager.IsLoading, 60f));
 	}
 
 	static UILabel Label(string text)

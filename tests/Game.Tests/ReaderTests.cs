@@ -13,12 +13,9 @@ public class ReaderTests : ServerTest
 	{
 		if (playerId != 0) return;
 		playerId = Login().response_data.player.id;
-		var url = Send(new SystemGetUrl()).response_data;   // the CDN, as SceneRoot sets it
-		Network.ServerConfig.SetAssetUrl(url.url.list.First(u => u.id == 2).url);
-		Network.ServerConfig.SetVersion(url.cdn.version);
+		UseAssetCdn();
 		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
 		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
-		Run(AssetBundles.Manager.DownloadManifest());
 		Player.Builder.RegisterAll();
 	}
 
@@ -38,27 +35,6 @@ public class ReaderTests : ServerTest
 		SceneAdv.Option.bookId = 1;
 		SceneAdv.Option.chapterId = 0;
 		SceneAdv.Option.Script = script;
-		SceneManager.LoadAsync(SceneId.SceneAdv);
-		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv" && !SceneManager.IsLoading, 60f));
-	}
-
-	// as ChapterStartModal does: the caches, book/openChapter + book/startChapter, then SceneHome.ToAdvScene
-	void StartChapter(int bookId, int chapterId)
-	{
-		Setup();
-		var open = new BookOpenChapter();
-		open.post_data.chapter_id = chapterId;
-		Send(open);
-		var start = new BookStartChapter();
-		start.post_data.chapter_id = chapterId;
-		Send(start);
-
-		var meta = Network.InGamePollingManager.BookMetaChache.GetChapter(chapterId);
-		SceneAdv.Option.bookId = bookId;
-		SceneAdv.Option.chapterId = chapterId;
-		SceneAdv.Option.ChapterVersion = meta.chapter_version;
-		SceneAdv.Option.NextScene = SceneId.SceneHome;
-		SceneAdv.Option.chapterCode = meta.code;
 		SceneManager.LoadAsync(SceneId.SceneAdv);
 		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv" && !SceneManager.IsLoading, 60f));
 	}
@@ -95,6 +71,7 @@ public class ReaderTests : ServerTest
 	[Fact]
 	public void AChapterRunsToItsEndAndTheServerGetsTheParameters()
 	{
+		Setup();
 		StartChapter(1, 101);
 
 		Read("Alice arrives in town.");
@@ -148,6 +125,7 @@ public class ReaderTests : ServerTest
 	[Fact]
 	public void QuittingMidChapterResumesAtTheSavedLine()
 	{
+		Setup();
 		StartChapter(1, 101);
 		Read("Alice arrives in town.");
 		Assert.True(Engine.Run(() => Shown("This is chapter 1."), 30f));

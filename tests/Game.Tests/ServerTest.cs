@@ -58,5 +58,29 @@ public abstract class ServerTest : GameTest
 		return Send(login);
 	}
 
+	// the asset CDN, as start-up's getUrl and manifest steps set it
+	protected static void UseAssetCdn()
+	{
+		var url = Send(new SystemGetUrl()).response_data;
+		Network.ServerConfig.SetAssetUrl(url.url.list.First(u => u.id == 2).url);
+		Network.ServerConfig.SetVersion(url.cdn.version);
+		Run(AssetBundles.Manager.DownloadManifest());
+	}
+
+	// as ChapterStartModal does: book/openChapter + book/startChapter, then SceneAdv as SceneHome.ToAdvScene loads it
+	protected static void StartChapter(int bookId, int chapterId)
+	{
+		Send(new BookOpenChapter { post_data = { chapter_id = chapterId } });
+		Send(new BookStartChapter { post_data = { chapter_id = chapterId } });
+		var meta = Network.InGamePollingManager.BookMetaChache.GetChapter(chapterId);
+		SceneAdv.Option.bookId = bookId;
+		SceneAdv.Option.chapterId = chapterId;
+		SceneAdv.Option.ChapterVersion = meta.chapter_version;
+		SceneAdv.Option.NextScene = SceneId.SceneHome;
+		SceneAdv.Option.chapterCode = meta.code;
+		SceneManager.LoadAsync(SceneId.SceneAdv);
+		Xunit.Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv" && !SceneManager.IsLoading, 60f));
+	}
+
 	protected GameServer.User ServerUser(int id) { lock (Server.State.Sync) return Server.State.GetUser(id); }
 }
