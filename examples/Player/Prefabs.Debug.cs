@@ -34,7 +34,7 @@ namespace Player
 			Scenes["Test_Xls"] = typeof(Test_Xls);
 
 			Prefabs["DebugMenu.debugMenuItemPrefab"] = typeof(DebugMenuItemPrefab);
-			Prefabs["DebugMenu.debugMenuInputFieldItemPrefab"] = typeof(DebugMenuInputFieldItem);
+			Prefabs["DebugMenu.debugMenuInputFieldItemPrefab"] = typeof(DebugMenuInputFieldItemPrefab);
 			Prefabs["DebugMenu.debugTimeInputItemPrefab"] = typeof(DebugTimeInputItemPrefab);
 			Prefabs["Test_AdvDebug.debugMenuItemPrefab"] = typeof(DebugMenuItemPrefab);
 			Prefabs["Test_Message.advMessagePrefab"] = typeof(Adv.Message.Message);
@@ -66,6 +66,15 @@ namespace Player
 		{
 			var text = GetComponentInChildren<UILabel>();
 			if (text != null) name = text.text;
+		}
+	}
+
+	// an input item as its prefab holds it, named by its prompt once shown so `type` can reach it
+	public class DebugMenuInputFieldItemPrefab : DebugMenuInputFieldItem
+	{
+		void Start()
+		{
+			if (label != null) name = label.text;
 		}
 	}
 

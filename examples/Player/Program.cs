@@ -1,6 +1,6 @@
 // The start: starts the stand-in server (unless BOK_SERVER_URL names a running one), registers the scenes
 // and prefabs, loads SceneRoot and runs frames. Stands in for the touch screen and the display: reads
-// `tap <path>`, `wait <seconds>`, `screen`, `quit` from standard input when given.
+// `tap <path>`, `type <path> <text>`, `submit <path>`, `wait <seconds>`, `screen`, `quit` from standard input when given.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -64,6 +64,17 @@ namespace Player
 					else UICamera.Notify(go, "OnClick", null);
 					Engine.Update();
 					break;
+				case "type":
+				case "submit":
+					var at = words.Length > 1 ? words[1] : "";
+					var text = words[0] == "type" && at.Contains(' ') ? at.Substring(at.IndexOf(' ') + 1) : "";
+					if (words[0] == "type" && at.Contains(' ')) at = at.Substring(0, at.IndexOf(' '));
+					var input = Find(at)?.GetComponentInChildren<UIInput>();
+					if (input == null) Console.WriteLine("no active input " + at);
+					else if (words[0] == "type") { input.isSelected = true; input.value = text; }
+					else { input.Submit(); input.isSelected = false; }	// the keyboard's return: submit, then the keyboard closes
+					Engine.Update();
+					break;
 				case "wait":
 					Engine.RunSeconds(words.Length > 1 && float.TryParse(words[1], out var t) ? t : 1f);
 					break;
@@ -76,14 +87,22 @@ namespace Player
 			return false;
 		}
 
-		// an active object by its path from a root, e.g. "SceneRoot/Modal/Button"
+		// an active object by its path from a root, e.g. "SceneRoot/Modal/Button"; "name#n" is the n-th active one of that name
 		public static GameObject Find(string path)
 		{
-			var parts = path.Split(new[] { '/' }, 2);
+			var parts = path.Split('/');
 			foreach (var root in Engine.RootObjects().Where(r => r && r.activeInHierarchy && r.name == parts[0]))
 			{
-				var at = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-				if (at != null && at.gameObject.activeInHierarchy) return at.gameObject;
+				var at = root.transform;
+				for (int i = 1; at != null && i < parts.Length; i++)
+				{
+					var name = parts[i];
+					var hash = name.LastIndexOf('#');
+					if (hash <= 0 || !int.TryParse(name.Substring(hash + 1), out var nth)) nth = 1;
+					else name = name.Substring(0, hash);
+					at = Enumerable.Range(0, at.childCount).Select(at.GetChild).Where(c => c.name == name && c.gameObject.activeInHierarchy).Skip(nth - 1).FirstOrDefault();
+				}
+				if (at != null) return at.gameObject;
 			}
 			return null;
 		}
