@@ -239,7 +239,7 @@ public class ModalTests : ServerTest
 		GameServer.User other;
 		lock (Server.State.Sync) { other = Server.State.CreateUser("auth-other", "term-other"); other.GenreSelected = true; other.TakeoverCode = "PW1234567890"; }
 		var input = FirstBootPasswordInput();
-		Child(input, "Input").GetComponent<UIInput>().value = "PW1234567890";
+		Player.Program.Execute("type " + Player.Program.Path(Child(input, "Input")) + " PW1234567890");
 		Tap(input, "Button_DataTransfer");
 		Await(Dialog);
 		Assert.Equal(LocalizeManager.GetUi("MODAL_MSG_0412"), Text(Dialog(), "Label_Text"));
