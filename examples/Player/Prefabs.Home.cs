@@ -37,6 +37,7 @@ namespace Player.HomeLayout
 		[ObjectSet("")] Home.KeyRecoveryManager keyRecovery;
 		[ObjectSet("")] Home.Controller.HomeDragScroll dragScroll;
 		[ObjectSet("HomeMain")] Home.Controller.HomeMain homeMain;
+		[ObjectSet("HomeMain/set/ScrollView_MyBookshelf/Table")] UITable myShelfTable;	// My shelf's table, holding its banners
 		[ObjectSet("ShopMain")] Shop.ShopMain shopMain;
 		[ObjectSet("SettingMain")] Home.Setting.SettingMain settingMain;
 		[ObjectSet("HelpMain")] Home.Help.HelpMain helpMain;

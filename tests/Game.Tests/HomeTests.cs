@@ -113,6 +113,8 @@ public class HomeTests : ServerTest
 		Wait(() => Label(Header + "Anchor/Label_HeaderTitle") == "My shelf");
 		Assert.False(Active(Main + "ScrollView_Home"));
 		Assert.True(Active(Main + "ScrollView_MyBookshelf"));
+		// its banners are set up as Home's: as wide as the screen
+		Wait(() => At(Main + "ScrollView_MyBookshelf/Table/00_Banner/Grid_ListItem_HomeBanner/0/Banner/Button_Banner").GetComponent<UITexture>().width == (int)UI.Root.Current.GetActualScreenSize().x);
 		Tap(Footer + "Button_Setting");
 		Wait(() => Of<Home.Setting.SettingMain>().IsOpen);
 		Tap(Footer + "Button_Help");
