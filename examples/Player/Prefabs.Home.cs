@@ -64,6 +64,9 @@ namespace Player.HomeLayout
 	{
 		[ObjectSet("")] Home.Controller.BookController book;
 		[ObjectSet("set/Button_Book")] CustomUIDragScrollView drag;
+
+		// the Complete badge starts hidden in the prefab
+		void Awake() { transform.Find("set/Button_Book/BookBatch_Complete").gameObject.SetActive(false); }
 	}
 
 	// a banner: the frame (dragging the page) holding the banner item (dragging the carousel)

@@ -57,6 +57,7 @@ public class HomeTests : ServerTest
 		Assert.Equal("Mystery Manor", Label(Shelf + "GenreItem_2/TableListItem_Book/BookItem_1/set/Button_Book/Label_BookTitle"));
 		Assert.True(Active(Shelf + "GenreItem_1/TableListItem_Book/BookItem_1/set/Button_Book/BookBatch_New"));
 		Assert.False(Active(Shelf + "GenreItem_1/TableListItem_Book/BookItem_2/set/Button_Book/BookBatch_New"));
+		Assert.False(Active(Shelf + "GenreItem_2/TableListItem_Book/BookItem_1/set/Button_Book/BookBatch_Complete"));
 		Assert.Equal(KeyParam.TotalKey.ToString(), Label(Header + "Anchor_Have_Key&Diamond/Have_Key/Label_KeyNumber"));
 		Assert.Equal("Home", Engine.CurrentScene == "SceneHome" ? "Home" : Engine.CurrentScene);
 		Assert.False(Common.Loading.Manager.IsExist && Find<Common.Loading.View>() != null);
