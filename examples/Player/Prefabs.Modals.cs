@@ -35,6 +35,8 @@ namespace Player
 			Also["ItemCheckModal:Modal/Label_Text"] = new[] { typeof(Adv.Message.GeneralImageManager) };
 			Also["RestartModal:Modal/Button_RestartBook/base_on"] = new[] { typeof(TweenAlpha) };
 			Also["QuestModal:set/Modal/Scroll_set/drag"] = new[] { typeof(UIWidget) };
+			// the favourite button's toggle comes before its UIButton, so a tap flips it before the button's handler reads it
+			Also["ChapterStartModal:Modal/Button_Favorite"] = new[] { typeof(UIToggle) };
 		}
 	}
 }

@@ -128,19 +128,20 @@ public class HomeTests : ServerTest
 	public void FavouritesAddedAndRemovedReachTheServerAndTheBookshelf()
 	{
 		EnterHome();
-		bool done = false;
-		Home.Favorite.Manager.RequestSetBookshelf(3, () => done = true);
-		Wait(() => done);
-		Assert.Contains(3, ServerUser(userId).Bookshelf);
-		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
 		Tap(Footer + "Button_MyBookshelf");
 		Wait(() => Label(Header + "Anchor/Label_HeaderTitle") == "My shelf" && Find<MyBookshelfViewController>().IsReady());
-		var favourites = At(Main + "ScrollView_MyBookshelf/ScrollView_MyBookshelf/Table/02_Table/00_Favorite/00_ANCHOR/Grid_ListItem_Book");
-		Wait(() => favourites.GetComponentsInChildren<UILabel>().Any(l => l.text == "Mystery Manor"));
-		done = false;
-		Home.Favorite.Manager.RequestDeleteBookshelf(3, () => done = true);
-		Wait(() => done);
-		Assert.DoesNotContain(3, ServerUser(userId).Bookshelf);
+		// Mystery Manor's title in a grid of My shelf: the favourites or the recommended books
+		Func<string, UILabel> title = area => At(Main + "ScrollView_MyBookshelf/ScrollView_MyBookshelf/Table/02_Table/" + area + "/Grid_ListItem_Book")
+			.GetComponentsInChildren<UILabel>().FirstOrDefault(l => l.text == "Mystery Manor");
+		Wait(() => title("01_RecommendArea") != null);
+		Assert.Null(title("00_Favorite/00_ANCHOR"));
+		UICamera.Notify(title("01_RecommendArea").transform.parent.gameObject, "OnClick", null);
+		Wait(() => Find<Home.Modal.ChapterStartModal>() != null && Find<Home.Modal.ChapterStartModal>().IsOpen);
+		var button = Find<Home.Modal.ChapterStartModal>().transform.Find("Modal/Button_Favorite").gameObject;
+		UICamera.Notify(button, "OnClick", null);
+		Wait(() => ServerUser(userId).Bookshelf.Contains(3) && title("00_Favorite/00_ANCHOR") != null);
+		UICamera.Notify(button, "OnClick", null);
+		Wait(() => !ServerUser(userId).Bookshelf.Contains(3) && title("00_Favorite/00_ANCHOR") == null);
 	}
 
 	[Fact]
