@@ -74,6 +74,7 @@ public class ShopTests : ServerTest
 		Tap(At(Tabs + "Tab/Tab_Paths"));
 		Engine.RunSeconds(1f);
 		Assert.Equal(new[] { "¥120", "¥0" }, Prices("Paths_Area"));
+		Assert.False(At(Tabs + "Anchor/Diamond_Area").gameObject.activeInHierarchy);
 
 		Tap(At(Tabs + "Tab/Tab_Special"));
 		Engine.RunSeconds(1f);
