@@ -41,6 +41,7 @@ namespace Player
 			Prefabs["Test_Modal._dataTransferPrefab"] = typeof(Home.Modal.DataTransferModal);
 			Prefabs["Test_Modal._itemCheckPrefab"] = typeof(Home.Modal.ItemCheckModal);
 			Prefabs["Test_Modal._getFreePrefab"] = typeof(Common.Modal.GetFreeItemModal);
+			Also["Test_Api:PostItem/Label"] = new[] { typeof(UnityEngine.UI.Text) };	// a post field's name
 
 			Engine.SceneLoaded += name =>
 			{

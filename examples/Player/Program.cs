@@ -60,7 +60,10 @@ namespace Player
 			{
 				case "tap":
 					var go = Find(words.Length > 1 ? words[1] : "");
-					if (go == null) Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : ""));
+					var gui = GUIDisplay.Drawn.FirstOrDefault(c => c.owner && GuiPath(c) == (words.Length > 1 ? words[1] : ""));
+					if (go == null && gui == null) Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : ""));
+					else if (go == null) GUIDisplay.Tap(gui);	// pressed on the next OnGUI
+					else if (go.GetComponent<UnityEngine.UI.Button>() != null) go.SendMessage("OnPointerClick", null);	// uGUI's click (an exception is logged)
 					else UICamera.Notify(go, "OnClick", null);
 					Engine.Update();
 					break;
@@ -70,7 +73,9 @@ namespace Player
 					var text = words[0] == "type" && at.Contains(' ') ? at.Substring(at.IndexOf(' ') + 1) : "";
 					if (words[0] == "type" && at.Contains(' ')) at = at.Substring(0, at.IndexOf(' '));
 					var input = Find(at)?.GetComponentInChildren<UIInput>();
-					if (input == null) Console.WriteLine("no active input " + at);
+					var dropdown = Find(at)?.GetComponent<UnityEngine.UI.Dropdown>();
+					if (dropdown != null) dropdown.value = dropdown.options.FindIndex(o => o.text == text);	// a uGUI drop-down: picks the option of that text
+					else if (input == null) Console.WriteLine("no active input " + at);
 					else if (words[0] == "type") { input.isSelected = true; input.value = text; }
 					else { input.Submit(); input.isSelected = false; }	// the keyboard's return: submit, then the keyboard closes
 					Engine.Update();
@@ -109,7 +114,10 @@ namespace Player
 
 		public static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
 
-		// the path and content of each active label, sprite and texture
+		// an IMGUI control's path: its behaviour's object, then its text ("text#n" for the n-th of that text)
+		static string GuiPath(GUIDisplay.Control c) { return Path(c.owner.transform) + "/" + c.text + (c.nth > 1 ? "#" + c.nth : ""); }
+
+		// the path and content of each active label (NGUI and uGUI), sprite and texture, and each IMGUI control the last OnGUI drew
 		public static string Screen()
 		{
 			var text = new System.Text.StringBuilder();
@@ -122,6 +130,10 @@ namespace Player
 				else if (sprite != null) text.AppendLine("sprite  " + Path(widget.transform) + " : " + sprite.spriteName);
 				else if (texture != null) text.AppendLine("texture " + Path(widget.transform) + " : " + (texture.mainTexture != null ? texture.mainTexture.name : ""));
 			}
+			foreach (var label in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.gameObject.activeInHierarchy))
+				text.AppendLine("label   " + Path(label.transform) + " : " + label.text);
+			foreach (var c in GUIDisplay.Drawn.Where(c => c.owner))
+				text.AppendLine("gui     " + GuiPath(c) + (c.on == null ? "" : c.on.Value ? " : on" : " : off"));
 			return text.ToString();
 		}
 	}

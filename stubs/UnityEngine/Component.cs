@@ -57,7 +57,7 @@ namespace UnityEngine
         internal bool awoken;
         internal bool enableNotified;
         internal bool started;
-        Action updateAction, lateUpdateAction, fixedUpdateAction;
+        Action updateAction, lateUpdateAction, fixedUpdateAction, onGUIAction;
         bool actionsResolved;
 
         internal Action GetFrameAction(string message)
@@ -68,8 +68,9 @@ namespace UnityEngine
                 updateAction = Messages.GetAction(this, "Update");
                 lateUpdateAction = Messages.GetAction(this, "LateUpdate");
                 fixedUpdateAction = Messages.GetAction(this, "FixedUpdate");
+                onGUIAction = Messages.GetAction(this, "OnGUI");
             }
-            return message == "Update" ? updateAction : message == "LateUpdate" ? lateUpdateAction : fixedUpdateAction;
+            return message == "Update" ? updateAction : message == "LateUpdate" ? lateUpdateAction : message == "OnGUI" ? onGUIAction : fixedUpdateAction;
         }
 
         public bool enabled

@@ -292,6 +292,9 @@ namespace UnityEngine
             Invokes.Run();
             Coroutines.Run(Coroutines.Phase.Normal);
             RunPass("LateUpdate");
+            GUIDisplay.BeginPass();
+            RunPass("OnGUI");
+            GUIDisplay.EndPass();
             InEndOfFrame = true;
             try { Coroutines.Run(Coroutines.Phase.EndOfFrame); }
             finally { InEndOfFrame = false; }
@@ -342,6 +345,7 @@ namespace UnityEngine
                 if (!b.started || b.destroyed || !b.enableNotified) continue;
                 Action a = b.GetFrameAction(message);
                 if (a == null) continue;
+                GUIDisplay.owner = b;
                 try { a(); }
                 catch (Exception e) { Debug.LogException(e); }
             }

@@ -1,5 +1,9 @@
-// Part of the stand-in for the Unity engine: immediate-mode GUI (OnGUI is never called; every control returns its input).
+// Part of the stand-in for the Unity engine: immediate-mode GUI. The engine calls OnGUI once a frame after LateUpdate;
+// buttons, labels, toggles and text fields record what they draw (GUIDisplay, the host's display), and a button or
+// toggle the host taps returns pressed on the next OnGUI. Layout, styles and the other controls draw nothing.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -104,26 +108,26 @@ namespace UnityEngine
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static string tooltip { get; set; } = "";
 
-        public static void Label(Rect position, string text) { }
-        public static void Label(Rect position, string text, GUIStyle style) { }
-        public static void Label(Rect position, GUIContent content) { }
+        public static void Label(Rect position, string text) { GUIDisplay.Draw(text); }
+        public static void Label(Rect position, string text, GUIStyle style) { GUIDisplay.Draw(text); }
+        public static void Label(Rect position, GUIContent content) { GUIDisplay.Draw(content?.text); }
         public static void Label(Rect position, Texture image) { }
         public static void Box(Rect position, string text) { }
         public static void Box(Rect position, string text, GUIStyle style) { }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
-        public static bool Button(Rect position, GUIContent content) { return false; }
+        public static bool Button(Rect position, string text) { return GUIDisplay.Draw(text); }
+        public static bool Button(Rect position, string text, GUIStyle style) { return GUIDisplay.Draw(text); }
+        public static bool Button(Rect position, GUIContent content) { return GUIDisplay.Draw(content?.text); }
         public static bool Button(Rect position, Texture image) { return false; }
         public static bool RepeatButton(Rect position, string text) { return false; }
-        public static bool Toggle(Rect position, bool value, string text) { return value; }
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return value; }
-        public static string TextField(Rect position, string text) { return text; }
-        public static string TextField(Rect position, string text, int maxLength) { return text; }
-        public static string TextField(Rect position, string text, GUIStyle style) { return text; }
-        public static string TextArea(Rect position, string text) { return text; }
-        public static string TextArea(Rect position, string text, GUIStyle style) { return text; }
+        public static bool Toggle(Rect position, bool value, string text) { return GUIDisplay.Draw(text, value) != value; }
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return GUIDisplay.Draw(text, value) != value; }
+        public static string TextField(Rect position, string text) { GUIDisplay.Draw(text); return text; }
+        public static string TextField(Rect position, string text, int maxLength) { GUIDisplay.Draw(text); return text; }
+        public static string TextField(Rect position, string text, GUIStyle style) { GUIDisplay.Draw(text); return text; }
+        public static string TextArea(Rect position, string text) { GUIDisplay.Draw(text); return text; }
+        public static string TextArea(Rect position, string text, GUIStyle style) { GUIDisplay.Draw(text); return text; }
         public static string PasswordField(Rect position, string password, char maskChar) { return password; }
         public static float HorizontalSlider(Rect position, float value, float leftValue, float rightValue) { return value; }
         public static float VerticalSlider(Rect position, float value, float topValue, float bottomValue) { return value; }
@@ -154,24 +158,24 @@ namespace UnityEngine
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
         public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
 
-        public static void Label(string text, params GUILayoutOption[] options) { }
-        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { }
+        public static void Label(string text, params GUILayoutOption[] options) { GUIDisplay.Draw(text); }
+        public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUIDisplay.Draw(text); }
         public static void Label(Texture image, params GUILayoutOption[] options) { }
-        public static void Label(GUIContent content, params GUILayoutOption[] options) { }
+        public static void Label(GUIContent content, params GUILayoutOption[] options) { GUIDisplay.Draw(content?.text); }
         public static void Box(string text, params GUILayoutOption[] options) { }
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { }
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text, params GUILayoutOption[] options) { return GUIDisplay.Draw(text); }
+        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GUIDisplay.Draw(text); }
         public static bool Button(Texture image, params GUILayoutOption[] options) { return false; }
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return false; }
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) { return GUIDisplay.Draw(content?.text); }
         public static bool RepeatButton(string text, params GUILayoutOption[] options) { return false; }
-        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return value; }
-        public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return value; }
-        public static string TextField(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { return text; }
-        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
-        public static string TextArea(string text, params GUILayoutOption[] options) { return text; }
-        public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return text; }
+        public static bool Toggle(bool value, string text, params GUILayoutOption[] options) { return GUIDisplay.Draw(text, value) != value; }
+        public static bool Toggle(bool value, string text, GUIStyle style, params GUILayoutOption[] options) { return GUIDisplay.Draw(text, value) != value; }
+        public static string TextField(string text, params GUILayoutOption[] options) { GUIDisplay.Draw(text); return text; }
+        public static string TextField(string text, int maxLength, params GUILayoutOption[] options) { GUIDisplay.Draw(text); return text; }
+        public static string TextField(string text, GUIStyle style, params GUILayoutOption[] options) { GUIDisplay.Draw(text); return text; }
+        public static string TextArea(string text, params GUILayoutOption[] options) { GUIDisplay.Draw(text); return text; }
+        public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { GUIDisplay.Draw(text); return text; }
         public static string PasswordField(string password, char maskChar, params GUILayoutOption[] options) { return password; }
         public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
         public static float VerticalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return value; }
@@ -228,5 +232,38 @@ namespace UnityEngine
         public bool isMouse { get { return type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseMove || type == EventType.MouseDrag; } }
         public void Use() { type = EventType.Used; }
         public static Event KeyboardEvent(string key) { return new Event { type = EventType.KeyDown }; }
+    }
+
+    // the host's side of IMGUI: what the last OnGUI pass drew, and the taps the next pass answers
+    public static class GUIDisplay
+    {
+        public sealed class Control
+        {
+            public Behaviour owner;
+            public string text;
+            public int nth;     // the n-th control of this text its owner drew
+            public bool? on;    // a toggle's value
+        }
+
+        public static readonly List<Control> Drawn = new List<Control>();
+        static readonly List<Control> taps = new List<Control>();
+        internal static Behaviour owner;
+
+        // a tap on a drawn control: on the next OnGUI a button returns pressed, a toggle its other value
+        public static void Tap(Control control) { taps.Add(control); }
+
+        internal static void BeginPass() { Drawn.Clear(); }
+        internal static void EndPass() { taps.Clear(); }
+
+        // records a control; true when it is tapped
+        internal static bool Draw(string text, bool? on = null)
+        {
+            var c = new Control { owner = owner, text = text ?? "", on = on };
+            c.nth = 1 + Drawn.Count(d => d.owner == owner && d.text == c.text);
+            Drawn.Add(c);
+            var tapped = taps.RemoveAll(t => t.owner == owner && t.text == c.text && t.nth == c.nth) > 0;
+            if (on != null) c.on = on != tapped;  // a toggle shows the value it returns
+            return tapped;
+        }
     }
 }
