@@ -41,7 +41,15 @@ namespace Player
 			Prefabs["Test_Modal._dataTransferPrefab"] = typeof(Home.Modal.DataTransferModal);
 			Prefabs["Test_Modal._itemCheckPrefab"] = typeof(Home.Modal.ItemCheckModal);
 			Prefabs["Test_Modal._getFreePrefab"] = typeof(Common.Modal.GetFreeItemModal);
+
+			// scene objects no field names: Test_Modal's modal manager (its prefabs are "ModalManager.<field>", Prefabs.Modals.cs),
+			// the SNS view's tap area (Also applies to the root class built, so SceneAdv's "ViewController:" entry doesn't reach here)
+			Also["Test_Modal:ModalManager"] = new[] { typeof(Home.Modal.ModalManager) };
+			Also["Test_AdvSns:View_Sns/anime_scrollView/bg"] = new[] { typeof(BoxCollider2D) };
 			Also["Test_Api:PostItem/Label"] = new[] { typeof(UnityEngine.UI.Text) };	// a post field's name
+			// the debug menu's log view: its text list's label, and what feeds it
+			Also["DebugMenu:DebugLog/Label"] = new[] { typeof(UILabel) };
+			Also["DebugMenu"] = new[] { typeof(DebugLogFeed) };
 
 			Engine.SceneLoaded += name =>
 			{
@@ -84,5 +92,22 @@ namespace Player
 	{
 		[ObjectSet("Input_Y/Label", "Input_M/Label", "Input_D/Label", "Input_H/Label", "Input_Minutes/Label", "Input_S/Label")]
 		UILabel[] labels;
+	}
+
+	// the debug menu's log view as its prefab holds it: hidden until its submenu shows it, its text list wired to its label,
+	// and each logged line added to it (DebugMenu.AddLog)
+	public class DebugLogFeed : MonoBehaviour
+	{
+		void Awake()
+		{
+			var list = GetComponentInChildren<UITextList>(true);
+			list.textLabel = list.GetComponentInChildren<UILabel>(true);
+			list.gameObject.SetActive(false);
+			Application.logMessageReceived += Add;
+		}
+
+		void OnDestroy() { Application.logMessageReceived -= Add; }
+
+		void Add(string text, string stackTrace, LogType type) { GetComponent<DebugMenu>().AddLog(text); }
 	}
 }

@@ -20,7 +20,8 @@ public class GameTimer : BehaviourSingleton<GameTimer>
 		set
 		{
 			var instance = BehaviourSingleton<GameTimer>.Instance;
-			instance.currentTime = value;
+			instance.serverBaseTime = value;	// Now goes on from the time set
+			instance.startupSettingElapsedTime = Time.realtimeSinceStartup;
 		}
 	}
 	private double startupSettingElapsedTime;

@@ -1,6 +1,4 @@
-using System;
 using System.Linq;
-using System.Reflection;
 using Player;
 using Xunit;
 
@@ -35,11 +33,22 @@ public class DebugTests : GameTest
 		Builder.BuildDebugMenu();
 		UnityEngine.Engine.Update();
 		Tap("時間");
-		var inputs = Program.Find("DebugMenu/grid").GetComponentsInChildren<UIInput>();
-		var values = new[] { "2030", "1", "2", "3", "4", "5" };
-		for (int i = 0; i < inputs.Length; i++) inputs[i].label.text = values[i];
-		inputs[0].Submit();
-		var set = (DateTime)typeof(GameTimer).GetField("currentTime", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(GameTimer.Instance);
-		Assert.Equal(new DateTime(2030, 1, 2, 3, 4, 5), set);
+		const string year = "DebugMenu/grid/debugTimeInputItemPrefab(Clone)/Input_Y";
+		Program.Execute("type " + year + " 2032");
+		Program.Execute("submit " + year);
+		Assert.Equal(2032, GameTimer.Now.Year);
+		Assert.Contains("label   " + year + "/Label : 2032", Program.Screen());
+	}
+
+	[Fact]
+	public void LogSubmenuShowsLoggedLines()
+	{
+		Builder.RegisterAll();
+		Builder.BuildDebugMenu();
+		UnityEngine.Engine.Update();
+		UnityEngine.Debug.Log("a line for the log view");
+		Tap("ログ");
+		Tap("表示OFF→ON");
+		Assert.Contains("label   DebugMenu/DebugLog/Label : [FFFFFF]a line for the log view[-]", Program.Screen());
 	}
 }

@@ -175,7 +175,7 @@ namespace Adv
 				var pos = (profileId == RightProfileId)? Adv.Character.DisplayPos.Right : Adv.Character.DisplayPos.Left;
 				var ignoreEncodings = new List<KeyValuePair<int,int>>();
 				text = text.Replace("\\n", "\n");
-				text = main.ReplaceNameAll(text, ignoreEncodings);
+				if (main != null) text = main.ReplaceNameAll(text, ignoreEncodings);
 				Item item = CreateItem(pos);
 
 				// 前のが左なら待つ
