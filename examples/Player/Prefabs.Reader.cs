@@ -1,4 +1,4 @@
-// The reader: SceneAdv (Adv.Loader on its root, Adv.Main at "Main") and the prefabs it and its views hold.
+// The reader: SceneAdv (Adv.Loader on its root, Adv.Main at "Main", the directions' screen filter at "ui_root/ScreenFilter") and the prefabs it and its views hold.
 using UnityEngine;
 
 namespace Player
@@ -46,6 +46,9 @@ namespace Player
 			Prefabs["SelectView.listItemFeelingButtonPrefab"] = typeof(Adv.Select.Feeling.SelectItem);
 			Prefabs["EndChapter.modalItemShortagePrefab"] = typeof(Shop.ShopItemShortage);
 
+			// the full-screen filter the transition direction draws on
+			Also["SceneAdv:ui_root/ScreenFilter"] = new[] { typeof(Adv.Direction.ScreenFilter) };
+
 			// components the views look up on their children
 			Also["Message:label_message"] = new[] { typeof(TypewriterEffect) };
 			Also["StageDirection:label_message"] = new[] { typeof(TypewriterEffect) };
@@ -53,21 +56,30 @@ namespace Player
 			Also["SelectView:button_1"] = new[] { typeof(ChoiceInTween) };
 			Also["SelectView:button_2"] = new[] { typeof(ChoiceInTween) };
 			Also["SelectView:button_3"] = new[] { typeof(ChoiceInTween) };
-			// a choice with a parameter condition shows its icon and number, and is locked while the parameter is short
+			// a choice with a parameter condition shows its icon and number, and is locked while the parameter is short; a paid one shows its price
 			foreach (var b in new[] { "button_1", "button_2", "button_3" })
 			{
 				Also["Adv.Select.Text.SelectView:" + b + "/Button_Parameter"] = new[] { typeof(Adv.Select.Text.SelectItemButtonParameterAndDiamond) };
 				Also["Adv.Select.Text.SelectView:" + b + "/Button_Parameter&Diamond"] = new[] { typeof(Adv.Select.Text.SelectItemButtonParameterAndDiamond) };
+				Also["Adv.Select.Text.SelectView:" + b + "/Button_Diamond"] = new[] { typeof(Adv.Select.Text.SelectItemButtonParameterAndDiamond) };
 			}
 			Also["ViewController:anime_scrollView/bg"] = new[] { typeof(BoxCollider2D) };   // the SNS screen's tap area
 			// the name input's closing tween (group 2)
 			Also["NameSetting"] = new[] { typeof(NameSettingOutTween) };
+			// the parameter and trophy balloon's tween, which it stays up for
+			Also["Balloon"] = new[] { typeof(BalloonTween) };
 		}
 
 		// the slide-in a choice item's prefab carries (tween group 1)
 		public class ChoiceInTween : TweenPosition
 		{
 			public ChoiceInTween() { tweenGroup = 1; duration = 0.3f; }
+		}
+
+		// the balloon's rise, which it waits for before it goes
+		public class BalloonTween : TweenPosition
+		{
+			public BalloonTween() { to = new Vector3(0f, 60f, 0f); duration = 2f; }
 		}
 
 		// the closing tween the name input's prefab carries (tween group 2)

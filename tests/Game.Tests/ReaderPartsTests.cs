@@ -73,12 +73,11 @@ public class ReaderPartsTests : ServerTest
 		}
 	}
 
-	// types the hero's name into the name input and confirms it
+	// types the hero's name into the name input and confirms it, as the Player does
 	static void EnterName(string name)
 	{
-		var view = Find<Adv.NameSetting>();
-		view.GetComponentInChildren<UIInput>().value = name;
-		Tap(view.transform.Find("Button_OK").gameObject);
+		Player.Program.Execute("type SceneAdv/ui_root/viewNameSettingPrefab(Clone)/Input " + name);
+		Player.Program.Execute("tap SceneAdv/ui_root/viewNameSettingPrefab(Clone)/Button_OK");
 		Assert.True(Engine.Run(() => Find<Adv.NameSetting>() == null, 10f));
 	}
 
@@ -101,6 +100,10 @@ public class ReaderPartsTests : ServerTest
 		Read("Alice arrives in town.");
 		Assert.True(Engine.Run(() => Shown("This is chapter 1."), 30f));   // stays up under the choice
 
+		Assert.True(Engine.Run(() => Shown("Take the right road"), 30f));
+		var price = Label("Take the right road").transform.parent.Find("Label_DiamondNumber").GetComponent<UILabel>();
+		Assert.True(price.gameObject.activeInHierarchy);
+		Assert.Equal("2", price.text);
 		Choose("Take the right road");
 
 		Read("You chose: Take the right road.");
@@ -223,8 +226,10 @@ public class ReaderPartsTests : ServerTest
 		LoginWith(5);
 		StartChapter(1, 102);
 		Advance(() => Find<Adv.Direction.Object.ShakeBg>() != null);
+		Advance(() => Find<Adv.Direction.Object.Transition>() != null);
 		Advance(() => Find<Adv.NameSetting>() != null);
 		Assert.Null(Find<Adv.Direction.Object.ShakeBg>());
 		Assert.Null(Find<Adv.Direction.Object.ShakeCharacter>());
+		Assert.Null(Find<Adv.Direction.Object.Transition>());
 	}
 }

@@ -78,6 +78,9 @@ public class ReaderTests : ServerTest
 		Assert.True(Engine.Run(() => Shown("This is chapter 1."), 30f));   // stays under the choices
 		Choose("Take the left road");
 		Read("You chose: Take the left road.");
+		Assert.True(Engine.Run(() => Shown("Courage+1") && Shown("Arrival"), 10f));   // the parameter and trophy balloons
+		Engine.RunSeconds(1f);
+		Assert.True(Shown("Courage+1") && Shown("Arrival"));   // stay up for their tween
 		Read("End of chapter 1.");
 
 		Adv.Modal.EndChapter end = null;

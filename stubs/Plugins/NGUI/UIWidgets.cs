@@ -789,7 +789,7 @@ public class UITexture : UIBasicSprite
     }
 
     public override Material material { get { return mMat; } set { if (mMat != value) { mMat = value; mChanged = true; } } }
-    public override Shader shader { get { return mMat != null ? mMat.shader : mShader; } set { mShader = value; } }
+    public override Shader shader { get { if (mMat != null) return mMat.shader; if (mShader == null) mShader = Shader.Find("Unlit/Transparent Colored"); return mShader; } set { mShader = value; } }
     public override Vector4 border { get { return mBorder; } set { mBorder = value; } }
     public Rect uvRect { get { return mRect; } set { mRect = value; mChanged = true; } }
     public bool fixedAspect { get { return mFixedAspect; } set { mFixedAspect = value; } }
