@@ -56,12 +56,13 @@ namespace Player
 		public static bool Execute(string line)
 		{
 			var words = line.Trim().Split(new[] { ' ' }, 2);
+			var rest = words.Length > 1 ? words[1] : "";
 			switch (words[0])
 			{
 				case "tap":
-					var go = Find(words.Length > 1 ? words[1] : "");
-					var gui = GUIDisplay.Drawn.FirstOrDefault(c => c.owner && GuiPath(c) == (words.Length > 1 ? words[1] : ""));
-					if (go == null && gui == null) Console.WriteLine("no active object " + (words.Length > 1 ? words[1] : ""));
+					var go = Find(rest);
+					var gui = go == null ? GUIDisplay.Drawn.FirstOrDefault(c => c.owner && GuiPath(c) == rest) : null;
+					if (go == null && gui == null) Console.WriteLine("no active object " + rest);
 					else if (go == null) GUIDisplay.Tap(gui);	// pressed on the next OnGUI
 					else if (go.GetComponent<UnityEngine.UI.Button>() != null) go.SendMessage("OnPointerClick", null);	// uGUI's click (an exception is logged)
 					else UICamera.Notify(go, "OnClick", null);
@@ -69,11 +70,11 @@ namespace Player
 					break;
 				case "type":
 				case "submit":
-					var at = words.Length > 1 ? words[1] : "";
-					var text = words[0] == "type" && at.Contains(' ') ? at.Substring(at.IndexOf(' ') + 1) : "";
-					if (words[0] == "type" && at.Contains(' ')) at = at.Substring(0, at.IndexOf(' '));
-					var input = Find(at)?.GetComponentInChildren<UIInput>();
-					var dropdown = Find(at)?.GetComponent<UnityEngine.UI.Dropdown>();
+					var at = words[0] == "type" && rest.Contains(' ') ? rest.Substring(0, rest.IndexOf(' ')) : rest;
+					var text = rest.Length > at.Length ? rest.Substring(at.Length + 1) : "";
+					var target = Find(at);
+					var input = target?.GetComponentInChildren<UIInput>();
+					var dropdown = target?.GetComponent<UnityEngine.UI.Dropdown>();
 					if (dropdown != null) dropdown.value = dropdown.options.FindIndex(o => o.text == text);	// a uGUI drop-down: picks the option of that text
 					else if (input == null) Console.WriteLine("no active input " + at);
 					else if (words[0] == "type") { input.isSelected = true; input.value = text; }
