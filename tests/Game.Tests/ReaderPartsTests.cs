@@ -221,6 +221,22 @@ public class ReaderPartsTests : ServerTest
 	}
 
 	[Fact]
+	public void SnsPicturesAndImageChoicePicturesShow()
+	{
+		LoginWith(5);
+		StartChapter(1, 103);
+		Advance(() => Player.Program.Screen().Contains("/stamp : sns_stamp_00001"));
+		var screen = Player.Program.Screen();
+		Assert.Contains("anime_scrollView/bg : sns_bg_00001", screen);
+		Assert.Contains("/icon : sns_profile_00002", screen);
+		Assert.Contains("/photo : sns_photo_00001", screen);
+
+		Advance(() => Shown("Where to?"));
+		Assert.True(Engine.Run(() => Player.Program.Screen().Contains("/object : sel_image_00002"), 10f));
+		Assert.Contains("/object : sel_image_00001", Player.Program.Screen());
+	}
+
+	[Fact]
 	public void DirectionsShowTheirEffectsUntilTheyEnd()
 	{
 		LoginWith(5);
