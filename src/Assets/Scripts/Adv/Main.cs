@@ -802,6 +802,7 @@ namespace Adv
 		// 途中でやめる: 今の位置を保存して Home へ
 		void OnQuit()
 		{
+			if (bSelecting) { script.JumpByChoiceNumber(currentSelect.ChoiceNumber); }
 			SetCache();
 			Finish(SceneId.SceneHome);
 		}

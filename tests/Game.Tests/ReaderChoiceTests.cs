@@ -1,0 +1,61 @@
+using System.Linq;
+using Network.Api;
+using Player;
+using UnityEngine;
+using Xunit;
+
+// The reader's choices against the stand-in server: quitting at a choice, a refused paid choice, the buy-diamond
+// modal; then Home right after the reader
+public class ReaderChoiceTests : ServerTest
+{
+	int playerId;
+
+	// logged in, the caches and the store as start-up leaves them; the first chapter of the sample book in the reader, up to its choice
+	void ReadUpToTheChoice()
+	{
+		playerId = Login().response_data.player.id;
+		UseAssetCdn();
+		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
+		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
+		Shop.PurchaseManager.Initialize();
+		Builder.RegisterAll();
+		StartChapter(1, 101);
+		Assert.True(Engine.Run(() => Shown("Alice arrives in town."), 30f));
+		Engine.RunSeconds(0.5f);
+		Program.Execute("tap SceneAdv/Main");
+		Engine.RunSeconds(0.2f);
+		Program.Execute("tap SceneAdv/Main");
+		Assert.True(Engine.Run(() => Shown("Take the right road"), 30f));
+		Engine.RunSeconds(1f);
+	}
+
+	static bool Shown(string text) { return Program.Screen().Contains(text); }
+
+	static void Choose(string button) { Program.Execute("tap SceneAdv/ui_root/viewTextChoiceButtonPrefab(Clone)/" + button); }
+
+	// taps the reader on until the condition holds
+	static void TapUntil(System.Func<bool> until)
+	{
+		for (int i = 0; i < 20 && !until(); i++) { Program.Execute("tap SceneAdv/Main"); Engine.RunSeconds(0.5f); }
+		Assert.True(until(), Program.Screen());
+		Engine.RunSeconds(1f);
+	}
+
+	void SetServerDiamonds(int count)
+	{
+		lock (Server.State.Sync) { ServerUser(playerId).Item(2).free_count = count; ServerUser(playerId).Item(2).paid_count = 0; }
+	}
+
+	[Fact]
+	public void AChoiceQuitAndResumedShowsAllItsOptionsWithThePaidOneStillPaid()
+	{
+		ReadUpToTheChoice();
+		Program.Execute("tap SceneAdv/ui_root/screenAdvPrefab(Clone)/Button_Quit");
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneHome" && !SceneManager.IsLoading, 60f));
+
+		StartChapter(1, 101);
+		Assert.True(Engine.Run(() => Shown("Take the right road"), 30f));
+		Assert.Contains("button_1/Button_Normal/Label_Text_OFF : Take the left road", Program.Screen());
+		Assert.Contains("button_2/Button_Diamond/Label_Text_OFF : Take the right road", Program.Screen());
+	}
+}
