@@ -58,4 +58,16 @@ public class ReaderChoiceTests : ServerTest
 		Assert.Contains("button_1/Button_Normal/Label_Text_OFF : Take the left road", Program.Screen());
 		Assert.Contains("button_2/Button_Diamond/Label_Text_OFF : Take the right road", Program.Screen());
 	}
+
+	[Fact]
+	public void ARefusedPaidChoiceStaysOnTheChoice()
+	{
+		ReadUpToTheChoice();
+		SetServerDiamonds(0);   // spent elsewhere: the reader still shows 10
+		Choose("button_2/Button_Diamond");
+
+		Assert.False(Engine.Run(() => Shown("You chose: Take the right road."), 5f));
+		Assert.True(Shown("Take the left road") && Shown("Take the right road"));
+		Assert.Empty(ServerUser(playerId).PaidChoiceWords);
+	}
 }

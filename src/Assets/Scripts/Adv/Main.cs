@@ -662,21 +662,15 @@ namespace Adv
 		}
 
 		// 選んだ選択肢を記録して、そのラベルへ
-		public void DecideSelect()
+		public IEnumerator DecideSelect()
 		{
 			int index = currentSelect.SelectedIndex;
 			if (index < 0 || index >= currentSelect.Datas.Count)
 			{
-				return;
+				yield break;
 			}
 			SelectData data = currentSelect.Datas[index];
 			Commands.ISelect cmd = data.cmd;
-
-			chapterDataManager.SelectData.GetOrCreate(cmd.ChoiceNumber).Add(cmd.CommandId);
-			if (!chapterDataManager.ChoicedWordIds.Contains(cmd.CommandId))
-			{
-				chapterDataManager.ChoicedWordIds.Add(cmd.CommandId);
-			}
 
 			// 有料選択肢と選んだ選択肢はサーバーへ
 			if (chapterId > 0 && cmd.ChoiceWordNumber > 0)
@@ -686,8 +680,21 @@ namespace Adv
 				api.post_data.choice_number = cmd.ChoiceNumber;
 				api.post_data.choice_word_number = cmd.ChoiceWordNumber;
 				api.post_data.book_parameter = bookDataManager.GetPostParameterForChoice();
-				api.Send();
+				yield return api.Send();
+				// 断られたら選択肢を出し直す
+				if (api.Error != Network.Api.Error.None)
+				{
+					script.JumpByChoiceNumber(cmd.ChoiceNumber);
+					script.Progress--;
+					yield break;
+				}
 				MarkSelectPaid(cmd.ChoiceNumber, cmd.ChoiceWordNumber, data);
+			}
+
+			chapterDataManager.SelectData.GetOrCreate(cmd.ChoiceNumber).Add(cmd.CommandId);
+			if (!chapterDataManager.ChoicedWordIds.Contains(cmd.CommandId))
+			{
+				chapterDataManager.ChoicedWordIds.Add(cmd.CommandId);
 			}
 
 			if (!string.IsNullOrEmpty(cmd.Label))

@@ -92,7 +92,7 @@ namespace Adv.Select.Feeling
             yield return new WaitWhile( () => { return !bClick;});
 
 
-            main.DecideSelect();
+            yield return main.DecideSelect();
 
             if( tweenOut != null)
             {

@@ -112,7 +112,7 @@ namespace Adv.Select.Image
             SetDecideButtonColliderEnabled(true);
             yield return new WaitWhile( () => { return !bDecide;});
 
-            main.DecideSelect();
+            yield return main.DecideSelect();
 
             yield return new WaitWhile( () => { return !bFinishedClickTween;});
         }

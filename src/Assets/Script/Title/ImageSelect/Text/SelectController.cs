@@ -96,7 +96,7 @@ namespace Adv.Select.Text
 
       if( 0 <= selectData.SelectedIndex && selectData.SelectedIndex < view.items.Length)
       {
-        main.DecideSelect();
+        yield return main.DecideSelect();
 
         SelectItem item = view.items[selectData.SelectedIndex];
         if( item != null)
