@@ -70,4 +70,16 @@ public class ReaderChoiceTests : ServerTest
 		Assert.True(Shown("Take the left road") && Shown("Take the right road"));
 		Assert.Empty(ServerUser(playerId).PaidChoiceWords);
 	}
+
+	[Fact]
+	public void TheBuyDiamondModalOffersThePackThatCoversTheShortfall()
+	{
+		ReadUpToTheChoice();
+		SetServerDiamonds(1);
+		Send(new ShopGetList());   // the reader learns it has 1 of the 2 diamonds
+		Choose("button_2/Button_Diamond");
+
+		Assert.True(Engine.Run(() => Shown("modalBuyDiamondPrefab(Clone)/Texture_ShopItemImage : shop_dia_10"), 30f), Program.Screen());
+		Assert.Contains("modalBuyDiamondPrefab(Clone)/Label_Price : ¥120", Program.Screen());
+	}
 }

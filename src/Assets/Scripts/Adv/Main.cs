@@ -758,7 +758,19 @@ namespace Adv
 					onFinish(bDecide);
 				}
 			};
-			modal.Init(this, string.Empty, string.Empty, null, num);
+			// 不足分をまかなうダイヤの商品を Shop.ShopItemShortage と同じ選び方で出す
+			Shop.PurchaseManager.GetShopList((result, purchases, products) =>
+			{
+				Shop.ShopItemInfo pack = null;
+				foreach (var item in Shop.PurchaseManager.GetShopItemInfoList(Network.ShopType.Diamond))
+				{
+					if (item.ProductInfo == null) { continue; }
+					pack = item;
+					if (num - DiaParam.TotalDia <= item.ShopItem.GetTotalItemCount(Network.ShopType.Diamond)) { break; }
+				}
+				if (pack == null) { modal.Init(this, string.Empty, string.Empty, null, num); return; }
+				GeneralImage.Manager.Load(pack.ShopItem.image, (Texture2D tex) => modal.Init(this, pack.ShopItem.product_id, pack.ProductInfo.PriceText, tex, num));
+			});
 			if (onOpen != null)
 			{
 				onOpen(modal);
