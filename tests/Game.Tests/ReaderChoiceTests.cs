@@ -82,4 +82,38 @@ public class ReaderChoiceTests : ServerTest
 		Assert.True(Engine.Run(() => Shown("modalBuyDiamondPrefab(Clone)/Texture_ShopItemImage : shop_dia_10"), 30f), Program.Screen());
 		Assert.Contains("modalBuyDiamondPrefab(Clone)/Label_Price : ¥120", Program.Screen());
 	}
+
+	[Fact]
+	public void HomeRightAfterTheReaderOffersRestartForAFinishedBook()
+	{
+		GameServer.User user;
+		lock (Server.State.Sync)
+		{
+			user = Server.State.CreateUser("auth-choice", "term-choice");
+			user.GenreSelected = true;
+			foreach (var id in new[] { 201, 202 }) { user.OpenedChapters.Add(id); user.StartedChapters.Add(id); }
+			user.ReadChapters.Add(201);
+		}
+		SgpPlugin.AuthCode = user.AuthCode;
+		SgpPlugin.TermId = user.TermId;
+		Program.Start();
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneHome" && !SceneManager.IsLoading, 60f));
+		Engine.RunSeconds(3f);
+
+		// the second book's last chapter, read to its end, then Continue back to Home
+		StartChapter(2, 202);
+		Assert.True(Engine.Run(() => Shown("The return."), 30f));
+		TapUntil(() => Shown("Forgive"));
+		Choose("button_1/Button_Normal");
+		Assert.True(Engine.Run(() => Shown("You chose: Forgive."), 30f));
+		TapUntil(() => Object.FindObjectOfType<Adv.Modal.EndChapter>() != null);
+		UICamera.Notify(Object.FindObjectOfType<Adv.Modal.EndChapter>().transform.Find("Button_Continue").gameObject, "OnClick", null);
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneHome" && !SceneManager.IsLoading, 60f));
+		Engine.RunSeconds(3f);
+
+		var book = Object.FindObjectsOfType<Home.Controller.BookItem>().First(b => b.BookData != null && b.BookData.id == 2 && b.gameObject.activeInHierarchy);
+		UICamera.Notify(book.transform.Find("set/Button_Book").gameObject, "OnClick", null);
+		Assert.True(Engine.Run(() => Object.FindObjectsOfType<Home.Modal.ChapterStartModal>().Any(m => m.IsOpen), 30f));
+		Assert.True(Object.FindObjectOfType<Home.Modal.ChapterStartModal>().transform.Find("Modal/Button_RestartBook").gameObject.activeInHierarchy);
+	}
 }

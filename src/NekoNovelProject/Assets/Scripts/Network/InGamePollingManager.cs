@@ -57,11 +57,12 @@ namespace Network
 		}
 
 		/// <summary>
-		/// 定期取得を始める（動いていれば何もしない）
+		/// 定期取得を始める（動いていれば今すぐ取り直して始め直す）
 		/// </summary>
 		public static void BootPolling()
 		{
-			if (Instance.polling == null) { Instance.polling = Instance.StartCoroutine(Instance.Polling()); }
+			Stop();
+			Instance.polling = Instance.StartCoroutine(Instance.Polling());
 		}
 
 		public static void Stop()
@@ -83,9 +84,9 @@ namespace Network
 		{
 			while (true)
 			{
-				yield return new WaitForSeconds(PollingSeconds);
 				if (!Manager.ExistQueue<Api.InfoGetHomeData>()) { yield return RequestInfoGetHomeData(false); }
 				if (!Manager.ExistQueue<Api.InfoGetMetaData>()) { yield return RequestInfoGetMetaData(false); }
+				yield return new WaitForSeconds(PollingSeconds);
 			}
 		}
 	}
