@@ -80,6 +80,7 @@ public class GameTimer : BehaviourSingleton<GameTimer>
 
 	public static void SettingServerBaseTime(string base_time)
 	{
+		if (PlayerPrefs.HasKey("kDebugTimerSet")) { return; }	// the debug menu's time is kept
 		if (!System.DateTime.TryParse(base_time, out Instance.serverBaseTime))
 		{
 			Instance.serverBaseTime = DateTime.Now;

@@ -3,7 +3,7 @@ using Player;
 using Xunit;
 
 // The debug menu (DebugMenu, DebugTimeInputItem)
-public class DebugTests : GameTest
+public class DebugTests : ServerTest
 {
 	static string[] Items() { return Program.Find("DebugMenu/grid").GetComponentsInChildren<UILabel>().Select(l => l.text).ToArray(); }
 
@@ -38,6 +38,16 @@ public class DebugTests : GameTest
 		Program.Execute("submit " + year);
 		Assert.Equal(2032, GameTimer.Now.Year);
 		Assert.Contains("label   " + year + "/Label : 2032", Program.Screen());
+
+		Tap("決定");	// reboots: start-up logs in again, its server time leaves the submitted one
+		const string genre = "SceneRoot/modalSelectGenrePrefab(Clone)";
+		Assert.True(UnityEngine.Engine.Run(() => Program.Find(genre) != null, 120f));
+		Assert.Equal(2032, GameTimer.Now.Year);
+		Tap("時間");
+		Tap("現在時間に戻す");
+		Assert.True(UnityEngine.Engine.Run(() => Program.Find(genre) == null, 30f));
+		Assert.True(UnityEngine.Engine.Run(() => Program.Find(genre) != null, 120f));
+		Assert.Equal(System.DateTime.Now.Year, GameTimer.Now.Year);
 	}
 
 	[Fact]
