@@ -45,4 +45,17 @@ public class DevScreenTests : ServerTest
 		Program.Execute("tap Test_Api/Button_Call");
 		Assert.True(Engine.Run(() => logs.Any(l => l.StartsWith("system/getUrl None {\"api_status\":{\"api_status\":1}")), 30f));
 	}
+
+	[Fact]
+	public void MessageScreenShowsTheNextMessageOnATap()
+	{
+		Builder.RegisterAll();
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Test_Message");
+		Engine.RunSeconds(5f);
+		const string message = "label   Test_Message/advMessagePrefab(Clone)/label_message : [FFFFFF]";
+		Assert.Contains(message + "あいうえお　", Program.Screen());
+		Program.Execute("tap Test_Message");
+		Engine.RunSeconds(5f);
+		Assert.Contains(message + "画像表示", Program.Screen());
+	}
 }

@@ -13,6 +13,7 @@ public class Test_Message : BehaviourBase
 	private void Awake()
 	{
 		this.message = Instantiate<Message>(this.advMessagePrefab, this.transform);
+		this.message.Init(this.gameObject.AddComponent<Main>());	// its taps
 	}
 
 	// Use this for initialization
