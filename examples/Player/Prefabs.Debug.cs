@@ -47,6 +47,7 @@ namespace Player
 			Also["Test_Modal:ModalManager"] = new[] { typeof(Home.Modal.ModalManager) };
 			Also["Test_AdvSns:View_Sns/anime_scrollView/bg"] = new[] { typeof(BoxCollider2D) };
 			Also["Test_Api:PostItem/Label"] = new[] { typeof(UnityEngine.UI.Text) };	// a post field's name
+			Also["Test_BgChanger"] = new[] { typeof(Adv.Loader) };	// Adv.Bg loads through the scene's loader
 			// the debug menu's log view: its text list's label, and what feeds it
 			Also["DebugMenu:DebugLog/Label"] = new[] { typeof(UILabel) };
 			Also["DebugMenu"] = new[] { typeof(DebugLogFeed) };

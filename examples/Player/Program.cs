@@ -22,6 +22,8 @@ namespace Player
 				Environment.SetEnvironmentVariable("BOK_SERVER_URL", server.BaseUrl);
 				Console.WriteLine("stand-in server at " + server.BaseUrl);
 			}
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("UNITY_WEB_REQUEST_REDIRECT")))	// the asset hosts the Test_* scenes name: the stand-in CDN
+				Environment.SetEnvironmentVariable("UNITY_WEB_REQUEST_REDIRECT", "172.31.8.57,203.0.113.10=" + Environment.GetEnvironmentVariable("BOK_SERVER_URL").TrimEnd('/') + "/assets/");
 			Engine.SceneLoaded += name => Console.WriteLine("scene " + name);
 			Start();
 
