@@ -59,7 +59,7 @@ namespace GameServer
     }
 
     public sealed class ItemBalance { public int id; public int free_count; public int paid_count; }
-    public sealed class KeyRecovery { public int seconds = 1800; public int max = 5; }
+    public sealed class KeyRecovery { public int seconds; public int max; }
     public sealed class IdValue { public int id; public int value; }
 
     public sealed class HomeExtras
@@ -73,7 +73,7 @@ namespace GameServer
     {
         public string asset_version = "1";
         public List<ItemBalance> initial_items = new List<ItemBalance>();
-        public KeyRecovery key_recovery = new KeyRecovery();
+        public KeyRecovery key_recovery => new KeyRecovery { seconds = server_status.Last(s => s.id == 1).value, max = server_status.Last(s => s.id == 2).value };   // server_status ids 1, 2 as the client reads them
         public List<IdValue> server_status = new List<IdValue>();
         public JArray server_messages = new JArray();
         public List<string> ng_words = new List<string>();

@@ -66,7 +66,6 @@ public class HomeTests : ServerTest
 	[Fact]
 	public void TheQuestListOpensOnEntryThenNotAgainWithinTheRepopTime()
 	{
-		lock (Server.State.Sync) Server.State.Catalogue.server_status.Add(new GameServer.IdValue { id = (int)Network.ServerStatusType.QuestRepopTime, value = 3600 });
 		EnterHome();
 		Assert.True(quests);
 		Tap(Footer + "Button_MyBookshelf");
@@ -152,8 +151,9 @@ public class HomeTests : ServerTest
 		var keys = KeyParam.FreeKey;
 		var left = Home.KeyRecoveryManager.RecoveryTime;
 		Assert.True(left > 0 && Active(Header + "Anchor_Have_Key&Diamond/Have_Key/RecoveryTime_Key"));
+		Assert.StartsWith("00:29:", Label(Header + "Anchor_Have_Key&Diamond/Have_Key/RecoveryTime_Key/Label_RecoveryTimeKey"));   // the server's 30 minutes a key
 		var start = Time.time;
-		Wait(() => KeyParam.FreeKey != keys);
+		Assert.True(Engine.Run(() => KeyParam.FreeKey != keys, 1900f));
 		Assert.Equal(keys + 1, KeyParam.FreeKey);
 		Assert.InRange(Time.time - start, left - 0.2, left + 0.2);
 		Assert.Equal(KeyParam.TotalKey.ToString(), Label(Header + "Anchor_Have_Key&Diamond/Have_Key/Label_KeyNumber"));
