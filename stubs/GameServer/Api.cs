@@ -383,6 +383,7 @@ namespace GameServer
             if (!IsFree(ch) && !u.OpenedChapters.Contains(ch.id)) throw new Refused();
             u.StartedChapters.Add(ch.id);
             u.GenreSelected = true;
+            if (!u.Bookshelf.Contains(ch.book_id)) u.Bookshelf.Insert(0, ch.book_id);   // as the client adds it to its my-bookshelf
             u.BookParameters.TryGetValue(ch.book_id, out var saved);
             u.BookValues.TryGetValue(ch.book_id, out var values);
             return new
