@@ -73,7 +73,7 @@ namespace GameServer
             Add("book/restartChapter", none, true, c => { RestartChapter(c.User, Chapter(c.Int("chapter_id"))); return null; });
             Add("book/restartBook", none, true, RestartBook);
             Add("book/choiceChoices", items, true, ChoiceChoices);
-            Add("book/getFirstGenre", "{first_genre:{book_id:0,chapter_id:0,list:[]}}", true, c => new { first_genre = new { book_id = 0, chapter_id = 0, list = C.first_genre } });
+            Add("book/getFirstGenre", "{first_genre:{book_id:0,chapter_id:0,list:[]}}", true, FirstGenre);
             Add("book/getTrophy", none, true, GetTrophy);
             Add("shop/getList", "{shop:{shop_type:[],banner:[]},item:{list:[]},point:{point_count:0,cost_point:0,gain_count:0}}", true, ShopList);
             Add("shop/buy", items, true, ShopBuy);
@@ -394,6 +394,12 @@ namespace GameServer
                 { p.id, p.code, p.name, value = u.GameParameters.TryGetValue(p.id, out var v) ? v : p.initial }),
                 book_value = (values ?? new Dictionary<string, string>()).Select(kv => new { key = kv.Key, value = kv.Value }),
             };
+        }
+
+        object FirstGenre(Ctx c)   // book_id/chapter_id: the guest data's chapter to go on with, an opened or started one not read yet (0 when none)
+        {
+            var u = c.User; var ch = C.chapters.FirstOrDefault(x => (u.OpenedChapters.Contains(x.id) || u.StartedChapters.Contains(x.id)) && !u.ReadChapters.Contains(x.id));
+            return new { first_genre = new { book_id = ch?.book_id ?? 0, chapter_id = ch?.id ?? 0, list = C.first_genre } };
         }
 
         object EndChapter(Ctx c)
