@@ -284,7 +284,7 @@ namespace GameServer
                 player = new { is_created = created ? 1 : 0, is_genre_selected = u.GenreSelected || u.StartedChapters.Count > 0 ? 1 : 0, id = u.Id },
                 user_config = new { list = u.Configs.OrderBy(kv => kv.Key).Select(kv => new { id = kv.Key, value = kv.Value }) },
                 item = Items(u),
-                tutorial = new { list = new object[0] },
+                tutorial = new { list = C.tutorials.Select(t => new { t.type, status = u.Tutorials.Contains(t.type) ? 1 : 0, t.text }) },
                 server_message = new { list = C.server_messages },
                 server_url = new { list = PageNames.Select((n, i) => new { type = i + 1, url = server.BaseUrl + "pages/" + n }) },
                 push = new { list = new object[0] },

@@ -58,6 +58,8 @@ namespace GameServer
         public int cost_point = 100, gain_count = 10;
     }
 
+    public sealed class Tutorial { public int type; public JArray text = new JArray(); }   // text: [{page, title, message}]
+
     public sealed class ItemBalance { public int id; public int free_count; public int paid_count; }
     public sealed class KeyRecovery { public int seconds; public int max; }
     public sealed class IdValue { public int id; public int value; }
@@ -89,6 +91,7 @@ namespace GameServer
         public HomeExtras home = new HomeExtras();
         public JArray first_genre = new JArray();   // [{genre_name, image, book_id, chapter_id}]
         public List<string> extra_images = new List<string>();
+        public List<Tutorial> tutorials = new List<Tutorial>();
 
         public Book FindBook(int id) => books.FirstOrDefault(b => b.id == id);
         public Chapter FindChapter(int id) => chapters.FirstOrDefault(c => c.id == id);
