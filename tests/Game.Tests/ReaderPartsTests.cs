@@ -9,7 +9,7 @@ public class ReaderPartsTests : ServerTest
 {
 	int playerId;
 
-	// a player with this many diamonds, logged in with the asset CDN set up as start-up does
+	// a player with this many diamonds, past the choice tutorial, logged in with the asset CDN set up as start-up does
 	void LoginWith(int diamonds)
 	{
 		GameServer.User user;
@@ -18,6 +18,7 @@ public class ReaderPartsTests : ServerTest
 			user = Server.State.CreateUser("auth-reader", "term-reader");
 			user.GenreSelected = true;
 			user.Item(2).free_count = diamonds;
+			user.Tutorials.Add((int)Network.TutorialType.Select);
 		}
 		playerId = Login(user.AuthCode, user.TermId).response_data.player.id;
 		UseAssetCdn();

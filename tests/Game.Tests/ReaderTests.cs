@@ -59,8 +59,14 @@ public class ReaderTests : ServerTest
 		Assert.True(Engine.Run(() => !Shown(text), 30f), "still shown: " + text);
 	}
 
+	// taps past the choice tutorial a new player sees, then the choice
 	static void Choose(string text)
 	{
+		while (Engine.Run(() => Shown(text) || Object.FindObjectsOfType<Adv.Modal.Tutorial>().Any(), 30f) && !Shown(text))
+		{
+			Engine.RunSeconds(1f);
+			UICamera.Notify(Main().gameObject, "OnClick", null);
+		}
 		Assert.True(Engine.Run(() => Shown(text), 30f), "no choice: " + text);
 		Engine.RunSeconds(1f);
 		Transform t = Label(text).transform;

@@ -618,6 +618,10 @@ namespace Adv
 			{
 				StartCoroutine(snsViewController.ReturnSns(true));
 			}
+			if (!currentSelect.IsTutorialSkip)
+			{
+				yield return OpenTutorial(Network.TutorialType.Select);
+			}
 
 			GameObject goView = null;
 			switch (currentSelect.Type)
@@ -659,6 +663,30 @@ namespace Adv
 			}
 			DeleteMessage();
 			bSelecting = false;
+		}
+
+		// まだ済んでいないチュートリアルを1ページずつ出して、済んだことをサーバーへ
+		IEnumerator OpenTutorial(Network.TutorialType type)
+		{
+			var login = Network.Api.UserLogin.LastResponse;
+			Network.Api.UserLogin.TutorialList tutorial = login != null ? login.tutorial.Get(type) : null;
+			if (tutorial == null || tutorial.status != 0 || scene.modalTutorialPrefab == null)
+			{
+				yield break;
+			}
+			foreach (var page in tutorial.text)
+			{
+				var modal = Instantiate<Modal.Tutorial>(scene.modalTutorialPrefab, scene.transUiRoot);
+				modal.Init(this, page.title, page.message);
+				yield return modal.Open();
+			}
+			var api = new Network.Api.UserEndTutorial();
+			api.post_data.tutorial_type = (int)type;
+			yield return api.Send();
+			if (api.Error == Network.Api.Error.None)
+			{
+				tutorial.status = 1;
+			}
 		}
 
 		// 選んだ選択肢を記録して、そのラベルへ
@@ -832,6 +860,7 @@ namespace Adv
 		{
 			bEnd = true;
 
+			long dia = DiaParam.TotalDia;
 			if (chapterId > 0)
 			{
 				var api = new Network.Api.BookEndChapter();
@@ -848,6 +877,15 @@ namespace Adv
 			bookDataManager.Save();
 			globalDataManager.Save();
 			chapterDataManager.DeleteFile(chapterCode);
+
+			// 章の終わりでダイヤをもらった
+			if (DiaParam.TotalDia > dia && scene.modalGiveDiamondPrefab != null)
+			{
+				var meta = InGamePollingManager.BookMetaChache;
+				var give = Instantiate<Modal.GiveDiamond>(scene.modalGiveDiamondPrefab, scene.transUiRoot);
+				give.Init(meta.GetBook(bookId).name, meta.GetChapter(chapterId).order, (int)(DiaParam.TotalDia - dia));
+				yield return new WaitWhile(() => give != null);
+			}
 
 			if (scene.modalEndChapterPrefab == null)
 			{
@@ -873,10 +911,37 @@ namespace Adv
 			InfoGetMetaData.Chapter next = GetNextChapter();
 			if (next == null)
 			{
-				Finish(SceneId.SceneHome);
+				yield return NextRecommend();
 				yield break;
 			}
 			yield return StartChapter(next.id, false);
+		}
+
+		// 作品の最後まで読んだら、続きの巻の今の章を勧める
+		IEnumerator NextRecommend()
+		{
+			var meta = InGamePollingManager.BookMetaChache;
+			InfoGetMetaData.Book book = meta != null && meta.IsLastChapter(bookId, chapterId) ? meta.GetBook(bookId) : null;
+			InfoGetMetaData.Book nextBook = book != null ? meta.GetBook(book.next_book_id) : null;
+			InfoGetHomeData.Book home = nextBook != null && InGamePollingManager.HomeDataChache != null ? InGamePollingManager.HomeDataChache.GetBook(nextBook.id) : null;
+			InfoGetHomeData.Chapter chapter = home != null && !home.IsComplete() ? home.GetCurrentChapter() : null;
+			if (chapter == null || scene.modalNextRecommendPrefab == null)
+			{
+				Finish(SceneId.SceneHome);
+				yield break;
+			}
+			var modal = Instantiate<Modal.NextRecommend>(scene.modalNextRecommendPrefab, scene.transUiRoot);
+			bool bNext = false;
+			modal.OnClickNext = () => { bNext = true; };
+			modal.Init(nextBook.name, chapter.order);
+			yield return new WaitWhile(() => modal != null);
+			if (!bNext)
+			{
+				Finish(SceneId.SceneHome);
+				yield break;
+			}
+			bookId = nextBook.id;
+			yield return StartChapter(chapter.id, false);
 		}
 
 		InfoGetMetaData.Chapter GetNextChapter()

@@ -26,6 +26,7 @@ namespace Network
 	// tutorial.list[].type（値はサーバーが決める）
 	public enum TutorialType
 	{
+		Select = 1,
 	}
 
 	// book_parameter[].type (info/getMetaData)。Gauge は max_varue で上限あり
