@@ -22,11 +22,7 @@ public class ReaderChoiceTests : ServerTest
 		StartChapter(1, 101);
 		Assert.True(Engine.Run(() => Shown("Alice arrives in town."), 30f));
 		Engine.RunSeconds(0.5f);
-		Program.Execute("tap SceneAdv/Main");
-		Engine.RunSeconds(0.2f);
-		Program.Execute("tap SceneAdv/Main");
-		Assert.True(Engine.Run(() => Shown("Take the right road"), 30f));
-		Engine.RunSeconds(1f);
+		TapUntil(() => Shown("Take the right road"));   // through the lines and the choice tutorial's pages
 	}
 
 	static bool Shown(string text) { return Program.Screen().Contains(text); }
