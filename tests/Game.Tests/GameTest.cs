@@ -14,6 +14,7 @@ public abstract class GameTest : IDisposable
 		Engine.LogToConsole = false;
 		Application.persistentDataPath = Path.Combine(DataFolder, "persistent");
 		Application.temporaryCachePath = Path.Combine(DataFolder, "cache");
+		UserData.Language = Network.LanguageId.English;	// UserData lives as long as the process: each test's device starts in English
 	}
 
 	public virtual void Dispose()

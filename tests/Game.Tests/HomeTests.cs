@@ -223,14 +223,14 @@ public class HomeTests : ServerTest
 			Run(GeneralImage.Manager.ClearCacheAll());
 		});
 		Wait(() => GeneralImage.Manager.IsExistFile("book_thumbnail_1"));
-		Assert.True(AssetBundles.Manager.IsExistFile("localize/ui"));
+		Assert.True(AssetBundles.Manager.IsExistFile("localize/ui_english"));
 		Tap(Footer + "Button_Setting");
 		Wait(() => Of<Home.Setting.SettingMain>().IsOpen);
 		Tap("SettingMain/set/anime/Button_Storage");
 		Wait(() => Find<Common.Modal.Object>() != null);
 		Engine.RunSeconds(1f);
 		UICamera.Notify(Find<Common.Modal.Object>().transform.Find("Button_Text_R").gameObject, "OnClick", null);
-		Wait(() => !GeneralImage.Manager.IsExistFile("book_thumbnail_1") && !AssetBundles.Manager.IsExistFile("localize/ui"));
+		Wait(() => !GeneralImage.Manager.IsExistFile("book_thumbnail_1") && !AssetBundles.Manager.IsExistFile("localize/ui_english"));
 	}
 
 	[Fact]

@@ -10,6 +10,6 @@ namespace AssetBundles
 		public static string GetBgAssetBundleName( int bgId )				{ return "bg/bg" + bgId; }
 		public static string GetCharaAssetBundleName( int charaId )			{ return "chara/chara" + charaId; }
 		public static string GetSoundAssetBundleName( int soundId )			{ return "sound/sound" + soundId; }
-		public static string GetLocalizeAssetBundleName( string group )		{ return "localize/" + group; }
+		public static string GetLocalizeAssetBundleName( string group, string language )	{ return "localize/" + group + "_" + language.ToLower(); }
 	}
 }

@@ -4,9 +4,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Text tables by group. A group comes from the bundle "localize/<group>" (a TextAsset named <group>),
-/// else from Resources "Localize/<group>". Table: one "KEY<TAB>text" line per key, "\n" written as \n.
-/// A missing key gives the key itself. One table per group whatever the language.
+/// Text tables by group and language. A group comes from the bundle "localize/<group>_<language>" (a TextAsset named <group>)
+/// of UserData.Language; Resources "Localize/<group>" is the table (whatever the language) while that one isn't loaded.
+/// Table: one "KEY<TAB>text" line per key, "\n" written as \n. A missing key gives the key itself.
 /// </summary>
 public static class LocalizeManager
 {
@@ -37,12 +37,12 @@ public static class LocalizeManager
 
 	public static void Unload( string group )
 	{
-		if( group != null ) { tables.Remove( group ); }
+		if( group != null ) { tables.Remove( AssetBundles.Utility.GetLocalizeAssetBundleName( group, Language ) ); }
 	}
 
 	public static bool IsLoaded( string group )
 	{
-		return group != null && tables.ContainsKey( group );
+		return group != null && tables.ContainsKey( AssetBundles.Utility.GetLocalizeAssetBundleName( group, Language ) );
 	}
 
 	public static string GetUi( string key )
@@ -52,24 +52,25 @@ public static class LocalizeManager
 
 	public static string Get( string group, string key )
 	{
+		return Get( group, key, Language );
+	}
+
+	public static string Get( string group, string key, string language )
+	{
 		Dictionary<string, string> table;
 		string text;
-		if( key != null && group != null && tables.TryGetValue( group, out table ) && table.TryGetValue( key, out text ) )
+		if( key != null && group != null && ( tables.TryGetValue( AssetBundles.Utility.GetLocalizeAssetBundleName( group, language ), out table ) || tables.TryGetValue( group, out table ) ) && table.TryGetValue( key, out text ) )
 		{
 			return text;
 		}
 		return key;
 	}
 
-	// one table per group: the language is not used
-	public static string Get( string group, string key, string language )
-	{
-		return Get( group, key );
-	}
+	private static string Language { get { return UserData.Language.ToString(); } }
 
 	private static IEnumerator _Load( string group, Action onLoaded )
 	{
-		string bundleName = AssetBundles.Utility.GetLocalizeAssetBundleName( group );
+		string bundleName = AssetBundles.Utility.GetLocalizeAssetBundleName( group, Language );
 		var ope = AssetBundles.Manager.LoadAsset( bundleName, group, typeof( TextAsset ) );
 		yield return ope;
 
@@ -81,7 +82,7 @@ public static class LocalizeManager
 			AssetBundles.Manager.UnloadAsset( bundleName );
 		}
 
-		if( table != null && table.Count > 0 ) { tables[group] = table; }
+		if( table != null && table.Count > 0 ) { tables[bundleName] = table; }
 		else { LoadResources( group ); }
 
 		if( onLoaded != null ) { onLoaded(); }
