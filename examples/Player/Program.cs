@@ -120,7 +120,7 @@ namespace Player
 		// an IMGUI control's path: its behaviour's object, then its text ("text#n" for the n-th of that text)
 		static string GuiPath(GUIDisplay.Control c) { return Path(c.owner.transform) + "/" + c.text + (c.nth > 1 ? "#" + c.nth : ""); }
 
-		// the path and content of each active label (NGUI and uGUI), sprite and texture, and each IMGUI control the last OnGUI drew
+		// the path and content of each active label (NGUI and uGUI), sprite, texture and popup list, and each IMGUI control the last OnGUI drew
 		public static string Screen()
 		{
 			var text = new System.Text.StringBuilder();
@@ -135,6 +135,8 @@ namespace Player
 			}
 			foreach (var label in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Where(t => t.gameObject.activeInHierarchy))
 				text.AppendLine("label   " + Path(label.transform) + " : " + label.text);
+			foreach (var list in UnityEngine.Object.FindObjectsOfType<UIPopupList>().Where(l => l.gameObject.activeInHierarchy))
+				text.AppendLine("list    " + Path(list.transform) + " : " + string.Join(", ", list.items));
 			foreach (var c in GUIDisplay.Drawn.Where(c => c.owner))
 				text.AppendLine("gui     " + GuiPath(c) + (c.on == null ? "" : c.on.Value ? " : on" : " : off"));
 			return text.ToString();
