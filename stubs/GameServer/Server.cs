@@ -35,7 +35,7 @@ namespace GameServer
             Port = port;
             DataFolder = dataFolder ?? Path.Combine(AppContext.BaseDirectory, "Data");
             var catalogue = JsonConvert.DeserializeObject<Catalogue>(File.ReadAllText(Path.Combine(DataFolder, "catalogue.json")), JsonIn);
-            State = new State(catalogue);
+            State = new State(catalogue) { Maintenance = Environment.GetEnvironmentVariable("BOK_SERVER_MAINTENANCE") == "1" };
             api = new Api(this);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using Network;
 using Network.Api;
+using UnityEngine;
 using Xunit;
 
 // Network.Manager and the request classes against the stand-in server
@@ -82,5 +83,39 @@ public class NetworkTests : ServerTest
 		Send(api);
 		Assert.True(api.IsFinished);
 		Assert.NotEqual(Error.None, api.Error);
+	}
+
+	// through the Player's builders: the open dialogs, a dialog's text, the next dialog to open, a tap on its button
+	static Common.Modal.Object[] OpenModals() { return UnityEngine.Object.FindObjectsOfType<Common.Modal.Object>().Where(m => m.IsOpen).ToArray(); }
+	static string Text(Common.Modal.Object modal) { return modal.transform.Find("Label_Text").GetComponent<UILabel>().text; }
+	static Common.Modal.Object Next(Common.Modal.Object after)
+	{
+		Assert.True(Engine.Run(() => OpenModals().Any(m => m != after), 60f));
+		Engine.RunSeconds(1f);
+		return OpenModals().First(m => m != after);
+	}
+	static void Tap(Common.Modal.Object modal, string button) { Player.Program.Execute("tap " + Player.Program.Path(modal.transform) + "/" + button); }
+	static bool InScene(string name) { return Engine.CurrentScene == name && !SceneManager.IsLoading; }
+
+	GameServer.User ReturningPlayer()
+	{
+		GameServer.User user;
+		lock (Server.State.Sync) { user = Server.State.CreateUser("auth-returning", "term-returning"); user.GenreSelected = true; }
+		SgpPlugin.AuthCode = user.AuthCode;
+		SgpPlugin.TermId = user.TermId;
+		return user;
+	}
+
+	[Fact]
+	public void MaintenanceNoticeStandsAloneWhileStartUpWaits()
+	{
+		Server.State.Maintenance = true;
+		Player.Program.Start();
+		Assert.True(Engine.Run(() => OpenModals().Any(), 60f));
+		Engine.RunSeconds(20f);
+
+		Assert.Equal(new[] { LocalizeManager.GetUi("NETWORK_MAINTENANCE_TEXT") }, OpenModals().Select(Text));
+		Assert.DoesNotContain(LocalizeManager.GetUi("NETWORK_00003"), Player.Program.Screen());
+		Assert.Equal("SceneRoot", Engine.CurrentScene);
 	}
 }

@@ -122,6 +122,7 @@ namespace Network
 				else if (error == Api.Error.Maintenance || error == Api.Error.Update)
 				{
 					if (api.IsDisplayModalIfFailed) { OpenAppStatusModal(api, error); }
+					while (appStatusModal != null && appStatusModal.IsOpen) { yield return null; }
 				}
 				else if (error != Api.Error.Refused && api.IsDisplayModalIfFailed)
 				{
