@@ -118,4 +118,20 @@ public class NetworkTests : ServerTest
 		Assert.DoesNotContain(LocalizeManager.GetUi("NETWORK_00003"), Player.Program.Screen());
 		Assert.Equal("SceneRoot", Engine.CurrentScene);
 	}
+
+	[Fact]
+	public void NoOnTheUrlErrorThenRetryOnceTheServerIsBackReachesHome()
+	{
+		ReturningPlayer();
+		ServerConfig.SetAssetUrl(null);   // as a fresh start has it
+		Server.Stop();
+		Player.Program.Start();
+		var getUrl = Next(null);
+		Tap(getUrl, "Button_Text_L");   // "No" on system/getUrl's network error
+
+		var next = Next(getUrl);
+		Server.Start();
+		Tap(next, "Button_Text_R");   // "Retry" on the next request's
+		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
+	}
 }

@@ -301,6 +301,7 @@ public class SceneRoot : BehaviourBase
 	{
 		while(true)
 		{
+			if(string.IsNullOrEmpty(ServerConfig.AssetUrl)) yield return GetUrl();
 			Operation ope = AssetBundles.Manager.DownloadManifest();
 			yield return ope;
 			if(ope.Error == AssetBundleError.None)
