@@ -313,7 +313,8 @@ namespace GameServer
         object InputTakeoverCode(Ctx c)
         {
             var u = c.User; int type = c.Int("takeover_type");
-            var a = FindByCode(type, c.Str("takeover_code")) ?? throw new Refused();
+            var a = FindByCode(type, c.Str("takeover_code"));
+            if (a == null) return null;   // an unknown code: takeover_user.id 0, which the client reads as "wrong password"
             if (a != u)
             {
                 string term = c.Str("term_id");

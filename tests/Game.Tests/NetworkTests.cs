@@ -134,4 +134,29 @@ public class NetworkTests : ServerTest
 		Tap(next, "Button_Text_R");   // "Retry" on the next request's
 		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
 	}
+
+	[Fact]
+	public void AGameCurrencyItemTheServerRefusesShowsOneError()
+	{
+		var user = ReturningPlayer();
+		lock (Server.State.Sync) user.Item(2).free_count = 1;   // the key item costs 3 diamonds
+		Player.Program.Start();
+		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
+		Engine.RunSeconds(3f);
+		Player.Program.Execute("tap SceneHome/HomeMain/set/panel/Header/Anchor_Have_Key&Diamond/Have_Key/Button_BuyKey");
+		Assert.True(Engine.Run(() => UnityEngine.Object.FindObjectsOfType<Shop.ShopMain>().Any(shop => shop.IsOpen), 60f));
+		Engine.RunSeconds(2f);
+		Player.Program.Execute("tap SceneHome/ShopMain/set/anime/Tab_Area/Anchor/Paths_Area/ScrollView/Table/Grid/ShopItem_1/Button_ShopItem");
+		var confirm = Next(null);
+		Tap(confirm, "Button_Text_R");
+
+		var error = Next(confirm);
+		Assert.Equal(LocalizeManager.GetUi("NETWORK_REFUSED_TEXT"), Text(error));
+		Assert.Equal(new[] { error }, OpenModals().Where(m => m != confirm));
+		Tap(error, "Button_Text_Center");
+		Assert.True(Engine.Run(() => !OpenModals().Any(), 10f));
+		Engine.RunSeconds(2f);
+		Assert.Empty(OpenModals());
+		lock (Server.State.Sync) Assert.Equal(1, user.Item(2).free_count);
+	}
 }

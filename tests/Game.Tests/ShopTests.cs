@@ -126,10 +126,16 @@ public class ShopTests : ServerTest
 		var purchase = new Shop.PurchaseInfo { ProductId = "com.bok.standin.dia10", Receipt = receipt, Signature = StandInStore.Sign(receipt), TransactionId = "t-1" };
 		var product = new Shop.ProductInfo { Price = "120", CurrencyCode = "JPY", CurrencyUnit = "¥" };
 
-		Error error = Error.None;
-		Run(Shop.Manager.Instance.RequestShopBuy(product, purchase, (e, status) => error = e));
+		Error? error = null;
+		Player.Builder.RegisterAll();
+		Network.Manager.StartCoroutineByInstance(Shop.Manager.Instance.RequestShopBuy(product, purchase, (e, status) => error = e));
+		Wait(() => OpenModal() != null);
+		Engine.RunSeconds(1f);
+		Assert.Equal(LocalizeManager.GetUi("NETWORK_REFUSED_TEXT"), OpenModal().transform.Find("Label_Text").GetComponent<UILabel>().text);
+		Tap(OpenModal().transform.Find("Button_Text_Center"));
+		Wait(() => error != null);
 
-		Assert.NotEqual(Error.None, error);
+		Assert.Equal(Error.Refused, error);
 		Assert.Equal(before, Diamonds);
 	}
 

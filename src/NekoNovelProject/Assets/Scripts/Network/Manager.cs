@@ -124,6 +124,13 @@ namespace Network
 					if (api.IsDisplayModalIfFailed) { OpenAppStatusModal(api, error); }
 					while (appStatusModal != null && appStatusModal.IsOpen) { yield return null; }
 				}
+				else if (error == Api.Error.Refused && api.IsDisplayModalIfFailed)
+				{
+					// サーバーが受け付けなかった：知らせる
+					Common.Modal.Object modal = Common.Modal.Manager.OpenOneButton(
+						LocalizeManager.GetUi("NETWORK_REFUSED_TITLE"), LocalizeManager.GetUi("NETWORK_REFUSED_TEXT"), LocalizeManager.GetUi("OK"));
+					while (modal != null && modal.IsOpen) { yield return null; }
+				}
 				else if (error != Api.Error.Refused && api.IsDisplayModalIfFailed)
 				{
 					// 通信失敗：リトライするか聞く
