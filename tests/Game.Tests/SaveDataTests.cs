@@ -1,9 +1,10 @@
 using System.IO;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
 // Crypt and the local save files (UserData, Home save data, Adv save data)
-public class SaveDataTests : GameTest
+public class SaveDataTests : ServerTest
 {
 	[Fact]
 	public void TripleDesRoundTripsWithTheProjectKey()
@@ -79,5 +80,27 @@ public class SaveDataTests : GameTest
 
 		again.DeleteFile(5);
 		Assert.False(new Adv.Data.Book.Manager().Load(5));
+	}
+
+	[Fact]
+	public void SoundSetInANewPlayersFirstSessionIsLoadedAtTheNextStart()
+	{
+		const string genre = "SceneRoot/modalSelectGenrePrefab(Clone)/Button_Genre_01";
+		Player.Program.Start();
+		Assert.True(Engine.Run(() => Player.Program.Find(genre) != null, 120f));
+		Player.Program.Execute("tap " + genre);
+		Player.Program.Execute("tap " + genre);
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv" && !SceneManager.IsLoading, 120f));
+		Engine.RunSeconds(2f);
+		Player.Program.Execute("tap SceneAdv/ui_root/screenAdvPrefab(Clone)/Button_Quit");
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneHome" && !SceneManager.IsLoading, 60f));
+		Player.Program.Execute("tap SceneHome/HomeMain/set/panel/Footer/Anchor/Button_Setting");
+		Assert.True(Engine.Run(() => Player.Program.Find("SceneHome/SettingMain/set/anime/Button_Audio") != null, 60f));
+		bool sound = UserData.IsSoundOn;
+		Player.Program.Execute("tap SceneHome/SettingMain/set/anime/Button_Audio");
+
+		var next = new UserData();   // what the next start loads
+		Assert.True(next.Load());
+		Assert.Equal(!sound, next._bSoundOn);
 	}
 }

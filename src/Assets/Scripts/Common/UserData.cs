@@ -19,11 +19,8 @@ public class UserData : LocalSaveData, ISerializationCallbackReceiver
 	{
 		get
 		{
-			if (string.IsNullOrEmpty(_savePath))
-			{
-				_savePath = Path.Combine(Application.persistentDataPath, MD5.Hash(Network.Manager.PlayerId.ToString()));
-				_savePath = Path.Combine(_savePath, MD5.Hash("settings_data"));
-			}
+			_savePath = Path.Combine(Application.persistentDataPath, MD5.Hash(Network.Manager.PlayerId.ToString()));
+			_savePath = Path.Combine(_savePath, MD5.Hash("settings_data"));
 			return _savePath;
 		}
 	}
