@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 // Each test: a fresh engine and stand-ins, and its own data folders.
@@ -22,4 +23,12 @@ public abstract class GameTest : IDisposable
 		Engine.Reset();
 		try { Directory.Delete(DataFolder, true); } catch (IOException) { }
 	}
+
+	// the active label whose text holds this text
+	protected static UILabel Label(string text)
+	{
+		return UnityEngine.Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
+	}
+
+	protected static bool Shown(string text) { return Label(text) != null; }
 }

@@ -14,18 +14,13 @@ public class ReaderChoiceTests : ServerTest
 	void ReadUpToTheChoice()
 	{
 		playerId = Login().response_data.player.id;
-		UseAssetCdn();
-		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
-		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
+		SetUpAfterLogin();
 		Shop.PurchaseManager.Initialize();
-		Builder.RegisterAll();
 		StartChapter(1, 101);
 		Assert.True(Engine.Run(() => Shown("Alice arrives in town."), 30f));
 		Engine.RunSeconds(0.5f);
 		TapUntil(() => Shown("Take the right road"));   // through the lines and the choice tutorial's pages
 	}
-
-	static bool Shown(string text) { return Program.Screen().Contains(text); }
 
 	static void Choose(string button) { Program.Execute("tap SceneAdv/ui_root/viewTextChoiceButtonPrefab(Clone)/" + button); }
 
@@ -75,7 +70,7 @@ public class ReaderChoiceTests : ServerTest
 		Send(new ShopGetList());   // the reader learns it has 1 of the 2 diamonds
 		Choose("button_2/Button_Diamond");
 
-		Assert.True(Engine.Run(() => Shown("modalBuyDiamondPrefab(Clone)/Texture_ShopItemImage : shop_dia_10"), 30f), Program.Screen());
+		Assert.True(Engine.Run(() => Program.Screen().Contains("modalBuyDiamondPrefab(Clone)/Texture_ShopItemImage : shop_dia_10"), 30f), Program.Screen());
 		Assert.Contains("modalBuyDiamondPrefab(Clone)/Label_Price : ¥120", Program.Screen());
 	}
 

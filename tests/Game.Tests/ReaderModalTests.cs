@@ -19,15 +19,7 @@ public class ReaderModalTests : ServerTest
 			setup(user);
 		}
 		Login(user.AuthCode, user.TermId);
-		UseAssetCdn();
-		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
-		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
-		Player.Builder.RegisterAll();
-	}
-
-	static bool Shown(string text)
-	{
-		return UnityEngine.Object.FindObjectsOfType<UILabel>().Any(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
+		SetUpAfterLogin();
 	}
 
 	static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(); }

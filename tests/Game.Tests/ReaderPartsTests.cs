@@ -21,18 +21,8 @@ public class ReaderPartsTests : ServerTest
 			user.Tutorials.Add((int)Network.TutorialType.Select);
 		}
 		playerId = Login(user.AuthCode, user.TermId).response_data.player.id;
-		UseAssetCdn();
-		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
-		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
-		Player.Builder.RegisterAll();
+		SetUpAfterLogin();
 	}
-
-	static UILabel Label(string text)
-	{
-		return Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
-	}
-
-	static bool Shown(string text) { return Label(text) != null; }
 
 	static T Find<T>() where T : Object { return Object.FindObjectsOfType<T>().FirstOrDefault(); }
 

@@ -13,10 +13,7 @@ public class ReaderTests : ServerTest
 	{
 		if (playerId != 0) return;
 		playerId = Login().response_data.player.id;
-		UseAssetCdn();
-		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
-		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
-		Player.Builder.RegisterAll();
+		SetUpAfterLogin();
 	}
 
 	// a script of "commandName|jumpId|arg0|arg1|..." lines (ids 1..n) given to SceneAdv the way the debug screen does
@@ -38,13 +35,6 @@ public class ReaderTests : ServerTest
 		SceneManager.LoadAsync(SceneId.SceneAdv);
 		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv" && !SceneManager.IsLoading, 60f));
 	}
-
-	static UILabel Label(string text)
-	{
-		return Object.FindObjectsOfType<UILabel>().FirstOrDefault(l => l.gameObject.activeInHierarchy && l.text != null && l.text.Contains(text));
-	}
-
-	static bool Shown(string text) { return Label(text) != null; }
 
 	static Adv.Main Main() { return Object.FindObjectsOfType<Adv.Main>().FirstOrDefault(); }
 

@@ -67,6 +67,15 @@ public abstract class ServerTest : GameTest
 		Run(AssetBundles.Manager.DownloadManifest());
 	}
 
+	// the rest of start-up for a logged-in player: the asset CDN, the home and meta data; then the Player's scenes and prefabs
+	protected static void SetUpAfterLogin()
+	{
+		UseAssetCdn();
+		Run(Network.InGamePollingManager.RequestInfoGetHomeData(true));
+		Run(Network.InGamePollingManager.RequestInfoGetMetaData(true));
+		Player.Builder.RegisterAll();
+	}
+
 	// as ChapterStartModal does: book/openChapter + book/startChapter, then SceneAdv as SceneHome.ToAdvScene loads it
 	protected static void StartChapter(int bookId, int chapterId)
 	{
