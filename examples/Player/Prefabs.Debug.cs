@@ -48,9 +48,9 @@ namespace Player
 			Also["Test_AdvSns:View_Sns/anime_scrollView/bg"] = new[] { typeof(BoxCollider2D) };
 			Also["Test_Api:PostItem/Label"] = new[] { typeof(UnityEngine.UI.Text) };	// a post field's name
 			Also["Test_BgChanger"] = new[] { typeof(Adv.Loader) };	// Adv.Bg loads through the scene's loader
-			// the debug menu's log view: its text list's label, and what feeds it
+			// the debug menu's log view: its text list's label, wired and hidden as the prefab holds them
 			Also["DebugMenu:DebugLog/Label"] = new[] { typeof(UILabel) };
-			Also["DebugMenu"] = new[] { typeof(DebugLogFeed) };
+			Also["DebugMenu"] = new[] { typeof(DebugLogLayout) };
 
 			Engine.SceneLoaded += name =>
 			{
@@ -95,20 +95,14 @@ namespace Player
 		UILabel[] labels;
 	}
 
-	// the debug menu's log view as its prefab holds it: hidden until its submenu shows it, its text list wired to its label,
-	// and each logged line added to it (DebugMenu.AddLog)
-	public class DebugLogFeed : MonoBehaviour
+	// the debug menu's log view as its prefab holds it: hidden until its submenu shows it, its text list wired to its label
+	public class DebugLogLayout : MonoBehaviour
 	{
 		void Awake()
 		{
 			var list = GetComponentInChildren<UITextList>(true);
 			list.textLabel = list.GetComponentInChildren<UILabel>(true);
 			list.gameObject.SetActive(false);
-			Application.logMessageReceived += Add;
 		}
-
-		void OnDestroy() { Application.logMessageReceived -= Add; }
-
-		void Add(string text, string stackTrace, LogType type) { GetComponent<DebugMenu>().AddLog(text); }
 	}
 }

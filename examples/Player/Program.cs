@@ -120,7 +120,7 @@ namespace Player
 		// an IMGUI control's path: its behaviour's object, then its text ("text#n" for the n-th of that text)
 		static string GuiPath(GUIDisplay.Control c) { return Path(c.owner.transform) + "/" + c.text + (c.nth > 1 ? "#" + c.nth : ""); }
 
-		// the path and content of each active label (NGUI and uGUI), sprite, texture and popup list, and each IMGUI control the last OnGUI drew
+		// the path and content of each active label (NGUI and uGUI), sprite, texture, popup list and drop-down (with its chosen option), and each IMGUI control the last OnGUI drew
 		public static string Screen()
 		{
 			var text = new System.Text.StringBuilder();
@@ -137,6 +137,8 @@ namespace Player
 				text.AppendLine("label   " + Path(label.transform) + " : " + label.text);
 			foreach (var list in UnityEngine.Object.FindObjectsOfType<UIPopupList>().Where(l => l.gameObject.activeInHierarchy))
 				text.AppendLine("list    " + Path(list.transform) + " : " + string.Join(", ", list.items));
+			foreach (var list in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Dropdown>().Where(d => d.gameObject.activeInHierarchy))
+				text.AppendLine("list    " + Path(list.transform) + " : " + string.Join(", ", list.options.Select(o => o.text)) + " : chosen " + (list.options.Count > 0 ? list.options[list.value].text : ""));
 			foreach (var c in GUIDisplay.Drawn.Where(c => c.owner))
 				text.AppendLine("gui     " + GuiPath(c) + (c.on == null ? "" : c.on.Value ? " : on" : " : off"));
 			return text.ToString();

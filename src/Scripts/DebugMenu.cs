@@ -92,14 +92,21 @@ public class DebugMenu : UIBase
 		}
 		__instance = this;
 		DontDestroyOnLoad(gameObject);
+		Application.logMessageReceived += OnLogMessageReceived;
 
 		Init();
+	}
+
+	void OnLogMessageReceived(string condition, string stackTrace, LogType type)
+	{
+		AddLog(condition);
 	}
 
 	protected override void OnDestroy()
 	{
 		if(__instance == this)
 		{
+			Application.logMessageReceived -= OnLogMessageReceived;
 			__instance = null;
 		}
 	}

@@ -59,6 +59,8 @@ public class DebugTests : ServerTest
 		UnityEngine.Debug.Log("a line for the log view");
 		Tap("ログ");
 		Tap("表示OFF→ON");
+		UnityEngine.Debug.Log("a line after the tap");
 		Assert.Contains("label   DebugMenu/DebugLog/Label : [FFFFFF]a line for the log view[-]", Program.Screen());
+		Assert.Contains("[FFFFFF]a line after the tap[-]", Program.Screen());
 	}
 }

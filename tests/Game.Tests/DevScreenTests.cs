@@ -34,13 +34,18 @@ public class DevScreenTests : ServerTest
 	[Fact]
 	public void ApiScreenSendsThePickedApiAndLogsTheAnswer()
 	{
+		Login();
 		var logs = new List<string>();
 		Engine.LogMessage += (type, text) => logs.Add(text);
 		Builder.RegisterAll();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Test_Api");
 		Engine.Update();
+		Assert.Contains("list    Test_Api/Dropdown_Api : InfoGetHomeData, ", Program.Screen());
+		Program.Execute("tap Test_Api/Button_Call");	// the API shown first, before any pick
+		Assert.True(Engine.Run(() => logs.Any(l => l.StartsWith("info/getHomeData None {")), 30f));
 
 		Program.Execute("type Test_Api/Dropdown_Api SystemGetUrl");
+		Assert.Contains(" : chosen SystemGetUrl", Program.Screen());
 		Assert.Contains("label   Test_Api/Scroll View/Viewport/Content/PostItem(Clone)/Label : player_id", Program.Screen());
 		Program.Execute("tap Test_Api/Button_Call");
 		Assert.True(Engine.Run(() => logs.Any(l => l.StartsWith("system/getUrl None {\"api_status\":{\"api_status\":1}")), 30f));

@@ -143,6 +143,7 @@ public class Test_Api : BehaviourBase
 				}
 			}
 		);
+		dropDownApi.onValueChanged.Invoke(dropDownApi.value);	// 初期値の POST を表示する
 
 		// API送信
 		buttonCall.onClick.AddListener(
