@@ -225,6 +225,7 @@ public class DebugMenu : UIBase
 			{
 				debugLog.Alpha = 1.0f;
 			}
+			MakeDebugLog();
 		}));
 
 		list.Add(new MenuItem("クリア", () =>

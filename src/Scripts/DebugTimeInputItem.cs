@@ -68,7 +68,14 @@ public class DebugTimeInputItem : DebugMenuItem
 		if (TryParse(inputY, out y) && TryParse(inputM, out m) && TryParse(inputD, out d) &&
 			TryParse(inputH, out h) && TryParse(inputMinutes, out min) && TryParse(inputS, out sec))
 		{
-			GameTimer.Now = new DateTime(y, m, d, h, min, sec);
+			try
+			{
+				GameTimer.Now = new DateTime(y, m, d, h, min, sec);
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				// 範囲外の日時は数字でない入力と同じく無視する
+			}
 		}
 	}
 	

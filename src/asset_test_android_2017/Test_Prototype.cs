@@ -65,6 +65,11 @@ public class Test_Prototype : UIBase
 				yield break;
 			}
 		}
+		else if( ope.Error != AssetBundles.AssetBundleError.None )
+		{
+			SetText( labelCation, "アセットリストダウンロード失敗" );
+			yield break;
+		}
 
 		SetActive( labelCation, false );
 		SetActive( buttonAdv, true );

@@ -88,6 +88,8 @@ public class Test_AdvDebug : UIBase
 
 	void Start ()
 	{
+		bBeginning = PlayerPrefs.GetInt("AdvDebug_Beginning", 0) == 1;
+		bRemoveBookData = PlayerPrefs.GetInt("AdvDebug_RemoveBookData", 0) == 1;
 		ExecuteAssetSelect();
 	}
 

@@ -84,8 +84,8 @@ public class Test_BgChanger : BehaviourBase
 		this.eventListener.onDrag = (GameObject go, Vector2 delta) =>
 		{
 			float scale = this.eventListener.transform.localScale.x;
-			float width = this.bgs[0].Width;
-			float height = this.bgs[0].Height;
+			float width = this.bgs[this.selectedBg].Width;
+			float height = this.bgs[this.selectedBg].Height;
 			width = width * 0.5f * scale;
 			height = height * 0.5f * scale;
 			Vector3 pos = this.eventListener.transform.localPosition;
@@ -269,8 +269,8 @@ public class Test_BgChanger : BehaviourBase
 			this.eventListener.transform.localScale = scale;
 
 			// スライダー操作中だけ座標決め
-			float bgWidth = this.bgs[0].Width;
-			float height = this.bgs[0].Height;
+			float bgWidth = this.bgs[this.selectedBg].Width;
+			float height = this.bgs[this.selectedBg].Height;
 			bgWidth = bgWidth * 0.5f * this.mag;
 			height = height * 0.5f * this.mag;
 			Vector2 screenSize = UI.Root.Current.GetActualScreenSize();
