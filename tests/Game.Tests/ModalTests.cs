@@ -263,10 +263,9 @@ public class ModalTests : ServerTest
 		Assert.Equal(me, Network.Manager.PlayerId);
 	}
 
-	[Fact]
-	public void FacebookOfAnotherAccountOffersItsBackupAndRebootsAsIt()
+	// a new player signs in with Facebook of another account, which offers its backup
+	Common.Modal.SaveDataMismatch FacebookOfAnotherAccount(out GameServer.User other)
 	{
-		GameServer.User other;
 		lock (Server.State.Sync) { other = Server.State.CreateUser("auth-fb", "term-fb"); other.GenreSelected = true; other.FacebookId = "fb-42"; }
 		SNS.Facebook.AccountForLogin = "fb-42";
 		Player.Program.Start();
@@ -280,11 +279,31 @@ public class ModalTests : ServerTest
 		Tap(Dialog(), "Button_Text_Center");
 
 		Wait(() => UnityEngine.Object.FindObjectOfType<Common.Modal.SaveDataMismatch>() != null);
-		Tap(UnityEngine.Object.FindObjectOfType<Common.Modal.SaveDataMismatch>(), "Button_UseBackup");
+		return UnityEngine.Object.FindObjectOfType<Common.Modal.SaveDataMismatch>();
+	}
+
+	[Fact]
+	public void FacebookOfAnotherAccountOffersItsBackupAndRebootsAsIt()
+	{
+		Tap(FacebookOfAnotherAccount(out var other), "Button_UseBackup");
 		Tap(Await(() => Saying(LocalizeManager.GetUi("MODAL_MSG_0104B"))), "Button_Text_R");   // yes
 		Tap(Await(() => Saying(LocalizeManager.GetUi("MODAL_MSG_0412"))), "Button_Text_Center");
 		Wait(() => InScene("SceneHome"));
 		Assert.Equal(other.Id, Network.Manager.PlayerId);
+	}
+
+	[Fact]
+	public void ABackupGoneMeanwhileLeavesTheOtherChoicesUsable()
+	{
+		var mismatch = FacebookOfAnotherAccount(out var other);
+		lock (Server.State.Sync) other.FacebookId = null;   // unlinked from the other device meanwhile
+		Tap(mismatch, "Button_UseBackup");
+		Tap(Await(() => Saying(LocalizeManager.GetUi("MODAL_MSG_0104B"))), "Button_Text_R");   // yes
+		Tap(Await(() => Saying(LocalizeManager.GetUi("MODAL_MSG_0104C"))), "Button_Text_Center");
+		Wait(() => Dialog() == null);
+		Tap(mismatch, "Button_UseNow");
+		Wait(() => mismatch == null);
+		Assert.Equal("fb-42", ServerUser(Network.Manager.PlayerId).FacebookId);
 	}
 
 	[Fact]

@@ -50,6 +50,40 @@ public class StartupTests : ServerTest
 		Assert.Contains(301, ServerUser(Network.Manager.PlayerId).StartedChapters);
 	}
 
+	// the first call of this API path answers 500 (a network failure); the player says "No" to the retry dialog it brings
+	void FailOnceAndDecline(string apiPath)
+	{
+		int calls = 0;
+		Server.Log = line => { if (line == "POST " + apiPath && calls++ == 0) throw new System.IO.IOException("down"); };
+		Assert.True(Engine.Run(() => OpenModal() != null, 120f));
+		Engine.RunSeconds(1f);
+		UICamera.Notify(OpenModal().transform.Find("Button_Text_L").gameObject, "OnClick", null);
+	}
+
+	[Fact]
+	public void NewPlayerWhoseHomeDataFailedStillStartsThePickedGenre()
+	{
+		Player.Program.Start();
+		FailOnceAndDecline("info/getHomeData");
+		const string genre = "SceneRoot/modalSelectGenrePrefab(Clone)/Button_Genre_02";
+		Assert.True(Engine.Run(() => Player.Program.Find(genre) != null && OpenModal() == null, 120f));
+		UICamera.Notify(Player.Program.Find(genre), "OnClick", null);
+		UICamera.Notify(Player.Program.Find(genre), "OnClick", null);
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneAdv", 120f));
+		Assert.Contains(301, ServerUser(Network.Manager.PlayerId).StartedChapters);
+	}
+
+	[Fact]
+	public void WithoutTheGenreListTheGenreModalStillOpensForADataTransfer()
+	{
+		Player.Program.Start();
+		FailOnceAndDecline("book/getFirstGenre");
+		Assert.True(Engine.Run(() => Player.Program.Find("SceneRoot/modalSelectGenrePrefab(Clone)/set") != null, 120f));
+		Assert.False(Common.Loading.Manager.IsVisible);
+		Player.Program.Execute("tap SceneRoot/modalSelectGenrePrefab(Clone)/Button_DataTransfer");
+		Assert.True(Engine.Run(() => Object.FindObjectOfType<Root.Modal.DataTransfer>() != null, 60f));
+	}
+
 	[Fact]
 	public void ManifestFailureOpensTheRetryDialogUntilTheCdnIsBack()
 	{

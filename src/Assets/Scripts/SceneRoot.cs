@@ -462,6 +462,7 @@ public class SceneRoot : BehaviourBase
 				//マイ本棚追加フラグを立てる
 				if
 				(
+					InGamePollingManager.HomeDataChache != null &&
 					InGamePollingManager.HomeDataChache.book_list != null &&
 					InGamePollingManager.HomeDataChache.book_list.my_bookshelf != null &&
 					InGamePollingManager.HomeDataChache.book_list.my_bookshelf.FirstOrDefault(a => { return a.Compare(bookId); }) == null

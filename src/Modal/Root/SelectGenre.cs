@@ -81,7 +81,7 @@ namespace Root.Modal
                 remaining = 100 - progress.Current;
             }
 
-            if (textureGenres != null)
+            if (textureGenres != null && response != null)
             { 
                 for (int i = 0; i < response.Length; ++i)
                 {

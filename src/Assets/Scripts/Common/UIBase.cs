@@ -34,7 +34,8 @@ public class UIBase : BehaviourBase
 	public static void SetButtonSE( UIButton button, int seId )
 	{
 		if( button == null ) { return; }
-		var info = button.GetComponent<Sound.ButtonInfo>() ?? button.gameObject.AddComponent<Sound.ButtonInfo>();
+		var info = button.GetComponent<Sound.ButtonInfo>();
+		if( info == null ) { info = button.gameObject.AddComponent<Sound.ButtonInfo>(); }
 		info.seId = seId;
 	}
 

@@ -39,6 +39,7 @@ namespace UI
         {
             // フラグを管理する
             IsLoadFinished = false;
+            AssetError = AssetBundleError.None;
             
             var operation = AssetBundles.Manager.LoadAsset(assetBundleName, assetName, typeof(TextureExtData));
             yield return operation;

@@ -169,6 +169,10 @@ namespace Common.Modal
 			{
 				SceneManager.Load(SceneId.SceneReboot, false);
 			}
+			else
+			{
+				this.SetButtonColliderEnabled(true);
+			}
 
 			yield break;
 		}

@@ -120,6 +120,8 @@ namespace Network.Api {
                 var result = new Dictionary<int, InfoGetMetaData.Trophy[]>();
 
                 var book = InGamePollingManager.HomeDataChache.GetBook(book_id);
+                if (book == null || book.chapter == null)
+                    return result;
 
                 foreach (var chapter in book.chapter)
                 {
