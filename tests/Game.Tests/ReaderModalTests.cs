@@ -54,18 +54,25 @@ public class ReaderModalTests : ServerTest
 		Assert.Equal(1, Login(user.AuthCode, user.TermId).response_data.tutorial.Get(Network.TutorialType.Select).status);
 	}
 
-	[Fact]
-	public void TheLastChapterOfABookShowsItsDiamondsThenRecommendsTheNextBook()
+	// the last chapter of the first book, read up to the diamonds it grants
+	void ReadTheLastChapterToItsDiamonds(Action atTheChoice)
 	{
 		LoginWith(u => { u.ReadChapters.UnionWith(new[] { 101, 102 }); u.Tutorials.Add((int)Network.TutorialType.Select); });
 		StartChapter(1, 103);
 		Advance(() => Find<Adv.Select.Image.SelectItem>() != null);
+		atTheChoice();
 		Tap("SceneAdv/ui_root/viewImageChoiceButtonPrefab(Clone)/ChoiceButton/2/Button_Anchor_1/listItemImagePrefab(Clone)/Toggle");
 		Tap("SceneAdv/ui_root/viewImageChoiceButtonPrefab(Clone)/Button_Normal");
 		Advance(() => Find<Adv.Select.Feeling.SelectItem>() != null);
 		Tap("SceneAdv/ui_root/viewFeelingChoiceButtonPrefab(Clone)/2/Button_Anchor_1/listItemFeelingButtonPrefab(Clone)/Button");
 
 		Advance(() => Find<Adv.Modal.GiveDiamond>() != null);
+	}
+
+	[Fact]
+	public void TheLastChapterOfABookShowsItsDiamondsThenRecommendsTheNextBook()
+	{
+		ReadTheLastChapterToItsDiamonds(() => { });
 		Assert.True(Shown("Thank you for reading The Sample Book, chapter 3!") && Shown("x3"));
 		Tap("SceneAdv/ui_root/modalGiveDiamondPrefab(Clone)/Button_OK");
 		Assert.True(Engine.Run(() => Find<Adv.Modal.EndChapter>() != null, 10f));
@@ -75,5 +82,16 @@ public class ReaderModalTests : ServerTest
 		Tap("SceneAdv/ui_root/modalNextRecommendPrefab(Clone)/Button_Next");
 		Assert.True(Engine.Run(() => Shown("A new season."), 60f));
 		lock (Server.State.Sync) Assert.Contains(201, user.StartedChapters);
+	}
+
+	[Fact]
+	public void DiamondsAtTheEndOfABookWithTheMetaDataCacheEmptyStillShowTheirModalsThenHome()
+	{
+		ReadTheLastChapterToItsDiamonds(Network.InGamePollingManager.ClearCache);   // the home and meta caches emptied, as SceneRoot empties them
+		Assert.True(Engine.Run(() => Shown("x3"), 5f));
+		Tap("SceneAdv/ui_root/modalGiveDiamondPrefab(Clone)/Button_OK");
+		Assert.True(Engine.Run(() => Find<Adv.Modal.EndChapter>() != null, 10f));
+		Tap("SceneAdv/ui_root/modalEndChapterPrefab(Clone)/Button_Continue");
+		Assert.True(Engine.Run(() => Engine.CurrentScene == "SceneHome" && !SceneManager.IsLoading, 60f));
 	}
 }

@@ -194,6 +194,18 @@ public class ReaderPartsTests : ServerTest
 	}
 
 	[Fact]
+	public void AnImageChoiceWhoseDecideButtonHasNoClickTweenStillFollowsItsBranch()
+	{
+		LoginWith(5);
+		StartChapter(1, 103);
+		Advance(() => Shown("Where to?"));
+		Find<Adv.Select.Image.SelectView>().buttonNormal.tweenClicked = null;   // a decide button made without the click tween
+
+		PickImage(i => i.Data.cmd.Text == "Leave");
+		Read("You chose: Leave.");
+	}
+
+	[Fact]
 	public void AnSnsSceneShowsItsBubblesAndReplaysThemAfterQuittingAndStartingAgain()
 	{
 		LoginWith(5);

@@ -140,6 +140,17 @@ public class ReaderTests : ServerTest
 	}
 
 	[Fact]
+	public void ACharacterAtTheCentreStandsInTheMiddleOfTheScreen()
+	{
+		StartScript(
+			"chara_pos||1|3",                           // Center, on a background without left or right places
+			"text||1|0|Alice|I stand in the middle.|true|0");
+
+		Assert.True(Engine.Run(() => Shown("I stand in the middle."), 30f));
+		Assert.Equal(0f, Main().charaFrames["1"].transform.localPosition.x);
+	}
+
+	[Fact]
 	public void NamesAreReplacedAndTheKeptRangesFollowTheOutput()
 	{
 		var names = new Adv.Data.Book.Name();

@@ -172,6 +172,7 @@ namespace Adv
 			while (true) {
 				if (bFinishLoopRequest) {
 					bFinishLoopRequest = false;
+					IsDownloading = false;
 					yield break;
 				}
 				

@@ -882,8 +882,10 @@ namespace Adv
 			if (DiaParam.TotalDia > dia && scene.modalGiveDiamondPrefab != null)
 			{
 				var meta = InGamePollingManager.BookMetaChache;
+				InfoGetMetaData.Book book = meta != null ? meta.GetBook(bookId) : null;
+				InfoGetMetaData.Chapter chapter = meta != null ? meta.GetChapter(chapterId) : null;
 				var give = Instantiate<Modal.GiveDiamond>(scene.modalGiveDiamondPrefab, scene.transUiRoot);
-				give.Init(meta.GetBook(bookId).name, meta.GetChapter(chapterId).order, (int)(DiaParam.TotalDia - dia));
+				give.Init(book != null ? book.name : string.Empty, chapter != null ? chapter.order : 0, (int)(DiaParam.TotalDia - dia));
 				yield return new WaitWhile(() => give != null);
 			}
 

@@ -142,6 +142,9 @@ namespace Adv
 				{
 				case "sel_condition":
 				case "sel_chara":
+				case "if":
+				case "else":
+				case "endif":
 					yield break;
 				}
 

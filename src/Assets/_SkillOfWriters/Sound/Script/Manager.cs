@@ -176,7 +176,10 @@ namespace Sound
 					
 					// フェードアウト
 					if (prevBgm != null)
-					{ twPrev = TweenAudioVolume.Begin(prevBgm, fadeTime, 0f); }
+					{
+						twPrev = TweenAudioVolume.Begin(prevBgm, fadeTime, 0f);
+						EventDelegate.Add(twPrev.onFinished, () => GameObject.Destroy(prevBgm.gameObject), true);
+					}
 					// フェードイン
 					if (currentBgm != null && clip != null)
 					{

@@ -82,7 +82,7 @@ namespace Sound
 		
 		public void Stop()
 		{
-			if (IsPlaying && audioSource != null)
+			if (audioSource != null)
 			{ audioSource.Stop(); }
 		}
 		

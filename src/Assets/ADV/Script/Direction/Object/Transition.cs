@@ -67,7 +67,7 @@ namespace Adv.Direction.Object
 				ScreenFilter.Texture.mainTexture = texture;
 			}
 
-			tween = TweenFunc.Begin (gameObject, 2.0f, OnUpdate);
+			tween = TweenFunc.Begin (gameObject, time > 0.0f ? time : 2.0f, OnUpdate);
 		}
 
 		#endregion

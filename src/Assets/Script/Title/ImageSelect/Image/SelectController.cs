@@ -114,7 +114,7 @@ namespace Adv.Select.Image
 
             yield return main.DecideSelect();
 
-            yield return new WaitWhile( () => { return !bFinishedClickTween;});
+            yield return new WaitWhile( () => { return !bFinishedClickTween && currentSelectButton.tweenClicked != null;});
         }
 
         void SetDecideButtonColliderEnabled( bool f)

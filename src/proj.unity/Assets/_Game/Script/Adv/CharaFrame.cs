@@ -136,6 +136,7 @@ namespace Adv
 
 			switch (pos)
 			{
+				case Adv.Character.DisplayPos.Center:
 				case Adv.Character.DisplayPos.CenterRight:
 				case Adv.Character.DisplayPos.CenterLeft:
 					width = 0.0f;

@@ -157,7 +157,7 @@ namespace Adv.Select.Text
 		/// <param name="main">Main.</param>
 		protected void SetFontColor(SelectData data, Main main)
 		{
-			if (main.skinParameter == null) return;
+			if (main.skinParameter == null || data == null) return;
 			bool isPurchase = data.IsPurchase;
 			Adv.Data.Chapter.DispParameter dispParameter = main.chapterDataManager.ParameterData;
 			int index = -1;
