@@ -388,7 +388,7 @@ namespace Home.Controller
 
             // スケール調整
             newObj.transform.localScale = Vector3.one;
-            newObj.name = no.ToString();
+            newObj.name = no.ToString("D2"); // SortAlphabetically で並ぶので桁を揃える
 
             // Viewを持ってくる
             UIDragScrollView[] rockView = newObj.GetComponentsInChildren<UIDragScrollView>();
@@ -397,7 +397,7 @@ namespace Home.Controller
             rockView[1].scrollView = mScrollView;
 
             // Viewを持ってくる
-            if(Network.InGamePollingManager.HomeDataChache.book_list.banner.Length <= 1)
+            if(Network.InGamePollingManager.HomeDataChache.book_list.banner.Count(a => a != null) <= 1)
             {
                 rockView[1].enabled = false;
             }

@@ -87,6 +87,29 @@ public class HomeTests : ServerTest
 	}
 
 	[Fact]
+	public void WithoutAnOtherShelfTheGenresAreStillLaidOutForTheScreen()
+	{
+		lock (Server.State.Sync)
+		{
+			Server.State.Catalogue.home.other.Clear();
+			Server.State.Catalogue.home.enquete.Clear();
+			Server.State.Catalogue.home.sns.Clear();
+			Server.State.Catalogue.server_status.Add(new GameServer.IdValue { id = (int)Network.ServerStatusType.ScrollType, value = 0 });   // rows of books, placed by the screen's width
+		}
+		try
+		{
+			EnterHome();
+			Assert.Null(Find<OtherGenreItem>());
+			var x = At(Shelf + "GenreItem_1/set/Anchor/Table/Grid_ListItem_Book").localPosition.x;
+			Assert.True(x == 95f || x == -26f, "the genre's row was left at " + x);
+		}
+		finally
+		{
+			SystemConfigs.Setup(new Network.Api.SystemGetServerStatus.ResponseData { status = { list = new[] { new Network.Api.SystemGetServerStatus.List { id = (int)Network.ServerStatusType.ScrollType, value = 1 } } } });   // the setting outlives the test
+		}
+	}
+
+	[Fact]
 	public void TheBannerCarouselTurnsEveryFiveSeconds()
 	{
 		EnterHome();
@@ -101,7 +124,7 @@ public class HomeTests : ServerTest
 	public void TappingABannerOpensItsBook()
 	{
 		EnterHome();
-		Tap(Banner + "Grid_ListItem_HomeBanner/0/Banner/Button_Banner");
+		Tap(Banner + "Grid_ListItem_HomeBanner/00/Banner/Button_Banner");
 		Wait(() => Find<Home.Modal.ChapterStartModal>() != null && Find<Home.Modal.ChapterStartModal>().IsOpen);
 	}
 
@@ -114,7 +137,7 @@ public class HomeTests : ServerTest
 		Assert.False(Active(Main + "ScrollView_Home"));
 		Assert.True(Active(Main + "ScrollView_MyBookshelf"));
 		// its banners are set up as Home's: as wide as the screen
-		Wait(() => At(Main + "ScrollView_MyBookshelf/Table/00_Banner/Grid_ListItem_HomeBanner/0/Banner/Button_Banner").GetComponent<UITexture>().width == (int)UI.Root.Current.GetActualScreenSize().x);
+		Wait(() => At(Main + "ScrollView_MyBookshelf/Table/00_Banner/Grid_ListItem_HomeBanner/00/Banner/Button_Banner").GetComponent<UITexture>().width == (int)UI.Root.Current.GetActualScreenSize().x);
 		Tap(Footer + "Button_Setting");
 		Wait(() => Of<Home.Setting.SettingMain>().IsOpen);
 		Tap(Footer + "Button_Help");
@@ -141,6 +164,17 @@ public class HomeTests : ServerTest
 		Wait(() => ServerUser(userId).Bookshelf.Contains(3) && title("00_Favorite/00_ANCHOR") != null);
 		UICamera.Notify(button, "OnClick", null);
 		Wait(() => !ServerUser(userId).Bookshelf.Contains(3) && title("00_Favorite/00_ANCHOR") == null);
+	}
+
+	[Fact]
+	public void HomeDataWithoutAShelfListStillShowsMyShelfsRecommendations()
+	{
+		EnterHome();
+		Network.InGamePollingManager.HomeDataChache.book_list.my_bookshelf = null;   // as home data that came without the list
+		Tap(Footer + "Button_MyBookshelf");
+		Wait(() => Label(Header + "Anchor/Label_HeaderTitle") == "My shelf" && Find<MyBookshelfViewController>().IsReady());
+		Wait(() => At(Main + "ScrollView_MyBookshelf/ScrollView_MyBookshelf/Table/02_Table/01_RecommendArea/Grid_ListItem_Book")
+			.GetComponentsInChildren<UILabel>().Any(l => l.text == "Mystery Manor"));
 	}
 
 	[Fact]

@@ -35,6 +35,8 @@ public class ModalTests : ServerTest
 		SgpPlugin.AuthCode = user.AuthCode;
 		SgpPlugin.TermId = user.TermId;
 		global::Home.SaveData.Home.Manager.SetOpenQuestModalLastTime(string.Empty);   // the list's rate limit is kept in a static
+		global::Home.SaveData.Book.Manager.SetOpenPrevWarning(2, false);   // so is the sequel's warning once shown, and its file outlives the test
+		global::Home.SaveData.Book.Manager.Save();
 		Player.Program.Start();
 		Wait(() => InScene("SceneHome"));
 		if (!closeQuests) return;
@@ -131,6 +133,19 @@ public class ModalTests : ServerTest
 		Assert.True(global::Home.SaveData.Book.Manager.GetOpenPrevWarning(2));
 		Assert.Empty(ServerUser(user.Id).StartedChapters);
 		Assert.Equal("SceneHome", Engine.CurrentScene);
+	}
+
+	[Fact]
+	public void SwitchingFromAFreshSequelToTheFirstVolumeBeingReadOffersItsRestart()
+	{
+		Home(u => { u.OpenedChapters.Add(101); u.StartedChapters.Add(101); });
+		var modal = OpenBook(2);
+		Assert.False(Active(modal, "Modal/Button_Restart"));   // nothing of the sequel read yet
+		Tap(modal, "Modal/Button_Play");
+		Tap(Await(Dialog), "Button_Text_L");
+		Wait(() => Dialog() == null);
+		Assert.True(Active(modal, "Modal/Button_Resume"));
+		Assert.True(Active(modal, "Modal/Button_Restart"));
 	}
 
 	[Fact]

@@ -188,9 +188,10 @@ namespace Home.Controller
 
 			//	その他ジャンル設定
 			//other,enquate,snsが空かどうかチェック
-			var others   = Network.InGamePollingManager.HomeDataChache.book_list.other;
-			var enquates = Network.InGamePollingManager.HomeDataChache.book_list.enquete;
-			var snses    = Network.InGamePollingManager.HomeDataChache.book_list.sns;
+			var bookList = (Network.InGamePollingManager.HomeDataChache != null) ? Network.InGamePollingManager.HomeDataChache.book_list : null;
+			var others   = (bookList != null) ? bookList.other   : null;
+			var enquates = (bookList != null) ? bookList.enquete : null;
+			var snses    = (bookList != null) ? bookList.sns     : null;
 			if ((others   != null && others.Length   > 0) || 
 				(enquates != null && enquates.Length > 0) || 
 				(snses    != null && snses.Length    > 0))
@@ -200,12 +201,7 @@ namespace Home.Controller
 			}
 
 			//	その他ジャンルが準備できてるか
-			if(mOtherGenreObj == null)
-			{
-				yield break;
-			}
-
-			while(true)
+			while(mOtherGenreObj != null)
 			{
 				bool is_ready = mOtherGenreObj.IsReady();
 				if(is_ready == true)

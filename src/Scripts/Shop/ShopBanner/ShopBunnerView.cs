@@ -102,7 +102,7 @@ namespace Shop
 				}
 			}
 
-			Vector3 changePos = new Vector3(mWrapContent.transform.position.x, pos_Y , mWrapContent.transform.position.z);
+			Vector3 changePos = new Vector3(mWrapContent.transform.localPosition.x, pos_Y , mWrapContent.transform.localPosition.z);
 			mWrapContent.transform.localPosition = changePos;
 			mCenterOnChild.nextPageThreshold = 1f;
 
@@ -274,7 +274,7 @@ namespace Shop
 			objBunner.AddComponent<ShopBunner>();
 			objBunner.transform.localScale = Vector3.one;
 
-			objBunner.transform.name = no.ToString();
+			objBunner.transform.name = no.ToString("D2");	// SortAlphabetically で並ぶので桁を揃える
 
 			ShopBunner script = objBunner.GetComponent<ShopBunner>();
 			script.InitTimer = InitializeTimer;

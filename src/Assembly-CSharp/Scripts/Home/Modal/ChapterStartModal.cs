@@ -453,6 +453,9 @@ namespace Home.Modal {
 			if (current_chapter != null && current_chapter.order == 1 && !SceneAdv.IsExistChapterData(current_chapter.id) && !current_chapter.IsReading()) {
 				SetRestartBtnActive(false);
 			}
+			else {
+				SetRestartBtnActive(true);
+			}
 
 			if (_bookData.trophy != null) {
 				bool trophyEnabled = (_bookData.trophy.Length > 0) ? true : false; 
@@ -846,6 +849,7 @@ namespace Home.Modal {
 							mBoostTimeLbl.text = string.Format(mBoostTermText, rDay, rHour, rMin, rSec);
 						}
 						else {
+							mBoostTermText = string.Empty;
 							mBoostTimeLbl.text = string.Empty;
 						}
 					}
@@ -998,7 +1002,7 @@ namespace Home.Modal {
 
 		private void RegistMyBookshelf()
 		{
-			Network.Api.InfoGetHomeData.MyBookshelf myBook = Network.InGamePollingManager.HomeDataChache.book_list.my_bookshelf.FirstOrDefault<Network.Api.InfoGetHomeData.MyBookshelf>(shelf => shelf.Compare(_bookData.id));
+			Network.Api.InfoGetHomeData.MyBookshelf myBook = (Network.InGamePollingManager.HomeDataChache.book_list.my_bookshelf == null) ? null : Network.InGamePollingManager.HomeDataChache.book_list.my_bookshelf.FirstOrDefault<Network.Api.InfoGetHomeData.MyBookshelf>(shelf => shelf.Compare(_bookData.id));
 			if (myBook == null)
 			{
 				Network.InGamePollingManager.HomeDataChache.book_list.AppendMyBookshelf(_bookData.id);

@@ -154,6 +154,8 @@ namespace Home.Modal
             UIBase.SetButtonSE(mFadeButton, 0);
             SetTitle(BookId);
 
+            // 一覧の中で前の画面のチャプターが何番目か（トロフィーのないチャプターは一覧に出ない）
+            int listNo = 1;
             if (Network.InGamePollingManager.HomeDataChache != null)
             {
                 var allTrophies = Network.InGamePollingManager.HomeDataChache.GetTrophyDictionaryFromChapter(BookId);
@@ -161,6 +163,7 @@ namespace Home.Modal
                 foreach (var chapterNo in allTrophies.Keys)
                 {
                     if (allTrophies[chapterNo].Length <= 0) continue;
+                    if (chapterNo < ChapterOrder) listNo++;
 
                     TrophyChapterNumber chapterObj =
                         BehaviourBase.Instantiate<TrophyChapterNumber>(
@@ -189,7 +192,7 @@ namespace Home.Modal
 
             mTable.Reposition();
 
-            MoveTargetTrophyPosition(ChapterOrder);
+            MoveTargetTrophyPosition(listNo);
         }
 
         /// <summary>
@@ -304,7 +307,7 @@ namespace Home.Modal
         }
 
         /// <summary>
-        /// 指定したチャプター番号の箇所に移動する
+        /// 一覧の指定した番目（1から）のチャプターの箇所に移動する
         /// </summary>
         private void MoveTargetTrophyPosition(int chapterNo)
         {

@@ -221,7 +221,7 @@ namespace Home.Modal {
         private IEnumerator OpenOfficialFaceBook()
         {
             PushedBtnAnimation(mFacebookBtnOnObj);
-            string url = InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(Network.SnsId.Facebook);
+            string url = (InGamePollingManager.HomeDataChache != null && InGamePollingManager.HomeDataChache.book_list != null) ? InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(Network.SnsId.Facebook) : string.Empty;
             BOKApp.OpenURLWithApp(url);
             yield return new WaitForSeconds(1f);
             PushedBtnReverseAnimation(mFacebookBtnOnObj);
@@ -238,7 +238,7 @@ namespace Home.Modal {
         private IEnumerator OpenOfficialTwitter()
         {
             PushedBtnAnimation(mTwitterBtnOnObj);
-            string url = InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(Network.SnsId.Twitter);
+            string url = (InGamePollingManager.HomeDataChache != null && InGamePollingManager.HomeDataChache.book_list != null) ? InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(Network.SnsId.Twitter) : string.Empty;
             BOKApp.OpenURLWithApp(url);
             yield return new WaitForSeconds(1f);
             PushedBtnReverseAnimation(mTwitterBtnOnObj);
@@ -255,7 +255,7 @@ namespace Home.Modal {
         private IEnumerator OpenOfficialInstagram()
         {
             PushedBtnAnimation(mInstagramBtnOnObj);
-            string url = InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(Network.SnsId.Instagram);
+            string url = (InGamePollingManager.HomeDataChache != null && InGamePollingManager.HomeDataChache.book_list != null) ? InGamePollingManager.HomeDataChache.book_list.GetSnsUrl(Network.SnsId.Instagram) : string.Empty;
             BOKApp.OpenURLWithApp(url);
             yield return new WaitForSeconds(1f);
             PushedBtnReverseAnimation(mInstagramBtnOnObj);

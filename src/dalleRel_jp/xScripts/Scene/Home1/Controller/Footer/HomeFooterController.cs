@@ -84,6 +84,8 @@ public class HomeFooterController : UIBase
 	{
 		base.OnDestroy();
 		
+		if(_instance != this) { return; }	//今のフッターの登録は消さない
+		
 		HomeButton_Event		= null;
 		BookshelfButton_Event	= null;
 		HelpButton_Event		= null;

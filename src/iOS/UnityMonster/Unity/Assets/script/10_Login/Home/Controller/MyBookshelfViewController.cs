@@ -155,7 +155,7 @@ namespace Home.Controller
             }
 
             //bookshelfsから表示中のprを引いて表示
-            IEnumerable<InfoGetHomeData.MyBookshelf> bookshelfs = InGamePollingManager.HomeDataChache.book_list.my_bookshelf.Where(_ => { return prs == null || !prs.Any(pr => pr != null && pr.id == _.id); });
+            IEnumerable<InfoGetHomeData.MyBookshelf> bookshelfs = (InGamePollingManager.HomeDataChache.book_list.my_bookshelf == null) ? null : InGamePollingManager.HomeDataChache.book_list.my_bookshelf.Where(_ => { return prs == null || !prs.Any(pr => pr != null && pr.id == _.id); });
 
             if (bookshelfs != null)
             {
