@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable
 		Application.persistentDataPath = Path.Combine(DataFolder, "persistent");
 		Application.temporaryCachePath = Path.Combine(DataFolder, "cache");
 		UserData.Language = Network.LanguageId.English;	// UserData lives as long as the process: each test's device starts in English
+		Home.SceneHome.Option = new Home.SceneHome.SceneOption();	// so does the view Home opens on (My shelf after a test that left it there)
 	}
 
 	public virtual void Dispose()
