@@ -77,9 +77,12 @@ namespace Player
 					var target = Find(at);
 					var input = target?.GetComponentInChildren<UIInput>();
 					var dropdown = target?.GetComponent<UnityEngine.UI.Dropdown>();
-					var option = dropdown != null ? dropdown.options.FindIndex(o => o.text == text) : -1;
-					if (dropdown != null && option < 0) Console.WriteLine("no option " + text + " in " + at);
-					else if (dropdown != null) dropdown.value = option;	// a uGUI drop-down: picks the option of that text
+					if (dropdown != null)	// a uGUI drop-down: picks the option of that text
+					{
+						var option = dropdown.options.FindIndex(o => o.text == text);
+						if (option < 0) Console.WriteLine("no option " + text + " in " + at);
+						else dropdown.value = option;
+					}
 					else if (input == null) Console.WriteLine("no active input " + at);
 					else if (words[0] == "type") { input.isSelected = true; input.value = text; }
 					else { input.Submit(); input.isSelected = false; }	// the keyboard's return: submit, then the keyboard closes
