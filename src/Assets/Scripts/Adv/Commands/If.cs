@@ -10,7 +10,7 @@ namespace Adv
 		{
 			private string		name;
 			private IfCondition	cond;
-			private int			num;
+			private int			compareValue;
 			private int			condId;
 
 			public If()
@@ -22,7 +22,7 @@ namespace Adv
 			{
 				name = ArgNext(cmd, string.Empty);
 				cond = (IfCondition)ArgNextInt(cmd, 0);
-				num = ArgNextInt(cmd, 0);
+				compareValue = ArgNextInt(cmd, 0);
 				condId = cmd.jumpId;
 
 				bool	is_pass = false;
@@ -32,19 +32,19 @@ namespace Adv
 					is_pass = val != 0;
 					break;
 				case IfCondition.Equal:
-					is_pass = val == num;
+					is_pass = val == compareValue;
 					break;
 				case IfCondition.Greater:
-					is_pass = val > num;
+					is_pass = val > compareValue;
 					break;
 				case IfCondition.Less:
-					is_pass = val < num;
+					is_pass = val < compareValue;
 					break;
 				case IfCondition.GEQ:
-					is_pass = val >= num;
+					is_pass = val >= compareValue;
 					break;
 				case IfCondition.LEQ:
-					is_pass = val <= num;
+					is_pass = val <= compareValue;
 					break;
 				}
 
@@ -72,11 +72,11 @@ namespace Adv
 
 				string	code2 = code;
 				if (name.StartsWith("I")) {
-					int	career = 0;
-					if (!int.TryParse(code, out career)) {
+					int	itemId = 0;
+					if (!int.TryParse(code, out itemId)) {
 						return 0;
 					}
-					switch (career) {
+					switch (itemId) {
 					case 1:	return (int)KeyParam.TotalKey;
 					case 2:	return (int)DiaParam.TotalDia;
 					default:
