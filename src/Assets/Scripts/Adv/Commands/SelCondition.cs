@@ -9,7 +9,7 @@ namespace Adv
 		public class SelCondition : Base
 		{
 			private string	name;		// パラメータ名
-			private int		num;		// パラメータが効果を発揮する値
+			private int		value;		// パラメータが効果を発揮する値
 
 			public SelCondition()
 				:base()
@@ -19,9 +19,9 @@ namespace Adv
 			public override void	SetCommand(Command cmd)
 			{
 				name = ArgNext(cmd, string.Empty);
-				num = ArgNextInt(cmd, 0);
+				value = ArgNextInt(cmd, 0);
 
-				main.AddSelectCondition(name, num);
+				main.AddSelectCondition(name, value);
 			}
 
 			public override IEnumerator		Exec()

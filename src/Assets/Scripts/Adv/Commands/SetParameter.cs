@@ -24,14 +24,14 @@ namespace Adv
 			{
 				name = ArgNext(cmd, string.Empty);
 				if (argIndex < cmd.args.Length) {
-					string	num = cmd.args[argIndex];
-					if (num.StartsWith("+")) {
+					string	valueText = cmd.args[argIndex];
+					if (valueText.StartsWith("+")) {
 						calcType = ParameterCalcType.Add;
-						int.TryParse(num.Remove(0, 1), out value);
+						int.TryParse(valueText.Remove(0, 1), out value);
 						++argIndex;
-					} else if (num.StartsWith("-")) {
+					} else if (valueText.StartsWith("-")) {
 						calcType = ParameterCalcType.Sub;
-						int.TryParse(num, out value);
+						int.TryParse(valueText, out value);
 						++argIndex;
 					} else {
 						calcType = ParameterCalcType.Set;
