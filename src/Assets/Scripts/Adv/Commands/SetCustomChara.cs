@@ -9,7 +9,7 @@ namespace Adv
 		public class SetCustomChara : Base
 		{
 			private string	customCharaId;
-			private string	baseId;
+			private string	baseImageId;
 			private int		outfitId;
 			private int		hairId;
 
@@ -21,16 +21,16 @@ namespace Adv
 			public override void	SetCommand(Command cmd)
 			{
 				customCharaId = ArgNext(cmd, string.Empty);
-				baseId = ArgNext(cmd, string.Empty);
+				baseImageId = ArgNext(cmd, string.Empty);
 				outfitId = ArgNextInt(cmd, 0);
 				hairId = ArgNextInt(cmd, 0);
 
 				CustomCharacter.Data	charaData = main.bookDataManager.CustomCharaData.GetOrCreate(customCharaId);
 				int		charaId = 0;
-				int		biId = 0;
-				if (Adv.Character.Utility.BaseImageIdToCharaIdAndBaseId(baseId, out charaId, out biId)) {
+				int		baseId = 0;
+				if (Adv.Character.Utility.BaseImageIdToCharaIdAndBaseId(baseImageId, out charaId, out baseId)) {
 					charaData.CharaId = charaId;
-					charaData.BaseId = biId;
+					charaData.BaseId = baseId;
 					charaData.OutfitId = outfitId;
 					charaData.HairId = hairId;
 				}
