@@ -23,15 +23,15 @@ namespace Adv
 				order = Mathf.Clamp(ArgNextInt(cmd, 0), 1, 2);
 				// パラメータ名(ローカル：book_key_type)
 				parameterName = ArgNext(cmd, string.Empty);
-				string	_paramName;
-				_paramName	= parameterName.Substring(1);
+				string	code;
+				code	= parameterName.Substring(1);
 				DispParameter	paramData = main.chapterDataManager.ParameterData;
 				// 内部配列へのインデックスとはその順序-1である.
 				order -= 1;
 				// インデックスを取得
-				DispParameter.Data	paraData = paramData.Get(order);
-				if (paraData != null) {
-					paraData.code = _paramName;
+				DispParameter.Data	data = paramData.Get(order);
+				if (data != null) {
+					data.code = code;
 				}
 			}
 
