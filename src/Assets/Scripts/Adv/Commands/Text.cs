@@ -79,9 +79,9 @@ namespace Adv.Commands
                     switch (this.charaPos) {
                     case global::Adv.Character.DisplayPos.CenterLeft:
                         deltaToCenter = -5;
-                        Data.Chapter.Bg.CharaPos center = cdm.BgData.GetCharaPos(global::Adv.Character.DisplayPos.CenterRight);
-                        if (center.IsValid) {
-                            deltaToCenter = center.Pos;
+                        Data.Chapter.Bg.CharaPos centerRight = cdm.BgData.GetCharaPos(global::Adv.Character.DisplayPos.CenterRight);
+                        if (centerRight.IsValid) {
+                            deltaToCenter = centerRight.Pos;
                         }
                         break;
                     case global::Adv.Character.DisplayPos.CenterRight:
@@ -104,11 +104,11 @@ namespace Adv.Commands
                     if (!chara.IsIn) {
                         continue;
                     }
-                    var sameCharaData = cdm.CharacterData.Get(p.Key);
-                    if (charaData.Pos == sameCharaData.Pos) {
-                        sameCharaData.IsIn = false;
+                    var otherCharaData = cdm.CharacterData.Get(p.Key);
+                    if (charaData.Pos == otherCharaData.Pos) {
+                        otherCharaData.IsIn = false;
                     } else {
-                        sameCharaData.IsFocus = false;
+                        otherCharaData.IsFocus = false;
                     }
                 }
 
@@ -158,8 +158,8 @@ namespace Adv.Commands
                 {
                     continue;
                 }
-                var sameCharaData = cdm.CharacterData.Get(p.Key);
-                if (charaData.Pos == sameCharaData.Pos)
+                var otherCharaData = cdm.CharacterData.Get(p.Key);
+                if (charaData.Pos == otherCharaData.Pos)
                 {
                     chara.Out(false);
                 } else {
