@@ -8,9 +8,9 @@ namespace Adv.Commands
 	{
 		public override void SetCommand(Command cmd)
 		{
-			var cd = main.chapterDataManager.SelectData;
+			var selectData = main.chapterDataManager.SelectData;
 
-			Adv.Data.Chapter.Select.Data d = cd.GetOrCreate(cmd.choiceNumber);
+			Adv.Data.Chapter.Select.Data d = selectData.GetOrCreate(cmd.choiceNumber);
 			if (!d.IsAllSelected)
 			{
 				main.script.JumpByChoiceNumber(cmd.choiceNumber);
