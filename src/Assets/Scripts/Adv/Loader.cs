@@ -328,11 +328,11 @@ namespace Adv
 			}
 
 			Network.Api.InfoGetHomeData.Chapter nextChapter = null;
-			foreach(var i in book.chapter)
+			foreach(var chapter in book.chapter)
 			{
-				if(i.order > currentChapter.order && (nextChapter == null || nextChapter.order > i.order))
+				if(chapter.order > currentChapter.order && (nextChapter == null || nextChapter.order > chapter.order))
 				{
-					nextChapter = i;
+					nextChapter = chapter;
 				}
 				yield return null;
 			}
@@ -363,10 +363,10 @@ namespace Adv
 				yield break;
 			}
 
-			AssetData script = new AssetData () { type = AssetData.AssetType.AssetBundle, name = fileName };
-			AddQueue (script);
+			AssetData nextScript = new AssetData () { type = AssetData.AssetType.AssetBundle, name = fileName };
+			AddQueue (nextScript);
 			yield return new WaitWhile (() => {
-				return IsExistQueue (script);
+				return IsExistQueue (nextScript);
 			});
 		}
 		#endregion
