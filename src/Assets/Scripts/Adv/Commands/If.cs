@@ -70,7 +70,6 @@ namespace Adv
 					code = name.Substring(1);
 				}
 
-				string	code2 = code;
 				if (name.StartsWith("I")) {
 					int	itemId = 0;
 					if (!int.TryParse(code, out itemId)) {
@@ -86,9 +85,9 @@ namespace Adv
 				}
 
 				if (isGlobal) {
-					return main.globalDataManager.GetParameter(code2);
+					return main.globalDataManager.GetParameter(code);
 				} else {
-					return main.bookDataManager.GetParameter(code2);
+					return main.bookDataManager.GetParameter(code);
 				}
 			}
 		}
