@@ -76,8 +76,8 @@ namespace Adv
 						return 0;
 					}
 					switch (itemId) {
-					case 1:	return (int)KeyParam.TotalKey;
-					case 2:	return (int)DiaParam.TotalDia;
+					case (int)Network.ItemId.Key:	return (int)KeyParam.TotalKey;
+					case (int)Network.ItemId.Diamond:	return (int)DiaParam.TotalDia;
 					default:
 						break;
 					}

@@ -89,7 +89,7 @@ namespace Adv
 					text = string.Empty;
 				}
 				time = ArgNextInt(cmd, 0);
-				behaviour = (TimeSelectBehaviour)ArgNextInt(cmd, 2);
+				behaviour = (TimeSelectBehaviour)ArgNextInt(cmd, (int)TimeSelectBehaviour.Out);
 				choiceNumber = cmd.choiceNumber;
 				choiceWordNumber = cmd.choiceWordNumber;
 

@@ -20,7 +20,7 @@ namespace Adv
 			public override void	SetCommand(Command cmd)
 			{
 				// 表示順序
-				order = Mathf.Clamp(ArgNextInt(cmd, 0), 1, 2);
+				order = Mathf.Clamp(ArgNextInt(cmd, 0), 1, DispParameter.DataNum);
 				// パラメータ名(ローカル：book_key_type)
 				parameterName = ArgNext(cmd, string.Empty);
 				string	code;

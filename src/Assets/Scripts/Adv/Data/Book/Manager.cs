@@ -97,7 +97,7 @@ namespace Adv.Data.Book
                 if (p != null)
                 {
                     // APIを見て制限値を越えないように
-                    if(p.type == 2)
+                    if(p.type == (int)Network.ParameterType.Gauge)
                     {
                         // 制限値あり
                         if(value > p.max_varue)
