@@ -584,9 +584,9 @@ namespace Adv
 			chapterDataManager.SelectData.GetOrCreate(choiceNumber).IsNeedAllSelect = bAll;
 		}
 
-		public void AddSelectCondition(string name, int num)
+		public void AddSelectCondition(string name, int value)
 		{
-			currentSelect.AddCondition(name, num);
+			currentSelect.AddCondition(name, value);
 		}
 
 		public void AddCurrentSelect(Commands.ISelect cmd)
