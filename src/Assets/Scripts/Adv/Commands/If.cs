@@ -10,7 +10,7 @@ namespace Adv
 		{
 			private string		name;
 			private IfCondition	cond;
-			private int			num;
+			private int			compareValue;
 			private int			condId;
 
 			public If()
@@ -22,7 +22,7 @@ namespace Adv
 			{
 				name = ArgNext(cmd, string.Empty);
 				cond = (IfCondition)ArgNextInt(cmd, 0);
-				num = ArgNextInt(cmd, 0);
+				compareValue = ArgNextInt(cmd, 0);
 				condId = cmd.jumpId;
 
 				bool	is_pass = false;
@@ -32,19 +32,19 @@ namespace Adv
 					is_pass = val != 0;
 					break;
 				case IfCondition.Equal:
-					is_pass = val == num;
+					is_pass = val == compareValue;
 					break;
 				case IfCondition.Greater:
-					is_pass = val > num;
+					is_pass = val > compareValue;
 					break;
 				case IfCondition.Less:
-					is_pass = val < num;
+					is_pass = val < compareValue;
 					break;
 				case IfCondition.GEQ:
-					is_pass = val >= num;
+					is_pass = val >= compareValue;
 					break;
 				case IfCondition.LEQ:
-					is_pass = val <= num;
+					is_pass = val <= compareValue;
 					break;
 				}
 
@@ -70,15 +70,14 @@ namespace Adv
 					code = name.Substring(1);
 				}
 
-				string	code2 = code;
 				if (name.StartsWith("I")) {
-					int	career = 0;
-					if (!int.TryParse(code, out career)) {
+					int	itemId = 0;
+					if (!int.TryParse(code, out itemId)) {
 						return 0;
 					}
-					switch (career) {
-					case 1:	return (int)KeyParam.TotalKey;
-					case 2:	return (int)DiaParam.TotalDia;
+					switch (itemId) {
+					case (int)Network.ItemId.Key:	return (int)KeyParam.TotalKey;
+					case (int)Network.ItemId.Diamond:	return (int)DiaParam.TotalDia;
 					default:
 						break;
 					}
@@ -86,9 +85,9 @@ namespace Adv
 				}
 
 				if (isGlobal) {
-					return main.globalDataManager.GetParameter(code2);
+					return main.globalDataManager.GetParameter(code);
 				} else {
-					return main.bookDataManager.GetParameter(code2);
+					return main.bookDataManager.GetParameter(code);
 				}
 			}
 		}
