@@ -83,8 +83,8 @@ namespace Sound
 		{ Instance._StopSE(id); }
 		public static void StopAllSE()
 		{
-			int[] dest = Instance.loopSes.Select((a) => a.Id).ToArray();
-			foreach (var id in dest)
+			int[] ids = Instance.loopSes.Select((a) => a.Id).ToArray();
+			foreach (var id in ids)
 			{ Instance._StopSE(id); }
 		}
 		
@@ -317,19 +317,19 @@ namespace Sound
 			
 			public static TweenAudioVolume Begin(SoundObject so, float duration, float volume)
 			{
-				var tap = Begin<TweenAudioVolume>(so.gameObject, duration);
+				var tween = Begin<TweenAudioVolume>(so.gameObject, duration);
 				
-				tap.soundObj = so;
-				tap.from = so.Volume;
-				tap.to = volume;
+				tween.soundObj = so;
+				tween.from = so.Volume;
+				tween.to = volume;
 				
 				if (duration <= 0f)
 				{
-					tap.Sample(1f, true);
-					tap.enabled = false;
+					tween.Sample(1f, true);
+					tween.enabled = false;
 				}
 				
-				return tap;
+				return tween;
 			}
 		}
 		
