@@ -7,31 +7,31 @@ namespace Adv.Select.Text
   public class SelectController
   {
     protected Main main;
-    protected SelectInfo selectData;
+    protected SelectInfo info;
     protected SelectView view;
 
     protected bool bClick;
 
     static readonly System.Predicate<SelectConditionData> predIsPurchase = (a) => { return a.IsPurchase;};
 
-    public virtual void Init(Main _main, SelectInfo _selectData, SelectView _view)
+    public virtual void Init(Main _main, SelectInfo _info, SelectView _view)
     {
       main = _main;
-      selectData = _selectData;
+      info = _info;
       view = _view;
 
       BehaviourBase.SetActive( view.transTimeLimit, false);
 
       bool bPaid = false;
 
-      for( int i = 0; i < selectData.Datas.Count; i++)
+      for( int i = 0; i < info.Datas.Count; i++)
       {
         if( i >= view.items.Length)
         {
           break;
         }
 
-        var data = selectData.Datas[i];
+        var data = info.Datas[i];
         if( data == null || data.cmd == null)
         {
           continue;
@@ -59,13 +59,13 @@ namespace Adv.Select.Text
         var item = view.items[i];
         if( item != null)
         {
-          item.Init( selectData.Type, i, data, main);
+          item.Init( info.Type, i, data, main);
           item.OnClick = OnClickItem;
         }
       }
       
       // 余ってる部分を隠しておく
-      for( int i = selectData.Datas.Count; i < view.items.Length; i++)
+      for( int i = info.Datas.Count; i < view.items.Length; i++)
       {
         BehaviourBase.SetActive( view.items[i], false);
       }
@@ -81,12 +81,12 @@ namespace Adv.Select.Text
         }
       }
 
-      selectData.SelectedIndex = -1;
+      info.SelectedIndex = -1;
     }
     
     public virtual IEnumerator Start()
     {
-      if( selectData == null || view == null)
+      if( info == null || view == null)
       {
           yield break;
       }
@@ -94,11 +94,11 @@ namespace Adv.Select.Text
 
       yield return new WaitWhile( () => { return !bClick;});
 
-      if( 0 <= selectData.SelectedIndex && selectData.SelectedIndex < view.items.Length)
+      if( 0 <= info.SelectedIndex && info.SelectedIndex < view.items.Length)
       {
         yield return main.DecideSelect();
 
-        SelectItem item = view.items[selectData.SelectedIndex];
+        SelectItem item = view.items[info.SelectedIndex];
         if( item != null)
         {
           yield return new WaitWhile( () => { return !item.IsFinishedTween;});
@@ -144,7 +144,7 @@ namespace Adv.Select.Text
                   {
                     item.PlayClickedAnimation();
                     bClick = true;
-                    selectData.SelectedIndex = index;
+                    info.SelectedIndex = index;
                   }
                   else
                   {
@@ -167,7 +167,7 @@ namespace Adv.Select.Text
       }
 
       bClick = true;
-      selectData.SelectedIndex = index;
+      info.SelectedIndex = index;
     }
 
     protected void SetButtonColliderEnable( bool flag)

@@ -18,11 +18,11 @@ namespace Adv.Select.Time
 		/// 初期化.
 		/// </summary>
 		/// <param name="_main">メインクラス.</param>
-		/// <param name="selectData">セレクトデータ.</param>
+		/// <param name="_info">セレクトデータ.</param>
 		/// <param name="_view">ビュー.</param>
-		public override void Init(Main _main, SelectInfo _selectData, Text.SelectView _view)
+		public override void Init(Main _main, SelectInfo _info, Text.SelectView _view)
 		{
-			base.Init(_main, _selectData, _view);
+			base.Init(_main, _info, _view);
 			//	タイマー用のロジック
 			BehaviourBase.SetActive(this.view.transTimeLimit, true);
 		}
@@ -32,7 +32,7 @@ namespace Adv.Select.Time
 		/// </summary>
 		public override IEnumerator Start()
 		{
-			if (this.selectData == null || this.view == null)
+			if (this.info == null || this.view == null)
 				yield break;
 
 			yield return this.WaitInTween();
@@ -65,7 +65,7 @@ namespace Adv.Select.Time
 							{
 								this.bPause = false;
 								this.bClick = true;
-								this.selectData.SelectedIndex = index;
+								this.info.SelectedIndex = index;
 								foreach (var i in this.view.items)
 								{
 									if (i.Data != null)
@@ -92,7 +92,7 @@ namespace Adv.Select.Time
 			}
 			this.bPause = false;
 			this.bClick = true;
-			this.selectData.SelectedIndex = index;
+			this.info.SelectedIndex = index;
 			foreach (var i in this.view.items)
 			{
 				if (i.Data != null)
@@ -106,7 +106,7 @@ namespace Adv.Select.Time
 		IEnumerator StartTimer()
 		{
 			UISlider slider = this.view.sliderTimer;
-			float left = this.selectData.LimitSeconds;
+			float left = this.info.LimitSeconds;
 			float time;
 			while (left > 0f)
 			{
@@ -117,7 +117,7 @@ namespace Adv.Select.Time
 				}
 				if (slider != null)
 				{
-					slider.value = left / this.selectData.LimitSeconds;
+					slider.value = left / this.info.LimitSeconds;
 				}
 				yield return null;
 
@@ -127,7 +127,7 @@ namespace Adv.Select.Time
 				}
 
 				left -= UnityEngine.Time.deltaTime;
-				time = this.selectData.LimitSeconds - left;
+				time = this.info.LimitSeconds - left;
 				foreach (Adv.Select.Text.SelectItem item in this.view.items)
 				{
 					if (item.Data == null)
@@ -149,37 +149,37 @@ namespace Adv.Select.Time
 
 			Sound.Manager.StopSE(9);
 			bClick = true;
-			this.selectData.SelectedIndex = -1;
-			for (int i = 0; i < this.selectData.Datas.Count; ++i)
+			this.info.SelectedIndex = -1;
+			for (int i = 0; i < this.info.Datas.Count; ++i)
 			{
-				var data = this.selectData.Datas[i];
+				var data = this.info.Datas[i];
 				if (data == null || !string.IsNullOrEmpty(data.cmd.Text))
 					continue;
 
-				SelectData ret = this.selectData.Datas.Find((a) => 
+				SelectData ret = this.info.Datas.Find((a) => 
 				{ 
 					return (a != data && a.cmd.Label == data.cmd.Label);
 				});
 				if (ret != null)
-					this.selectData.SelectedIndex = this.selectData.Datas.IndexOf(ret);
+					this.info.SelectedIndex = this.info.Datas.IndexOf(ret);
 				break;
 			}
 
-			if (this.selectData.SelectedIndex < 0)
+			if (this.info.SelectedIndex < 0)
 			{
-				List<SelectData> items = this.selectData.Datas.FindAll( (a) => 
+				List<SelectData> items = this.info.Datas.FindAll( (a) => 
 				{ 
 					return (!a.IsPurchase && !string.IsNullOrEmpty(a.cmd.Text));
 				});
 				if (items.Count > 0)
 				{
-					this.selectData.SelectedIndex = this.selectData.Datas.IndexOf(items[Random.Range(0, items.Count)]);
+					this.info.SelectedIndex = this.info.Datas.IndexOf(items[Random.Range(0, items.Count)]);
 				}
 			}
 
-			if (this.selectData.SelectedIndex >= 0 && this.selectData.SelectedIndex < this.view.items.Length)
+			if (this.info.SelectedIndex >= 0 && this.info.SelectedIndex < this.view.items.Length)
 			{
-				this.view.items[this.selectData.SelectedIndex].PlayClickedAnimation();
+				this.view.items[this.info.SelectedIndex].PlayClickedAnimation();
 			}
 
 			yield break;
