@@ -117,7 +117,7 @@ namespace Adv.Select.Image
             yield return new WaitWhile( () => { return !bFinishedClickTween && currentSelectButton.tweenClicked != null;});
         }
 
-        void SetDecideButtonColliderEnabled( bool f)
+        void SetDecideButtonColliderEnabled( bool enable)
         {
             SelectButton[] colBtns = new SelectButton[]{ view.buttonDiamond, view.buttonNormal};
             foreach( var colBtn in colBtns)
@@ -133,7 +133,7 @@ namespace Adv.Select.Image
                     continue;
                 }
 
-                col.enabled = f;
+                col.enabled = enable;
             }
         }
     
