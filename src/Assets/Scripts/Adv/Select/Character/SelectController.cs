@@ -42,7 +42,7 @@ namespace Adv.Select.Character
                 return;
             }
 
-            SelectData d = info.Datas[info.SelectedIndex];
+            SelectData data = info.Datas[info.SelectedIndex];
             int vid = 0;
 
             switch (info.Type)
@@ -52,35 +52,35 @@ namespace Adv.Select.Character
                     {
                         int chara_id = 0;
                         int base_id = 0;
-                        if (!Adv.Character.Utility.BaseImageIdToCharaIdAndBaseId(d.cmd.CharaBaseImageId, out chara_id, out base_id))
+                        if (!Adv.Character.Utility.BaseImageIdToCharaIdAndBaseId(data.cmd.CharaBaseImageId, out chara_id, out base_id))
                         {
                             return;
                         }
                         CustomCharaData.CharaId = chara_id;
                         CustomCharaData.BaseId = base_id;
-                        if (d.cmd.CharaHairId >= 0) CustomCharaData.HairId = d.cmd.CharaHairId;
-                        if (d.cmd.CharaOutfitId >= 0) CustomCharaData.OutfitId = d.cmd.CharaOutfitId;
+                        if (data.cmd.CharaHairId >= 0) CustomCharaData.HairId = data.cmd.CharaHairId;
+                        if (data.cmd.CharaOutfitId >= 0) CustomCharaData.OutfitId = data.cmd.CharaOutfitId;
                     }
                     break;
                 case SelectInfo.SelectType.CharaHair:
                     // IDとVIDを記録
-                    vid = CustomCharaData.GetHairId(d.cmd.CharaHairId);
-                    CustomCharaData.SaveHair(d.cmd.CommandId);
+                    vid = CustomCharaData.GetHairId(data.cmd.CharaHairId);
+                    CustomCharaData.SaveHair(data.cmd.CommandId);
                     CustomCharaData.HairId = vid;
                     break;
                 case SelectInfo.SelectType.CharaOutfit:
                     // IDとVIDを記録
-                    vid = CustomCharaData.GetOutfitId(d.cmd.CharaOutfitId);
-                    CustomCharaData.SaveOutfit(d.cmd.CommandId);
+                    vid = CustomCharaData.GetOutfitId(data.cmd.CharaOutfitId);
+                    CustomCharaData.SaveOutfit(data.cmd.CommandId);
                     CustomCharaData.OutfitId = vid;
                     break;
                 case SelectInfo.SelectType.CharaHairAndOutfit:
                     // IDとVIDを記録
-                    vid = CustomCharaData.GetHairId(d.cmd.CharaHairId);
-                    CustomCharaData.SaveHair(d.cmd.CommandId);
+                    vid = CustomCharaData.GetHairId(data.cmd.CharaHairId);
+                    CustomCharaData.SaveHair(data.cmd.CommandId);
                     CustomCharaData.HairId = vid;
-                    vid = CustomCharaData.GetOutfitId(d.cmd.CharaOutfitId);
-                    CustomCharaData.SaveOutfit(d.cmd.CommandId);
+                    vid = CustomCharaData.GetOutfitId(data.cmd.CharaOutfitId);
+                    CustomCharaData.SaveOutfit(data.cmd.CommandId);
                     CustomCharaData.OutfitId = vid;
                     break;
             }
