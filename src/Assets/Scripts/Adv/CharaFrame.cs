@@ -260,9 +260,9 @@ namespace Adv
 
 		public void SetFeeling(UnityEngine.GameObject prefab, Adv.Character.FeelingType type)
 		{
-			Adv.Character.FeelingEffect cs = BehaviourBase.Instantiate<Adv.Character.FeelingEffect>(prefab, transFeelingEffectAnchor);
-			if (cs == null) return;
-			cs.Set(type);
+			Adv.Character.FeelingEffect effect = BehaviourBase.Instantiate<Adv.Character.FeelingEffect>(prefab, transFeelingEffectAnchor);
+			if (effect == null) return;
+			effect.Set(type);
 		}
 
 		public const int FocusY = 4;

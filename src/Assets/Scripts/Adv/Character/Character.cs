@@ -111,12 +111,12 @@ namespace Adv.Character
 
 			if (!parts.ContainsKey(type))
 			{
-				GameObject obj = new GameObject(type.ToString(), typeof(CharacterPart));
-				CharacterPart part = obj.GetComponent<CharacterPart>();
-				obj.transform.parent = transform;
-				obj.transform.localPosition = Vector3.zero;
-				obj.transform.localScale = Vector3.one;
-				obj.layer = gameObject.layer;
+				GameObject go = new GameObject(type.ToString(), typeof(CharacterPart));
+				CharacterPart part = go.GetComponent<CharacterPart>();
+				go.transform.parent = transform;
+				go.transform.localPosition = Vector3.zero;
+				go.transform.localScale = Vector3.one;
+				go.layer = gameObject.layer;
 				parts[type] = part;
 
 				part.initialCharaPosition = initialPosition;

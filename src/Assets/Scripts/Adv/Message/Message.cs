@@ -283,17 +283,17 @@ namespace Adv.Message
 
 			if (Common.Loading.Manager.AdvEndCaptureReq)
 			{
-				var tmp = new RenderTexture(Screen.width, Screen.height, 16);
-				var cameras = Camera.allCamerasCount;
-				for (var i = 0; i < cameras; ++i)
+				var capture = new RenderTexture(Screen.width, Screen.height, 16);
+				var cameraCount = Camera.allCamerasCount;
+				for (var i = 0; i < cameraCount; ++i)
 				{
 					var camera = Camera.allCameras[i];
 					RenderTexture oldTexture = camera.targetTexture;
-					camera.targetTexture = tmp;
+					camera.targetTexture = capture;
 					camera.Render();
 					camera.targetTexture = oldTexture;
 				}
-				Common.Loading.Manager.AdvEndTexture = tmp;
+				Common.Loading.Manager.AdvEndTexture = capture;
 			}
 		}
 

@@ -182,12 +182,12 @@ namespace Adv
 				SetActive(spriteWindow, true);
 				if (widgetBlank != null)
 				{
-					float a = spriteWindow.transform.localPosition.y - spriteWindow.height;
-					float b = transIconRoot.localPosition.y - (textureIcon.height / 2);
+					float windowBottom = spriteWindow.transform.localPosition.y - spriteWindow.height;
+					float iconBottom = transIconRoot.localPosition.y - (textureIcon.height / 2);
 
 					float y = 0f;
 					int height = 0;
-					if (a < b)
+					if (windowBottom < iconBottom)
 					{
 						y = spriteWindow.transform.localPosition.y + 0;
 						height = spriteWindow.height;
