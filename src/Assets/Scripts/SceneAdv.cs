@@ -121,8 +121,8 @@ public class SceneAdv : SceneBase
 
     public static void ClearChapterData(string code)
     {
-        var bdm = new Adv.Data.Chapter.Manager();
-        bdm.DeleteFile(code);
+        var cdm = new Adv.Data.Chapter.Manager();
+        cdm.DeleteFile(code);
     }
 
     public static void ClearBookData(int bookId)
@@ -162,8 +162,8 @@ public class SceneAdv : SceneBase
             return false;
         }
 
-        var bdm = new Adv.Data.Chapter.Manager();
-        return bdm.Load(chapter.code);
+        var cdm = new Adv.Data.Chapter.Manager();
+        return cdm.Load(chapter.code);
     }
 
     IEnumerator Start()
@@ -342,17 +342,17 @@ public class SceneAdv : SceneBase
                 }
             }
 
-            string[] dats =
+            string[] maskNames =
             {
                 "adv_chara_frame_my_mask",
                 "adv_chara_frame_opponent_mask",
             };
 
-            Texture2D[] masks = new Texture2D[dats.Length];
+            Texture2D[] masks = new Texture2D[maskNames.Length];
 
-            for (int i = 0; i < dats.Length; i++)
+            for (int i = 0; i < maskNames.Length; i++)
             {
-                AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, dats[i]);
+                AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, maskNames[i]);
                 yield return Operation;
 
                 if (Operation.Error == 0)
@@ -456,10 +456,10 @@ public class SceneAdv : SceneBase
             return;
         }
 
-		UISprite[] us = prefab.GetComponentsInChildren<UISprite>(true);
-		for(int i = 0; i < us.Length; i ++)
+		UISprite[] sprites = prefab.GetComponentsInChildren<UISprite>(true);
+		for(int i = 0; i < sprites.Length; i ++)
 		{
-			UISprite sprite = us[i];
+			UISprite sprite = sprites[i];
 			if(sprite.atlas == null)
 			{
 				continue;
