@@ -233,10 +233,10 @@ public class SceneAdv : SceneBase
                     this.loader.AddQueue(script, true);
                     yield return new WaitWhile(() => { return this.loader.IsExistQueue(script); });
 
-                    AssetBundles.Operation Operation = Adv.Loader.LoadScript(chapter.code);
-                    yield return Operation;
+                    AssetBundles.Operation ope = Adv.Loader.LoadScript(chapter.code);
+                    yield return ope;
 
-                    Option.Script = Operation.GetAsset<ScriptData>();
+                    Option.Script = ope.GetAsset<ScriptData>();
                 }
             }
         }
@@ -249,12 +249,12 @@ public class SceneAdv : SceneBase
                 UIAtlas[] atlas = new UIAtlas[3];
                 for (int i = 0; i < atlas.Length; i++)
                 {
-                    AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, "Skin_" + (i + 1).ToString("D2") + "_Atlas");
-                    yield return Operation;
+                    AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, "Skin_" + (i + 1).ToString("D2") + "_Atlas");
+                    yield return ope;
 
-                    if(Operation.Error == 0)
+                    if(ope.Error == 0)
                     {
-                        GameObject go = Operation.GetAsset<GameObject>();
+                        GameObject go = ope.GetAsset<GameObject>();
                         if (go != null)
                         {
                             atlas[i] = go.GetComponent<UIAtlas>();
@@ -314,12 +314,12 @@ public class SceneAdv : SceneBase
 
                     for (int i = 0; i < files.Length; i++)
                     {
-                        AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, files[i]);
-                        yield return Operation;
+                        AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, files[i]);
+                        yield return ope;
 
-                        if (Operation.Error == 0)
+                        if (ope.Error == 0)
                         {
-                            textures[i] = Operation.GetAsset<Texture2D>();
+                            textures[i] = ope.GetAsset<Texture2D>();
                         }
                     }
 
@@ -328,12 +328,12 @@ public class SceneAdv : SceneBase
             }
 
             {
-                AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, "SkinParameter");
-                yield return Operation;
+                AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, "SkinParameter");
+                yield return ope;
 
-                if (Operation.Error == 0)
+                if (ope.Error == 0)
                 {
-                    skinParam = Operation.GetAsset<SkinParameter>();
+                    skinParam = ope.GetAsset<SkinParameter>();
                     if (viewParameterPrefab != null)
                     {
                         var parameter = viewParameterPrefab.GetComponent<Adv.Parameter.ViewController>();
@@ -352,12 +352,12 @@ public class SceneAdv : SceneBase
 
             for (int i = 0; i < maskNames.Length; i++)
             {
-                AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, maskNames[i]);
-                yield return Operation;
+                AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, maskNames[i]);
+                yield return ope;
 
-                if (Operation.Error == 0)
+                if (ope.Error == 0)
                 {
-                    Texture2D tex = Operation.GetAsset<Texture2D>();
+                    Texture2D tex = ope.GetAsset<Texture2D>();
                     if (tex != null)
                     {
                         masks[i] = tex;
