@@ -252,7 +252,7 @@ public class SceneAdv : SceneBase
                     AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, "Skin_" + (i + 1).ToString("D2") + "_Atlas");
                     yield return ope;
 
-                    if(ope.Error == 0)
+                    if(ope.Error == AssetBundleError.None)
                     {
                         GameObject go = ope.GetAsset<GameObject>();
                         if (go != null)
@@ -317,7 +317,7 @@ public class SceneAdv : SceneBase
                         AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, files[i]);
                         yield return ope;
 
-                        if (ope.Error == 0)
+                        if (ope.Error == AssetBundleError.None)
                         {
                             textures[i] = ope.GetAsset<Texture2D>();
                         }
@@ -331,7 +331,7 @@ public class SceneAdv : SceneBase
                 AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, "SkinParameter");
                 yield return ope;
 
-                if (ope.Error == 0)
+                if (ope.Error == AssetBundleError.None)
                 {
                     skinParam = ope.GetAsset<SkinParameter>();
                     if (viewParameterPrefab != null)
@@ -355,7 +355,7 @@ public class SceneAdv : SceneBase
                 AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, maskNames[i]);
                 yield return ope;
 
-                if (ope.Error == 0)
+                if (ope.Error == AssetBundleError.None)
                 {
                     Texture2D tex = ope.GetAsset<Texture2D>();
                     if (tex != null)
