@@ -334,9 +334,9 @@ namespace Sound
 		}
 		
 		public static void PlayTapSE()
-		{ Instance.StartCoroutine(Instance._PlaySE(1, false)); }
+		{ Instance.StartCoroutine(Instance._PlaySE((int)ButtonInfo.eType.tap, false)); }
 		public static void PlayDecideSE()
-		{ Instance.StartCoroutine(Instance._PlaySE(2, false)); }
+		{ Instance.StartCoroutine(Instance._PlaySE((int)ButtonInfo.eType.decide, false)); }
 		public static void PlayModalSE()
 		{
 			var removeList = new List<int>();

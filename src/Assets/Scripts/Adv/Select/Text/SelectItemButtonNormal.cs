@@ -74,7 +74,7 @@ namespace Adv.Select.Text
 			this.SetFontColor(data, _main);
 
 			SetButtonListener(this.button, OnClickSelect, false);
-			SetButtonSE(this.button, 2);
+			SetButtonSE(this.button, uiConfigParam.SE_ButtonTable.SelectOK);
 
 			if (this.animClicked != null)
 			{
