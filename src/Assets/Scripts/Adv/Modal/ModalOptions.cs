@@ -207,7 +207,7 @@ namespace Adv.Modal
 						Network.Api.UserSetConfig req = new Network.Api.UserSetConfig();
 						req.post_data.user_config = new Network.Api.UserSetConfig.UserConfig[1];
 						req.post_data.user_config[0] = new Network.Api.UserSetConfig.UserConfig() {
-							id = 3,
+							id = (int)Network.ConfigTypeId.PushFlag,
 							value = UserData.IsNotification ? 1 : 0
 						};
 						req.Send();
