@@ -334,7 +334,7 @@ namespace Adv.Message
 			Vector3 p = transform.localPosition;
 
 			// 移動量
-			float sub = p.y - ((float)height * 0.5f) - WindowBottomY;
+			float sub = p.y - (height * 0.5f) - WindowBottomY;
 			if (sub < 0)
 			{
 				p.y -= sub;

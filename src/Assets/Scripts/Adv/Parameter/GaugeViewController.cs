@@ -22,7 +22,7 @@ namespace Adv.Parameter
 		public override void UpdateParameter()
 		{
 			base.UpdateParameter();
-			slider.value = (float)currentParameterNum / (float)parameterMaxNum;
+			slider.value = (float)currentParameterNum / parameterMaxNum;
 		}
 
 		public void SetFontOutline(Color color)
@@ -46,7 +46,7 @@ namespace Adv.Parameter
 			TweenFunc tweenStart = TweenFunc.Begin(gameObject, 1f, (float factor) => {
 				int val = oldValue + (int)((newValue - oldValue) * factor);
 				SetText(labelNumber, val.ToString());
-				slider.value = (float)val / (float)parameterMaxNum;
+				slider.value = (float)val / parameterMaxNum;
 			});
 			yield return new WaitWhile(() => tweenStart.enabled);
 			if (DidChangeValue != null)

@@ -307,7 +307,7 @@ namespace Adv
 							int height = texture.height;
 							if (width > labelMessage.overflowWidth)
 							{
-								var ratio = (float)height / (float)width;
+								var ratio = (float)height / width;
 								width = labelMessage.overflowWidth;
 								height = Mathf.RoundToInt(ratio * width);
 							}
