@@ -143,9 +143,8 @@ namespace Adv
 					right = spriteWindow.rightAnchor;
 					top = spriteWindow.topAnchor;
 					bottom = spriteWindow.bottomAnchor;
-					Transform t = null;
 					bottom.target = null;
-					left.target = right.target = top.target = t;
+					left.target = right.target = top.target = null;
 					spriteWindow.gameObject.SetActive(false);
 				}
 			}
