@@ -121,8 +121,8 @@ public class SceneAdv : SceneBase
 
     public static void ClearChapterData(string code)
     {
-        var bdm = new Adv.Data.Chapter.Manager();
-        bdm.DeleteFile(code);
+        var cdm = new Adv.Data.Chapter.Manager();
+        cdm.DeleteFile(code);
     }
 
     public static void ClearBookData(int bookId)
@@ -162,8 +162,8 @@ public class SceneAdv : SceneBase
             return false;
         }
 
-        var bdm = new Adv.Data.Chapter.Manager();
-        return bdm.Load(chapter.code);
+        var cdm = new Adv.Data.Chapter.Manager();
+        return cdm.Load(chapter.code);
     }
 
     IEnumerator Start()
@@ -233,10 +233,10 @@ public class SceneAdv : SceneBase
                     this.loader.AddQueue(script, true);
                     yield return new WaitWhile(() => { return this.loader.IsExistQueue(script); });
 
-                    AssetBundles.Operation Operation = Adv.Loader.LoadScript(chapter.code);
-                    yield return Operation;
+                    AssetBundles.Operation ope = Adv.Loader.LoadScript(chapter.code);
+                    yield return ope;
 
-                    Option.Script = Operation.GetAsset<ScriptData>();
+                    Option.Script = ope.GetAsset<ScriptData>();
                 }
             }
         }
@@ -249,12 +249,12 @@ public class SceneAdv : SceneBase
                 UIAtlas[] atlas = new UIAtlas[3];
                 for (int i = 0; i < atlas.Length; i++)
                 {
-                    AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, "Skin_" + (i + 1).ToString("D2") + "_Atlas");
-                    yield return Operation;
+                    AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, "Skin_" + (i + 1).ToString("D2") + "_Atlas");
+                    yield return ope;
 
-                    if(Operation.Error == 0)
+                    if(ope.Error == AssetBundleError.None)
                     {
-                        GameObject go = Operation.GetAsset<GameObject>();
+                        GameObject go = ope.GetAsset<GameObject>();
                         if (go != null)
                         {
                             atlas[i] = go.GetComponent<UIAtlas>();
@@ -314,12 +314,12 @@ public class SceneAdv : SceneBase
 
                     for (int i = 0; i < files.Length; i++)
                     {
-                        AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, files[i]);
-                        yield return Operation;
+                        AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, files[i]);
+                        yield return ope;
 
-                        if (Operation.Error == 0)
+                        if (ope.Error == AssetBundleError.None)
                         {
-                            textures[i] = Operation.GetAsset<Texture2D>();
+                            textures[i] = ope.GetAsset<Texture2D>();
                         }
                     }
 
@@ -328,12 +328,12 @@ public class SceneAdv : SceneBase
             }
 
             {
-                AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, "SkinParameter");
-                yield return Operation;
+                AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, "SkinParameter");
+                yield return ope;
 
-                if (Operation.Error == 0)
+                if (ope.Error == AssetBundleError.None)
                 {
-                    skinParam = Operation.GetAsset<SkinParameter>();
+                    skinParam = ope.GetAsset<SkinParameter>();
                     if (viewParameterPrefab != null)
                     {
                         var parameter = viewParameterPrefab.GetComponent<Adv.Parameter.ViewController>();
@@ -342,22 +342,22 @@ public class SceneAdv : SceneBase
                 }
             }
 
-            string[] dats =
+            string[] maskNames =
             {
                 "adv_chara_frame_my_mask",
                 "adv_chara_frame_opponent_mask",
             };
 
-            Texture2D[] masks = new Texture2D[dats.Length];
+            Texture2D[] masks = new Texture2D[maskNames.Length];
 
-            for (int i = 0; i < dats.Length; i++)
+            for (int i = 0; i < maskNames.Length; i++)
             {
-                AssetBundles.Operation Operation = Adv.Loader.LoadSkin(skinId, dats[i]);
-                yield return Operation;
+                AssetBundles.Operation ope = Adv.Loader.LoadSkin(skinId, maskNames[i]);
+                yield return ope;
 
-                if (Operation.Error == 0)
+                if (ope.Error == AssetBundleError.None)
                 {
-                    Texture2D tex = Operation.GetAsset<Texture2D>();
+                    Texture2D tex = ope.GetAsset<Texture2D>();
                     if (tex != null)
                     {
                         masks[i] = tex;
@@ -456,10 +456,10 @@ public class SceneAdv : SceneBase
             return;
         }
 
-		UISprite[] us = prefab.GetComponentsInChildren<UISprite>(true);
-		for(int i = 0; i < us.Length; i ++)
+		UISprite[] sprites = prefab.GetComponentsInChildren<UISprite>(true);
+		for(int i = 0; i < sprites.Length; i ++)
 		{
-			UISprite sprite = us[i];
+			UISprite sprite = sprites[i];
 			if(sprite.atlas == null)
 			{
 				continue;

@@ -143,9 +143,8 @@ namespace Adv
 					right = spriteWindow.rightAnchor;
 					top = spriteWindow.topAnchor;
 					bottom = spriteWindow.bottomAnchor;
-					Transform t = null;
 					bottom.target = null;
-					left.target = right.target = top.target = t;
+					left.target = right.target = top.target = null;
 					spriteWindow.gameObject.SetActive(false);
 				}
 			}
@@ -182,12 +181,12 @@ namespace Adv
 				SetActive(spriteWindow, true);
 				if (widgetBlank != null)
 				{
-					float a = spriteWindow.transform.localPosition.y - spriteWindow.height;
-					float b = transIconRoot.localPosition.y - (textureIcon.height / 2);
+					float windowBottom = spriteWindow.transform.localPosition.y - spriteWindow.height;
+					float iconBottom = transIconRoot.localPosition.y - (textureIcon.height / 2);
 
 					float y = 0f;
 					int height = 0;
-					if (a < b)
+					if (windowBottom < iconBottom)
 					{
 						y = spriteWindow.transform.localPosition.y + 0;
 						height = spriteWindow.height;
@@ -307,7 +306,7 @@ namespace Adv
 							int height = texture.height;
 							if (width > labelMessage.overflowWidth)
 							{
-								var ratio = (float)height / (float)width;
+								var ratio = (float)height / width;
 								width = labelMessage.overflowWidth;
 								height = Mathf.RoundToInt(ratio * width);
 							}
