@@ -107,7 +107,7 @@ namespace Home.Modal {
             _instance = this;
 
             this.isStarted = false;
-            mTweens = (UITweener[])GetComponentsInChildren<UITweener>(true);
+            mTweens = GetComponentsInChildren<UITweener>(true);
 
             //ルートラベルを出すのはスタートから
             BehaviourBase.SetActive(mRootPanel, false);

@@ -54,7 +54,7 @@ namespace Home.Modal {
 
         void Awake() {
             this.isStarted = false;
-            mTweens = (UITweener[])GetComponentsInChildren<UITweener>(true);
+            mTweens = GetComponentsInChildren<UITweener>(true);
 
             //ルートラベルを出すのはスタートから
             BehaviourBase.SetActive(mRootPanel, false);

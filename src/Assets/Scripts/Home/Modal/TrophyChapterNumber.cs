@@ -66,7 +66,7 @@ namespace Home.Modal
 		/// <returns>記念品オブジェクト</returns>
 		public GameObject CreateTrophy()
 		{
-			GameObject trophyObj = Instantiate( mTrophyPrefab, transform ) as GameObject;
+			GameObject trophyObj = Instantiate( mTrophyPrefab, transform );
 
 			// UIGridが整列時に位置を取ってこれるように再配置前の最終位置を大きく設定しておく
 			Transform resizeTransform = trophyObj.transform;
