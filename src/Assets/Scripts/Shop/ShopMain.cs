@@ -479,7 +479,7 @@ namespace Shop
 				Network.Api.UserSetConfig configApi = new Network.Api.UserSetConfig();
 				configApi.post_data.user_config = new Network.Api.UserSetConfig.UserConfig[]
 				{
-					new Network.Api.UserSetConfig.UserConfig() { id = 2, value = 1 }
+					new Network.Api.UserSetConfig.UserConfig() { id = (int)Network.ConfigTypeId.JpyMode, value = 1 }
 				};
 				configApi.Send();
 
@@ -968,12 +968,12 @@ namespace Shop
 				{
 					foreach (Network.Api.ShopPointTrade.List item in api.response_data.item.list)
 					{
-						if (item.id == 1)
+						if (item.id == (int)Network.ItemId.Key)
 						{
 							get_count = item.free_count + item.paid_count - old_key_cnt;
 							get_item_id = Network.ItemId.Key;
 						}
-						else if (item.id == 2)
+						else if (item.id == (int)Network.ItemId.Diamond)
 						{
 							get_count = item.free_count + item.paid_count - old_dia_cnt;
 							get_item_id = Network.ItemId.Diamond;

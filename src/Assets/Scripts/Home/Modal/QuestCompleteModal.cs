@@ -121,11 +121,11 @@ namespace Home.Modal
 				return;
 
 
-			if(item_id == 1)
+			if(item_id == (int)Network.ItemId.Key)
 			{
 				mGiveNumberIconSprite.spriteName = PATH_ICON_NAME;
 			}
-			else if(item_id == 2)
+			else if(item_id == (int)Network.ItemId.Diamond)
 			{
 				mGiveNumberIconSprite.spriteName = DIAMOND_ICON_NAME;
 			}
@@ -143,11 +143,11 @@ namespace Home.Modal
 			else if(mGiveNumberBonusLbl.gameObject.activeSelf == false)
 				SetActive(mGiveNumberBonusLbl, true);
 
-			if(item_id == 1)
+			if(item_id == (int)Network.ItemId.Key)
 			{
 				mGiveNumberBonusIconSprite.spriteName = PATH_ICON_NAME;
 			}
-			else if(item_id == 2)
+			else if(item_id == (int)Network.ItemId.Diamond)
 			{
 				mGiveNumberBonusIconSprite.spriteName = DIAMOND_ICON_NAME;
 			}
