@@ -928,8 +928,8 @@ namespace Home.Modal {
 			}
 			//初めてのチャプタ
 			else {
-				Network.Api.InfoGetHomeData.Chapter _chapter = _bookData.GetCurrentChapter();
-				SetupPlayModal(homeData.id, _chapter.id);
+				Network.Api.InfoGetHomeData.Chapter currentChapter = _bookData.GetCurrentChapter();
+				SetupPlayModal(homeData.id, currentChapter.id);
 			}
 		}
 

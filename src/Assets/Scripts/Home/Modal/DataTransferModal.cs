@@ -112,9 +112,9 @@ namespace Home
                 string code = string.Empty;
                 api.IsDisplayModalIfFailed = true;
                 yield return api.Send();
-                foreach (var i in api.response_data.takeover)
+                foreach (var takeover in api.response_data.takeover)
                 {
-                    code = i.code;
+                    code = takeover.code;
                     break;
                 }
 
@@ -160,11 +160,11 @@ namespace Home
                 StartCoroutine(Out());
             }
 
-            private void SetButtonColliders(bool flag)
+            private void SetButtonColliders(bool isEnabled)
             {
-                mPasswordInputButton.SetColliderEnabled(flag);
-                mPasswordIssuanceButton.SetColliderEnabled(flag);
-                mCancelButton.SetColliderEnabled(flag);
+                mPasswordInputButton.SetColliderEnabled(isEnabled);
+                mPasswordIssuanceButton.SetColliderEnabled(isEnabled);
+                mCancelButton.SetColliderEnabled(isEnabled);
             }
         }
     }

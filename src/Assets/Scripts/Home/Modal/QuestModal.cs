@@ -268,8 +268,8 @@ namespace Home.Modal
 
         private QuestItem CreateMissionItem(Quest quest_data)
         {
-            var obj = Instantiate(missionItemPrefab, transform);
-            var ctrl = obj.GetComponent<QuestItem>();
+            var itemObj = Instantiate(missionItemPrefab, transform);
+            var ctrl = itemObj.GetComponent<QuestItem>();
             ctrl.QuestData = quest_data;
             var t = ctrl.transform;
             t.localPosition = new Vector3(t.localPosition.x, 10000f, t.localPosition.z);

@@ -76,17 +76,17 @@ namespace Home.Modal
 		}
 
 		/// <summary>記念品オブジェクトを記念品一覧に追加する</summary>
-		/// <param name="obj">記念品オブジェクト</param>
+		/// <param name="trophyObj">記念品オブジェクト</param>
 		/// <param name="trophy">記念品ステータス</param>
-		public void AddTrophy( GameObject obj, InfoGetHomeData.Trophy trophy )
+		public void AddTrophy( GameObject trophyObj, InfoGetHomeData.Trophy trophy )
 		{			
-			Transform objTransform = obj.transform;
+			Transform objTransform = trophyObj.transform;
 			objTransform.SetParent( mGrid.transform, false );
 
 			NGUITools.MarkParentAsChanged( objTransform.gameObject );
 			mGrid.Reposition();
 
-			TrophyItem trophyItem = obj.GetComponent<TrophyItem>();
+			TrophyItem trophyItem = trophyObj.GetComponent<TrophyItem>();
 			trophyItem.TrophyModal = GetComponentInParent<TrophyModal>();
 			trophyItem.Initialize( trophy );
 
