@@ -276,20 +276,20 @@ namespace Shop
 
 			objBunner.transform.name = no.ToString("D2");	// SortAlphabetically で並ぶので桁を揃える
 
-			ShopBunner script = objBunner.GetComponent<ShopBunner>();
-			script.InitTimer = InitializeTimer;
-			script.Initialize(banner_info);
+			ShopBunner bunner = objBunner.GetComponent<ShopBunner>();
+			bunner.InitTimer = InitializeTimer;
+			bunner.Initialize(banner_info);
 
-			return script;
+			return bunner;
 		}
 
 		// バナードラッグ時の処理
-		private void DragBunner(GameObject obj)
+		private void DragBunner(GameObject centeredObj)
 		{
-			if (obj == null) { return; }
+			if (centeredObj == null) { return; }
 
 			int no = 0;
-			int.TryParse(obj.name.Replace("Banner", string.Empty), out no);
+			int.TryParse(centeredObj.name.Replace("Banner", string.Empty), out no);
 			if (no == this.mNowBunner) { return; }	// ページ送り処理と同じタイミングなので無視する
 
 			if (mCenterOnChild.springStrength > 20f) { mCenterOnChild.springStrength = 20f; }
@@ -324,8 +324,8 @@ namespace Shop
 			}
 
 			// 現在表示している番号にドラッグさせる
-			GameObject obj = this.mBunnerList[this.mNowBunner].transform.gameObject;
-			mCenterOnChild.CenterOn(obj.transform);
+			GameObject bunnerObj = this.mBunnerList[this.mNowBunner].transform.gameObject;
+			mCenterOnChild.CenterOn(bunnerObj.transform);
 		}
 
 		private void ChangeBannerScaling()

@@ -154,7 +154,7 @@ namespace Shop
 				SetActive(this.mFreeBtn, true);
 			}
 			eResult result = eResult.NONE;
-			PurchaseManager.GetShopList((eResult _result, List<PurchaseInfo> products, Dictionary<string, ProductInfo> purchases) => { result = _result; });
+			PurchaseManager.GetShopList((eResult _result, List<PurchaseInfo> purchases, Dictionary<string, ProductInfo> products) => { result = _result; });
 
 			yield return new WaitWhile(() => { return result == eResult.NONE; });
 

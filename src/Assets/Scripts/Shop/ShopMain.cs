@@ -994,11 +994,11 @@ namespace Shop
 		{
 			PushedBtnAnimation(mConvertInfoButtonOn);
 
-			Common.Modal.Object obj = Common.Modal.Manager.OpenOneButton(
+			Common.Modal.Object modal = Common.Modal.Manager.OpenOneButton(
 				LocalizeManager.GetUi("MODAL_TITLE_0504"),
 				LocalizeManager.GetUi("MODAL_MSG_0504_SHORTAGE"),
 				LocalizeManager.GetUi("OK"), new EventDelegate.Callback(() => { }));
-			yield return new WaitWhile(() => obj.IsOpen);
+			yield return new WaitWhile(() => modal.IsOpen);
 
 			PushedBtnReverseAnimation(mConvertInfoButtonOn);
 		}
