@@ -251,9 +251,9 @@ namespace Shop
 			BehaviourBase.SetActive(mFreeAreaObj, false);
 			BehaviourBase.SetActive(mWarningWordObj, false);
 
-			UIBase.SetButtonListener(mUpdateButton, new EventDelegate.Callback(OnClick_UpdateButton), false);
-			UIBase.SetButtonListener(mConvertInfoButton, new EventDelegate.Callback(OnClick_ConvertInfoButton), false);
-			UIBase.SetButtonListener(mEarnButton, new EventDelegate.Callback(OnClick_EarnButton), false);
+			UIBase.SetButtonListener(mUpdateButton, OnClick_UpdateButton, false);
+			UIBase.SetButtonListener(mConvertInfoButton, OnClick_ConvertInfoButton, false);
+			UIBase.SetButtonListener(mEarnButton, OnClick_EarnButton, false);
 
 			mTabPathToggleOnLbl.text = mTabPathToggleOffLbl.text = LocalizeManager.GetUi("BUT_ITEM_KEY");
 			mTabDiamondToggleOnLbl.text = mTabDiamondToggleOffLbl.text = LocalizeManager.GetUi("BUT_ITEM_DIAMOND");
@@ -327,10 +327,10 @@ namespace Shop
 		{
 			BehaviourBase.SetActive(goBannerArea, false);
 			BehaviourBase.SetActive(goScreenCoverAnime, true);
-			UIBase.SetButtonListener(buttonCloseForAdv, new EventDelegate.Callback(() =>
+			UIBase.SetButtonListener(buttonCloseForAdv, () =>
 			{
 				CloseShop();
-			}), true);
+			}, true);
 
 			if (goScreenCoverAnime != null)
 			{
@@ -365,10 +365,10 @@ namespace Shop
 			BehaviourBase.SetActive(mFreeAreaObj, false);
 			IsInRequest = true;
 
-			EventDelegate.Set(mTabPathsToggle.onChange, new EventDelegate.Callback(OnChanged_PathToggle));
-			EventDelegate.Set(mTabDiamondToggle.onChange, new EventDelegate.Callback(OnChanged_DiamondToggle));
-			EventDelegate.Set(mTabSpecialToggle.onChange, new EventDelegate.Callback(OnChanged_SpecialToggle));
-			EventDelegate.Set(mTabFreeToggle.onChange, new EventDelegate.Callback(OnChanged_FreeToggle));
+			EventDelegate.Set(mTabPathsToggle.onChange, OnChanged_PathToggle);
+			EventDelegate.Set(mTabDiamondToggle.onChange, OnChanged_DiamondToggle);
+			EventDelegate.Set(mTabSpecialToggle.onChange, OnChanged_SpecialToggle);
+			EventDelegate.Set(mTabFreeToggle.onChange, OnChanged_FreeToggle);
 
 			if (_isOpen)
 			{
@@ -542,10 +542,10 @@ namespace Shop
 			_isOpen = false;
 			IsOutRequest = false;
 
-			EventDelegate.Set(mTabPathsToggle.onChange, new EventDelegate.Callback(() => { }));
-			EventDelegate.Set(mTabDiamondToggle.onChange, new EventDelegate.Callback(() => { }));
-			EventDelegate.Set(mTabSpecialToggle.onChange, new EventDelegate.Callback(() => { }));
-			EventDelegate.Set(mTabFreeToggle.onChange, new EventDelegate.Callback(() => { }));
+			EventDelegate.Set(mTabPathsToggle.onChange, () => { });
+			EventDelegate.Set(mTabDiamondToggle.onChange, () => { });
+			EventDelegate.Set(mTabSpecialToggle.onChange, () => { });
+			EventDelegate.Set(mTabFreeToggle.onChange, () => { });
 		}
 
 		private IEnumerator SetttingFreeView()
@@ -716,7 +716,7 @@ namespace Shop
 			if (bunner_view.gameObject.activeSelf)
 			{
 				Network.Api.ShopGetList.Banner[] banners = Manager.Instance.BannerList.OrderBy(banner => banner.asc_order).ToArray();
-				bunner_view.Initialize(banners, new Action<Network.Api.ShopGetList.Banner>(OnClick_Banner));
+				bunner_view.Initialize(banners, OnClick_Banner);
 			}
 
 			yield return new WaitWhile(() => !bunner_view.IsReady());
@@ -925,11 +925,11 @@ namespace Shop
 			txt = string.Format(txt, FreePointParam.GainCount, FreePointParam.CostPoint);
 
 			Common.Modal.Object modal = Common.Modal.Manager.OpenYesNoText(title, txt,
-				LocalizeManager.GetUi("OK"), new EventDelegate.Callback(() => { }),
-				LocalizeManager.GetUi("CANCEL"), new EventDelegate.Callback(() =>
+				LocalizeManager.GetUi("OK"), () => { },
+				LocalizeManager.GetUi("CANCEL"), () =>
 				{
 					is_cancel = true;
-				}));
+				});
 			yield return modal.LoadTextIcon(txt);
 			yield return new WaitWhile(() => modal.IsOpen);
 
@@ -997,7 +997,7 @@ namespace Shop
 			Common.Modal.Object modal = Common.Modal.Manager.OpenOneButton(
 				LocalizeManager.GetUi("MODAL_TITLE_0504"),
 				LocalizeManager.GetUi("MODAL_MSG_0504_SHORTAGE"),
-				LocalizeManager.GetUi("OK"), new EventDelegate.Callback(() => { }));
+				LocalizeManager.GetUi("OK"), () => { });
 			yield return new WaitWhile(() => modal.IsOpen);
 
 			PushedBtnReverseAnimation(mConvertInfoButtonOn);
