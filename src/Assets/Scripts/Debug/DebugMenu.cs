@@ -263,35 +263,35 @@ public class DebugMenu : UIBase
 		ClearItems();
 		ClearInputItems();
 
-		var item = BehaviourBase.Instantiate<DebugTimeInputItem>(debugTimeInputItemPrefab, grid.transform);
-		items.Add(item);
+		var timeInputItem = BehaviourBase.Instantiate<DebugTimeInputItem>(debugTimeInputItemPrefab, grid.transform);
+		items.Add(timeInputItem);
 
-		var item2 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
-		item2.Init("決定", () =>
+		var buttonItem = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		buttonItem.Init("決定", () =>
 		{
 			PlayerPrefs.SetInt("kDebugTimerSet", 1);
 			PlayerPrefs.Save();
 			SceneManager.Load(SceneId.SceneReboot);
 			Init();
 		});
-		items.Add(item2);
+		items.Add(buttonItem);
 
-		item2 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
-		item2.Init("現在時間に戻す", () =>
+		buttonItem = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		buttonItem.Init("現在時間に戻す", () =>
 		{
 			PlayerPrefs.DeleteKey("kDebugTimerSet");
 			PlayerPrefs.Save();
 			SceneManager.Load(SceneId.SceneReboot);
 			Init();
 		});
-		items.Add(item2);
+		items.Add(buttonItem);
 
-		var item3 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
-		item3.Init("Back", () =>
+		var backItem = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		backItem.Init("Back", () =>
 		{
 			Init();
 		});
-		items.Add(item3);
+		items.Add(backItem);
 
 		if (grid != null)
 		{
@@ -308,22 +308,22 @@ public class DebugMenu : UIBase
 		ClearItems();
 		ClearInputItems();
 
-		var item = BehaviourBase.Instantiate<DebugMenuInputFieldItem>(debugMenuInputFieldItemPrefab, grid.transform);
-		item.Init("ブックIDを入力してください", (int value) =>
+		var bookIdItem = BehaviourBase.Instantiate<DebugMenuInputFieldItem>(debugMenuInputFieldItemPrefab, grid.transform);
+		bookIdItem.Init("ブックIDを入力してください", (int value) =>
 		{
 			inputBookId = value;
 		});
-		inputItems.Add(item);
+		inputItems.Add(bookIdItem);
 
-		var item2 = BehaviourBase.Instantiate<DebugMenuInputFieldItem>(debugMenuInputFieldItemPrefab, grid.transform);
-		item2.Init("チャプターIDを入力してください", (int value) =>
+		var chapterIdItem = BehaviourBase.Instantiate<DebugMenuInputFieldItem>(debugMenuInputFieldItemPrefab, grid.transform);
+		chapterIdItem.Init("チャプターIDを入力してください", (int value) =>
 		{
 			inputChapterId = value;
 		});
-		inputItems.Add(item2);
+		inputItems.Add(chapterIdItem);
 
-		var item4 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
-		item4.Init("章を指定再生", () =>
+		var playItem = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		playItem.Init("章を指定再生", () =>
 		{
 			var homeData = global::Network.InGamePollingManager.HomeDataChache;
 			var book =  homeData.GetBook(inputBookId);
@@ -338,14 +338,14 @@ public class DebugMenu : UIBase
 			}
 			StartCoroutine(DebugRequestStartChapter());
 		});
-		items.Add(item4);
+		items.Add(playItem);
 
-		var item7 = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
-		item7.Init("Back", () =>
+		var backItem = BehaviourBase.Instantiate<DebugMenuItem>(debugMenuItemPrefab, grid.transform);
+		backItem.Init("Back", () =>
 		{
 			Init();
 		});
-		items.Add(item7);
+		items.Add(backItem);
 		
 		if (grid != null)
 		{
