@@ -77,7 +77,6 @@ public class NetworkTests : ServerTest
 	[Fact]
 	public void UnreachableServerEndsTheRequestWithAnError()
 	{
-		var port = Server.Port;
 		Server.Stop();
 		var api = new SystemGetUrl();
 		Send(api);

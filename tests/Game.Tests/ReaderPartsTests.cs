@@ -48,7 +48,7 @@ public class ReaderPartsTests : ServerTest
 		Tap(t.gameObject);
 	}
 
-	long ServerDiamonds() { lock (Server.State.Sync) { var i = ServerUser(playerId).Item(2); return i.free_count + i.paid_count; } }
+	long ServerDiamonds() { lock (Server.State.Sync) { var balance = ServerUser(playerId).Item(2); return balance.free_count + balance.paid_count; } }
 
 	static Adv.Main Main() { return Find<Adv.Main>(); }
 

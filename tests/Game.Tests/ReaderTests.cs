@@ -20,11 +20,11 @@ public class ReaderTests : ServerTest
 	void StartScript(params string[] lines)
 	{
 		Setup();
-		var json = string.Join(",", lines.Select((l, i) =>
+		var json = string.Join(",", lines.Select((line, i) =>
 		{
-			var f = l.Split('|');
-			var args = f.Skip(2).Concat(Enumerable.Repeat("", 7)).Take(7).Select(a => "\"" + a + "\"");
-			return "{\"id\":" + (i + 1) + ",\"commandName\":\"" + f[0] + "\",\"jumpId\":" + (f[1] == "" ? "0" : f[1]) + ",\"args\":[" + string.Join(",", args) + "]}";
+			var fields = line.Split('|');
+			var args = fields.Skip(2).Concat(Enumerable.Repeat("", 7)).Take(7).Select(a => "\"" + a + "\"");
+			return "{\"id\":" + (i + 1) + ",\"commandName\":\"" + fields[0] + "\",\"jumpId\":" + (fields[1] == "" ? "0" : fields[1]) + ",\"args\":[" + string.Join(",", args) + "]}";
 		}));
 		var script = ScriptableObject.CreateInstance<Adv.ScriptData>();
 		JsonUtility.FromJsonOverwrite("{\"commands\":[" + json + "]}", script);
