@@ -181,7 +181,7 @@ public class HomeTests : ServerTest
 	public void KeysRecoverFromServerTimeAndTheHeaderCountsDown()
 	{
 		// two keys spent: the server's status on entry says when they are full again
-		EnterHome(() => { lock (Server.State.Sync) ServerUser(userId).Item(1).free_count = 2; KeyParam.FreeKey = 2; });
+		EnterHome(() => { lock (Server.State.Sync) ServerUser(userId).Item((int)Network.ItemId.Key).free_count = 2; KeyParam.FreeKey = 2; });
 		var keys = KeyParam.FreeKey;
 		var left = Home.KeyRecoveryManager.RecoveryTime;
 		Assert.True(left > 0 && Active(Header + "Anchor_Have_Key&Diamond/Have_Key/RecoveryTime_Key"));
@@ -209,7 +209,7 @@ public class HomeTests : ServerTest
 	public void SettingsSoundAndPushReachUserDataAndTheServer()
 	{
 		EnterHome();
-		lock (Server.State.Sync) ServerUser(userId).Configs.Remove(3);
+		lock (Server.State.Sync) ServerUser(userId).Configs.Remove((int)Network.ConfigTypeId.PushFlag);
 		Tap(Footer + "Button_Setting");
 		Wait(() => Of<Home.Setting.SettingMain>().IsOpen);
 		var sound = UserData.IsSoundOn;
@@ -217,8 +217,8 @@ public class HomeTests : ServerTest
 		Assert.Equal(!sound, UserData.IsSoundOn);
 		Assert.Equal(!sound, !Sound.Manager.IsMute);
 		Tap("SettingMain/set/anime/Button_Notification");
-		Wait(() => ServerUser(userId).Configs.ContainsKey(3));
-		Assert.Equal(UserData.IsNotification ? 1 : 0, ServerUser(userId).Configs[3]);
+		Wait(() => ServerUser(userId).Configs.ContainsKey((int)Network.ConfigTypeId.PushFlag));
+		Assert.Equal(UserData.IsNotification ? 1 : 0, ServerUser(userId).Configs[(int)Network.ConfigTypeId.PushFlag]);
 	}
 
 	[Fact]
@@ -230,7 +230,7 @@ public class HomeTests : ServerTest
 		var english = UserData.Language == Network.LanguageId.English;
 		Tap("SettingMain/set/anime/Button_Language");
 		Wait(() => Find<Common.Modal.Object>() != null);
-		Assert.Equal((int)UserData.Language, ServerUser(userId).Configs[1]);
+		Assert.Equal((int)UserData.Language, ServerUser(userId).Configs[(int)Network.ConfigTypeId.Language]);
 		Assert.NotEqual(english, UserData.Language == Network.LanguageId.English);
 		UICamera.Notify(Find<Common.Modal.Object>().GetComponentsInChildren<UIButton>().First().gameObject, "OnClick", null);
 		Wait(() => Engine.CurrentScene == "SceneReboot" || Engine.CurrentScene == "SceneRoot");

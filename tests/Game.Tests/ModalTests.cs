@@ -90,7 +90,7 @@ public class ModalTests : ServerTest
 		Wait(() => InScene("SceneAdv"));
 		Assert.Equal(shown + 1, Ad.Placement.FacebookManager.ShowCount);
 		Assert.Contains(102, ServerUser(user.Id).OpenedChapters);
-		Assert.Equal(4, ServerUser(user.Id).Count(1));
+		Assert.Equal(4, ServerUser(user.Id).Count((int)Network.ItemId.Key));
 		Assert.Equal(4, KeyParam.TotalKey);
 	}
 
@@ -100,7 +100,7 @@ public class ModalTests : ServerTest
 	public void TheNoAdsItemOrTheServerConfigSkipsTheAd(bool noAdsItem)
 	{
 		if (!noAdsItem) lock (Server.State.Sync) Server.State.Catalogue.server_status.Add(new GameServer.IdValue { id = (int)Network.ServerStatusType.AdDisplay, value = 0 });
-		Home(u => { Read(u, 101); if (noAdsItem) u.Item(3).free_count = 1; });
+		Home(u => { Read(u, 101); if (noAdsItem) u.Item((int)Network.ItemId.NoAd).free_count = 1; });
 		int shown = Ad.Placement.FacebookManager.ShowCount;
 
 		Tap(OpenBook(1), "Modal/Button_Play_Key");
@@ -112,7 +112,7 @@ public class ModalTests : ServerTest
 	[Fact]
 	public void TooFewKeysOpenTheShortagePromptInsteadOfOpeningTheChapter()
 	{
-		Home(u => { Read(u, 101); u.Item(1).free_count = 0; });
+		Home(u => { Read(u, 101); u.Item((int)Network.ItemId.Key).free_count = 0; });
 		Tap(OpenBook(1), "Modal/Button_Play_Key");
 		Wait(() => UnityEngine.Object.FindObjectOfType<Shop.ShopItemShortage>() != null);
 		Engine.RunSeconds(2f);
@@ -375,7 +375,7 @@ public class ModalTests : ServerTest
 		var modal = Open<QuestCompleteModal>();
 		Assert.Equal("+1", Text(modal, "Modal/Label_GiveNumber"));
 		Assert.Equal("common_icon_paths", Child(modal, "Modal/Label_GiveNumber/Icon_Reward").GetComponent<UISprite>().spriteName);
-		Assert.Equal(6, ServerUser(user.Id).Count(1));
+		Assert.Equal(6, ServerUser(user.Id).Count((int)Network.ItemId.Key));
 
 		Tap(modal, "Screen_cover_anime/Screen_cover");
 		Wait(() => Open<QuestModal>() != null);
@@ -425,7 +425,7 @@ public class ModalTests : ServerTest
 	[Fact]
 	public void ItemCheckShowsFreeAndPaidHoldingsAndTheLawPages()
 	{
-		Home(u => { u.Item(2).paid_count = 7; });
+		Home(u => { u.Item((int)Network.ItemId.Diamond).paid_count = 7; });
 		var modal = ModalManager.GetItemCheckModal();
 		StartIn(modal);
 		Assert.Equal("5", Text(modal, "Modal/base_text_path/Label_Free/Label_PathsFreeNumber"));

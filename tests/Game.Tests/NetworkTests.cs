@@ -40,10 +40,10 @@ public class NetworkTests : ServerTest
 		var open = Send(new BookOpenChapter { post_data = { chapter_id = 102 } });
 		Assert.Equal(Error.None, open.Error);
 		Assert.Equal(4, KeyParam.TotalKey);
-		Assert.Equal(4, ServerUser(first.response_data.player.id).Count(1));
+		Assert.Equal(4, ServerUser(first.response_data.player.id).Count((int)ItemId.Key));
 
 		var second = Login();
-		lock (Server.State.Sync) ServerUser(second.response_data.player.id).Item(1).free_count = 0;
+		lock (Server.State.Sync) ServerUser(second.response_data.player.id).Item((int)ItemId.Key).free_count = 0;
 		Error reported = Error.None;
 		var refused = new BookOpenChapter { post_data = { chapter_id = 102 } };
 		refused.OnRequestFinish = api => reported = api.Error;
@@ -138,7 +138,7 @@ public class NetworkTests : ServerTest
 	public void AGameCurrencyItemTheServerRefusesShowsOneError()
 	{
 		var user = ReturningPlayer();
-		lock (Server.State.Sync) user.Item(2).free_count = 1;   // the key item costs 3 diamonds
+		lock (Server.State.Sync) user.Item((int)ItemId.Diamond).free_count = 1;   // the key item costs 3 diamonds
 		Player.Program.Start();
 		Assert.True(Engine.Run(() => InScene("SceneHome"), 120f));
 		Engine.RunSeconds(3f);
@@ -156,6 +156,6 @@ public class NetworkTests : ServerTest
 		Assert.True(Engine.Run(() => !OpenModals().Any(), 10f));
 		Engine.RunSeconds(2f);
 		Assert.Empty(OpenModals());
-		lock (Server.State.Sync) Assert.Equal(1, user.Item(2).free_count);
+		lock (Server.State.Sync) Assert.Equal(1, user.Item((int)ItemId.Diamond).free_count);
 	}
 }

@@ -34,7 +34,7 @@ public class ReaderChoiceTests : ServerTest
 
 	void SetServerDiamonds(int count)
 	{
-		lock (Server.State.Sync) { ServerUser(playerId).Item(2).free_count = count; ServerUser(playerId).Item(2).paid_count = 0; }
+		lock (Server.State.Sync) { ServerUser(playerId).Item((int)Network.ItemId.Diamond).free_count = count; ServerUser(playerId).Item((int)Network.ItemId.Diamond).paid_count = 0; }
 	}
 
 	[Fact]

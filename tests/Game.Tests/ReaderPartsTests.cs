@@ -17,7 +17,7 @@ public class ReaderPartsTests : ServerTest
 		{
 			user = Server.State.CreateUser("auth-reader", "term-reader");
 			user.GenreSelected = true;
-			user.Item(2).free_count = diamonds;
+			user.Item((int)Network.ItemId.Diamond).free_count = diamonds;
 			user.Tutorials.Add((int)Network.TutorialType.Select);
 		}
 		playerId = Login(user.AuthCode, user.TermId).response_data.player.id;
@@ -48,7 +48,7 @@ public class ReaderPartsTests : ServerTest
 		Tap(t.gameObject);
 	}
 
-	long ServerDiamonds() { lock (Server.State.Sync) { var balance = ServerUser(playerId).Item(2); return balance.free_count + balance.paid_count; } }
+	long ServerDiamonds() { lock (Server.State.Sync) { var balance = ServerUser(playerId).Item((int)Network.ItemId.Diamond); return balance.free_count + balance.paid_count; } }
 
 	static Adv.Main Main() { return Find<Adv.Main>(); }
 

@@ -61,8 +61,8 @@ public class ShopTests : ServerTest
 			.Where(l => l.name == "Label_Price").Select(l => l.text).ToArray();
 	}
 
-	int Diamonds { get { lock (Server.State.Sync) return User.Item(2).free_count + User.Item(2).paid_count; } }
-	int Keys { get { lock (Server.State.Sync) return User.Item(1).free_count + User.Item(1).paid_count; } }
+	int Diamonds { get { lock (Server.State.Sync) return User.Item((int)Network.ItemId.Diamond).free_count + User.Item((int)Network.ItemId.Diamond).paid_count; } }
+	int Keys { get { lock (Server.State.Sync) return User.Item((int)Network.ItemId.Key).free_count + User.Item((int)Network.ItemId.Key).paid_count; } }
 	string HeaderDiamonds { get { return At(Header + "Have_Diamond/Label_DiamondNumber").GetComponent<UILabel>().text; } }
 
 	[Fact]
@@ -201,7 +201,7 @@ public class ShopTests : ServerTest
 		Assert.Equal(UrlConfigs.GetServerUrl(Network.ServerUrlType.PaymentLaw), Engine.LastOpenedUrl);
 		Assert.True(Home.SaveData.Home.Manager.GetFundSettleUrlOpen());
 		Engine.RunSeconds(1f);
-		lock (Server.State.Sync) Assert.Equal(1, User.Configs[2]);
+		lock (Server.State.Sync) Assert.Equal(1, User.Configs[(int)Network.ConfigTypeId.JpyMode]);
 	}
 
 	Shop.ShopItemShortage Shortage(long need)

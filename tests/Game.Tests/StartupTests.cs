@@ -15,7 +15,7 @@ public class StartupTests : ServerTest
 		{
 			var user = Server.State.CreateUser("auth-returning", "term-returning");
 			user.GenreSelected = true;
-			user.Item(2).free_count = 33;
+			user.Item((int)Network.ItemId.Diamond).free_count = 33;
 			return user;
 		}
 	}
