@@ -13,7 +13,7 @@ namespace Player
 	{
 		public static int Main(string[] args)
 		{
-			float limit = args.Length > 0 && float.TryParse(args[0], out var s) ? s : 300f;
+			float limit = args.Length > 0 && float.TryParse(args[0], out var seconds) ? seconds : 300f;
 			GameServer.Server server = null;
 			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("BOK_SERVER_URL")))
 			{
@@ -89,7 +89,7 @@ namespace Player
 					Engine.Update();
 					break;
 				case "wait":
-					Engine.RunSeconds(words.Length > 1 && float.TryParse(words[1], out var t) ? t : 1f);
+					Engine.RunSeconds(words.Length > 1 && float.TryParse(words[1], out var seconds) ? seconds : 1f);
 					break;
 				case "screen":
 					Console.Write(Screen());
