@@ -40,9 +40,9 @@ public class DevScreenTests : ServerTest
 		Builder.RegisterAll();
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Test_Api");
 		Engine.Update();
-		Assert.Contains("list    Test_Api/Dropdown_Api : InfoGetHomeData, ", Program.Screen());
+		Assert.Contains("list    Test_Api/Dropdown_Api : BookChoiceChoices, ", Program.Screen());	// in the order of the request classes in the assembly
 		Program.Execute("tap Test_Api/Button_Call");	// the API shown first, before any pick
-		Assert.True(Engine.Run(() => logs.Any(l => l.StartsWith("info/getHomeData None {")), 30f));
+		Assert.True(Engine.Run(() => logs.Any(l => l.StartsWith("book/choiceChoices Refused {")), 30f));	// no such choice in its empty post
 
 		Program.Execute("type Test_Api/Dropdown_Api SystemGetUrl");
 		Assert.Contains(" : chosen SystemGetUrl", Program.Screen());
