@@ -67,7 +67,7 @@ public class Test_Api : BehaviourBase
 		Dictionary<string, object> lastPostValue = new Dictionary<string, object>();
 
 		// 全ての WebApi クラスを取得し、ドロップダウンに登録
-		Dictionary<string, Type> dic = new Dictionary<string, Type>();
+		Dictionary<string, Type> apiTypes = new Dictionary<string, Type>();
 		Network.Api.Base.PostBase currentPost = new Network.Api.Base.PostBase();	// 現在選択中の PostBase
 		List<Dropdown.OptionData> options = new List<Dropdown.OptionData>();
 		var asm = Assembly.GetExecutingAssembly();
@@ -78,7 +78,7 @@ public class Test_Api : BehaviourBase
 			if (type.Namespace == "Network.Api" && type.BaseType == typeof(Network.Api.Base))
 			{
 				options.Add(new Dropdown.OptionData(type.Name));
-				dic.Add(type.Name, type);
+				apiTypes.Add(type.Name, type);
 			}
 		}
 		dropDownApi.AddOptions(options);
@@ -88,7 +88,7 @@ public class Test_Api : BehaviourBase
 			{
 				// 現在のテキストから、出力するAPIを取得する
 				string text = dropDownApi.options[index].text;
-				Network.Api.Base api = Activator.CreateInstance(dic[text]) as Network.Api.Base;
+				Network.Api.Base api = Activator.CreateInstance(apiTypes[text]) as Network.Api.Base;
 				currentPost = api.Post;
 
 				// 今あるPOST表示を全て削除する
@@ -101,17 +101,17 @@ public class Test_Api : BehaviourBase
 				// POST をフィールド分表示する
 				foreach (FieldInfo field in currentPost.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
 				{
-					GameObject obj = GameObject.Instantiate(goPostItem);
-					obj.gameObject.SetActive(true);
-					obj.transform.SetParent(transScrollViewContent, false);
-					foreach (Text item in obj.GetComponentsInChildren<Text>(true))
+					GameObject postItem = GameObject.Instantiate(goPostItem);
+					postItem.gameObject.SetActive(true);
+					postItem.transform.SetParent(transScrollViewContent, false);
+					foreach (Text item in postItem.GetComponentsInChildren<Text>(true))
 					{
 						if (item.name == "Label")
 						{
 							item.text = field.Name;
 						}
 					}
-					foreach (InputField item in obj.GetComponentsInChildren<InputField>(true))
+					foreach (InputField item in postItem.GetComponentsInChildren<InputField>(true))
 					{
 						// 最後に選択した値をセットする
 						if (lastPostValue.ContainsKey(field.Name))
@@ -151,7 +151,7 @@ public class Test_Api : BehaviourBase
 			{
 				// 現在のテキストから、出力するAPIを取得する
 				string text = dropDownApi.options[dropDownApi.value].text;
-				Network.Api.Base api = Activator.CreateInstance(dic[text]) as Network.Api.Base;
+				Network.Api.Base api = Activator.CreateInstance(apiTypes[text]) as Network.Api.Base;
 				Network.Api.Base.PostBase post = api.Post;
 
 				// 値をセットする
