@@ -83,8 +83,8 @@ namespace Home.Controller
         public void FitScreenSizeTexture()
         {
             // スクリーンサイズに合わせて画像を広げる
-            float height = UI.Root.Current.GetActualScreenSize().x;
-            mBannerCtrl.SetTextureWidth(height);
+            float width = UI.Root.Current.GetActualScreenSize().x;
+            mBannerCtrl.SetTextureWidth(width);
         }
 
         /// <summary>
