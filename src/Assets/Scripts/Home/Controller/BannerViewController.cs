@@ -391,15 +391,15 @@ namespace Home.Controller
             newObj.name = no.ToString("D2"); // SortAlphabetically で並ぶので桁を揃える
 
             // Viewを持ってくる
-            UIDragScrollView[] rockView = newObj.GetComponentsInChildren<UIDragScrollView>();
+            UIDragScrollView[] dragScrollViews = newObj.GetComponentsInChildren<UIDragScrollView>();
             // 持ってきたViewを対応先に代入
-            rockView[0].scrollView = book_view;
-            rockView[1].scrollView = mScrollView;
+            dragScrollViews[0].scrollView = book_view;
+            dragScrollViews[1].scrollView = mScrollView;
 
             // Viewを持ってくる
             if(Network.InGamePollingManager.HomeDataChache.book_list.banner.Count(a => a != null) <= 1)
             {
-                rockView[1].enabled = false;
+                dragScrollViews[1].enabled = false;
             }
 
             BannerItem item = newObj.GetComponentInChildren<BannerItem>();

@@ -31,10 +31,10 @@ namespace Home.Controller
 			mQuestionBookItemList = new List<EnquateBookItem>();
 			mSnsBookItemList = new List<NoticeBookItem>();
 			
-			UIDragScrollView[] dsv = GetComponentsInChildren<UIDragScrollView>();
-			foreach( UIDragScrollView v in dsv ){
-				if( v == null ){ continue; }
-				v.onClickEventDelegate = delegate(){
+			UIDragScrollView[] dragScrollViews = GetComponentsInChildren<UIDragScrollView>();
+			foreach( UIDragScrollView dragScrollView in dragScrollViews ){
+				if( dragScrollView == null ){ continue; }
+				dragScrollView.onClickEventDelegate = delegate(){
 					if( HomeDragScroll.Instance != null ){ HomeDragScroll.Instance.ReleaseDragScroll(); }
 				};
 			}

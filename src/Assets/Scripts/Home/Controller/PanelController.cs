@@ -33,12 +33,12 @@ namespace Home.Controller {
       mQuestionBookItemList = new List<EnquateBookItem>();
       mSnsBookItemList = new List<NoticeBookItem>();
 
-      var list = GetComponentsInChildren<UIDragScrollView>();
-      foreach (var obj in list) {
-        if (obj == null) {
+      var dragScrollViews = GetComponentsInChildren<UIDragScrollView>();
+      foreach (var dragScrollView in dragScrollViews) {
+        if (dragScrollView == null) {
           continue;
         }
-        obj.onClickEventDelegate = new EventDelegate.Callback(()=>{
+        dragScrollView.onClickEventDelegate = new EventDelegate.Callback(()=>{
           if (HomeDragScroll.Instance != null) {
             HomeDragScroll.Instance.ReleaseDragScroll();
           }
