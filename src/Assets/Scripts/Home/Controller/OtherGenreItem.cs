@@ -178,17 +178,17 @@ namespace Home.Controller {
       var lst = new List<Network.Api.InfoGetHomeData.Other>(from other in other_dataes orderby other.asc_order select other);
 
       for (int i = 0; i < lst.Count; ++i) {
-        var prefab = CreateExternalAppBook(i + 1);
-        var book_item = prefab.GetComponent<DownloadBookItem>();
+        var bookObj = CreateExternalAppBook(i + 1);
+        var book_item = bookObj.GetComponent<DownloadBookItem>();
 
         book_item.OtherData = lst[i];
         mOtherList.Add(book_item);
                 
         if (_panelCtrl != null) {
-          _panelCtrl.AddItem(prefab);
+          _panelCtrl.AddItem(bookObj);
         }
         else if (_noScrollPanelCtrl != null) {
-          _noScrollPanelCtrl.AddItem(prefab);
+          _noScrollPanelCtrl.AddItem(bookObj);
         }
       }
     }
@@ -206,32 +206,32 @@ namespace Home.Controller {
       var lst = new List<Network.Api.InfoGetHomeData.Enquete>(from enquate in enquete_dataes orderby enquate.asc_order select enquate);
 
       for (int i = 0; i < lst.Count; ++i) {
-        var prefab = CreateQuestionBook(i + 1);
-        var book_item = prefab.GetComponent<EnquateBookItem>();
+        var bookObj = CreateQuestionBook(i + 1);
+        var book_item = bookObj.GetComponent<EnquateBookItem>();
 
         book_item.QuestionData = lst[i];
         mEnquateList.Add(book_item);
 
         if (_panelCtrl != null) {
-          _panelCtrl.AddItem(prefab);
+          _panelCtrl.AddItem(bookObj);
         }
         else if (_noScrollPanelCtrl != null) {
-          _noScrollPanelCtrl.AddItem(prefab);
+          _noScrollPanelCtrl.AddItem(bookObj);
         }
       }
     }
 
     private void SetupSnsBookData() {
-      var prefab = CreateSnsBook(1);
+      var bookObj = CreateSnsBook(1);
 
-      var book_item = prefab.GetComponent<NoticeBookItem>();
+      var book_item = bookObj.GetComponent<NoticeBookItem>();
       mSnsList.Add(book_item);
       
       if (_panelCtrl != null) {
-        _panelCtrl.AddItem(prefab);
+        _panelCtrl.AddItem(bookObj);
       }
       else if (_noScrollPanelCtrl != null) {
-        _noScrollPanelCtrl.AddItem(prefab);
+        _noScrollPanelCtrl.AddItem(bookObj);
       }
     }
 
