@@ -155,8 +155,8 @@ namespace Home.Controller
 
 				var pr = pr_list.FirstOrDefault(a => a.id == _bookData.id);
 
-				bool isProgress = pr == null ? false : true;
-				mBookCtrl.SetPrIcon(isProgress);
+				bool isPr = pr == null ? false : true;
+				mBookCtrl.SetPrIcon(isPr);
 		    }
 			
 			//	サムネイル

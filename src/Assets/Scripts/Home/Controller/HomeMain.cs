@@ -382,10 +382,10 @@ namespace Home.Controller
 
 		private void OpenQuest()
 		{
-			List<InfoGetHomeData.Quest> data = InGamePollingManager.HomeDataChache.GetUnAchievedQusetList();
-			if ( data != null && data.Count > 0 ) {
+			List<InfoGetHomeData.Quest> quests = InGamePollingManager.HomeDataChache.GetUnAchievedQusetList();
+			if ( quests != null && quests.Count > 0 ) {
 				QuestModal modal = ModalManager.GetQuestModal();
-				modal.QuestData = data;
+				modal.QuestData = quests;
 				StartCoroutine( modal.In() );
 			} else {
 				ModalManager.OpenNonQuestModal();

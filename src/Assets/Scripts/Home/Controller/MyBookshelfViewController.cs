@@ -155,7 +155,7 @@ namespace Home.Controller
             }
 
             //bookshelfsから表示中のprを引いて表示
-            IEnumerable<InfoGetHomeData.MyBookshelf> bookshelfs = (InGamePollingManager.HomeDataChache.book_list.my_bookshelf == null) ? null : InGamePollingManager.HomeDataChache.book_list.my_bookshelf.Where(_ => { return prs == null || !prs.Any(pr => pr != null && pr.id == _.id); });
+            IEnumerable<InfoGetHomeData.MyBookshelf> bookshelfs = (InGamePollingManager.HomeDataChache.book_list.my_bookshelf == null) ? null : InGamePollingManager.HomeDataChache.book_list.my_bookshelf.Where(bookshelf => { return prs == null || !prs.Any(pr => pr != null && pr.id == bookshelf.id); });
 
             if (bookshelfs != null)
             {
@@ -330,9 +330,9 @@ namespace Home.Controller
         void ClearFavoriteGrid()
         {
             if (mFavoriteGrid == null) { return; }
-            List<Transform> cList = mFavoriteGrid.GetChildList();
+            List<Transform> children = mFavoriteGrid.GetChildList();
 
-            foreach (Transform tr in cList)
+            foreach (Transform tr in children)
             {
                 mFavoriteGrid.RemoveChild(tr);
                 tr.parent = null;
@@ -348,9 +348,9 @@ namespace Home.Controller
         void ClearRecommendGrid()
         {
             if (mRecommendGrid == null) { return; }
-            List<Transform> cList = mRecommendGrid.GetChildList();
+            List<Transform> children = mRecommendGrid.GetChildList();
 
-            foreach (Transform tr in cList)
+            foreach (Transform tr in children)
             {
                 mRecommendGrid.RemoveChild(tr);
                 tr.parent = null;
