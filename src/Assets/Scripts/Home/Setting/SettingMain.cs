@@ -106,9 +106,9 @@ namespace Home.Setting
 			{
 				float lang_lbl_y = mLanguageLbl.transform.localPosition.y - mAudioLbl.transform.localPosition.y;
 
-				foreach (var obj in new Component[] { mAudioLbl, mAudioToggle, mFacebookLbl, mFacebookToggle, mDataTransferButton, mStrageButton, mVersionLbl })
+				foreach (var component in new Component[] { mAudioLbl, mAudioToggle, mFacebookLbl, mFacebookToggle, mDataTransferButton, mStrageButton, mVersionLbl })
 				{
-					obj.transform.localPosition += new Vector3(0f, lang_lbl_y, 0f);
+					component.transform.localPosition += new Vector3(0f, lang_lbl_y, 0f);
 				}
 
 				BehaviourBase.SetActive(mLanguageLbl, false);
@@ -317,11 +317,11 @@ namespace Home.Setting
 
 		void CallSetConfigNotification()
 		{
-			var res = new UserSetConfig();
-			res.post_data.user_config = new UserSetConfig.UserConfig[1]
+			var api = new UserSetConfig();
+			api.post_data.user_config = new UserSetConfig.UserConfig[1]
 			{new UserSetConfig.UserConfig(){id = 3, value = UserData.IsNotification ? 1 :0}};
 			
-			res.Send();
+			api.Send();
 		}
 		#endregion
 		
