@@ -288,7 +288,7 @@ namespace Home.Controller
 
         GameObject CreateBook()
         {
-            GameObject book = (GameObject)Instantiate(mBookPrefab, this.transform);
+            GameObject book = Instantiate(mBookPrefab, this.transform);
 
             book.AddComponent<BookItem>();
             Transform obj_transform = book.transform;

@@ -65,7 +65,7 @@ namespace Home.Controller
 		}
 		
 		public GameObject CreateItem( int no ){
-			GameObject book = (GameObject)Instantiate(bookPrefab,transform);
+			GameObject book = Instantiate(bookPrefab,transform);
 		    book.name = "BookItem_" + no;
 			Transform obj_transform = book.transform;
 			obj_transform.localPosition = new Vector3 (obj_transform.localPosition.x, 10000f, obj_transform.localPosition.z);
