@@ -319,7 +319,7 @@ namespace Home.Setting
 		{
 			var api = new UserSetConfig();
 			api.post_data.user_config = new UserSetConfig.UserConfig[1]
-			{new UserSetConfig.UserConfig(){id = 3, value = UserData.IsNotification ? 1 :0}};
+			{new UserSetConfig.UserConfig(){id = (int)ConfigTypeId.PushFlag, value = UserData.IsNotification ? 1 :0}};
 			
 			api.Send();
 		}
@@ -510,7 +510,7 @@ namespace Home.Setting
 			{
 				var api = new UserSetConfig();
 				api.post_data.user_config = new UserSetConfig.UserConfig[1]
-				{new UserSetConfig.UserConfig(){id = 1, value = (int)UserData.Language}};
+				{new UserSetConfig.UserConfig(){id = (int)ConfigTypeId.Language, value = (int)UserData.Language}};
 
 				yield return api.Send();
 			}
