@@ -31,10 +31,10 @@ namespace Home.Controller
 			mQuestionBookItemList = new List<EnquateBookItem>();
 			mSnsBookItemList = new List<NoticeBookItem>();
 			
-			UIDragScrollView[] dsv = GetComponentsInChildren<UIDragScrollView>();
-			foreach( UIDragScrollView v in dsv ){
-				if( v == null ){ continue; }
-				v.onClickEventDelegate = delegate(){
+			UIDragScrollView[] dragScrollViews = GetComponentsInChildren<UIDragScrollView>();
+			foreach( UIDragScrollView dragScrollView in dragScrollViews ){
+				if( dragScrollView == null ){ continue; }
+				dragScrollView.onClickEventDelegate = delegate(){
 					if( HomeDragScroll.Instance != null ){ HomeDragScroll.Instance.ReleaseDragScroll(); }
 				};
 			}
@@ -65,7 +65,7 @@ namespace Home.Controller
 		}
 		
 		public GameObject CreateItem( int no ){
-			GameObject book = (GameObject)Instantiate(bookPrefab,transform);
+			GameObject book = Instantiate(bookPrefab,transform);
 		    book.name = "BookItem_" + no;
 			Transform obj_transform = book.transform;
 			obj_transform.localPosition = new Vector3 (obj_transform.localPosition.x, 10000f, obj_transform.localPosition.z);
