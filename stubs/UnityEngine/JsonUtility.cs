@@ -55,9 +55,8 @@ namespace UnityEngine
             {
                 if (type.IsValueType)
                 {
-                    object boxed = target;
-                    JsonConvert.PopulateObject(json, boxed, settings);
-                    return boxed;
+                    JsonConvert.PopulateObject(json, target, settings);
+                    return target;
                 }
                 JsonConvert.PopulateObject(json, target, settings);
             }
