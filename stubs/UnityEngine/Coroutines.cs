@@ -191,35 +191,35 @@ namespace UnityEngine
                     if (co.stack.Count == 0) { Finish(co); return; }
                     continue;
                 }
-                object y = top.Current;
-                if (y == null || y is WaitForFixedUpdate)
+                object yielded = top.Current;
+                if (yielded == null || yielded is WaitForFixedUpdate)
                 {
                     co.wait = Wait.NextFrame;
                     co.waitFrame = Time.frameCount;
                     return;
                 }
-                if (y is WaitForSeconds ws)
+                if (yielded is WaitForSeconds ws)
                 {
                     co.wait = Wait.Seconds;
                     co.waitFrame = Time.frameCount;
                     co.waitUntil = Time.time + ws.m_Seconds;
                     return;
                 }
-                if (y is WaitForEndOfFrame)
+                if (yielded is WaitForEndOfFrame)
                 {
                     co.wait = Wait.EndOfFrame;
                     co.waitFrame = Engine.InEndOfFrame ? Time.frameCount + 1 : Time.frameCount;
                     return;
                 }
-                if (y is Coroutine || y is AsyncOperation || y is CustomYieldInstruction)
+                if (yielded is Coroutine || yielded is AsyncOperation || yielded is CustomYieldInstruction)
                 {
-                    if (TargetDone(y)) continue;
+                    if (TargetDone(yielded)) continue;
                     co.wait = Wait.Target;
-                    co.waitTarget = y;
-                    if (y is Coroutine target) (target.waiters ?? (target.waiters = new List<Coroutine>())).Add(co);
+                    co.waitTarget = yielded;
+                    if (yielded is Coroutine target) (target.waiters ?? (target.waiters = new List<Coroutine>())).Add(co);
                     return;
                 }
-                if (y is IEnumerator nested)
+                if (yielded is IEnumerator nested)
                 {
                     co.stack.Push(nested);
                     continue;
