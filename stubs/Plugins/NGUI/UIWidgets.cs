@@ -767,9 +767,9 @@ public class UISprite : UIBasicSprite
         if (sp == null) return;
         if (type == Type.Simple || type == Type.Filled || !sp.hasBorder)
         {
-            int x = sp.width + sp.paddingLeft + sp.paddingRight;
-            int y = sp.height + sp.paddingTop + sp.paddingBottom;
-            if (x > 0 && y > 0) SetDimensions(x, y);
+            int w = sp.width + sp.paddingLeft + sp.paddingRight;
+            int h = sp.height + sp.paddingTop + sp.paddingBottom;
+            if (w > 0 && h > 0) SetDimensions(w, h);
         }
     }
 }
