@@ -343,8 +343,8 @@ public class SceneRoot : BehaviourBase
 		api.post_data.platform_id = 2;
 		api.post_data.config = new Network.Api.UserLogin.Config[]
 		{
-			new Network.Api.UserLogin.Config{ id = 1, value = (int)UserData.Language },
-			new Network.Api.UserLogin.Config{ id = 4, value = bExistTermId ? 1 : 0 }
+			new Network.Api.UserLogin.Config{ id = (int)ConfigTypeId.Language, value = (int)UserData.Language },
+			new Network.Api.UserLogin.Config{ id = (int)ConfigTypeId.ExistingUserFlag, value = bExistTermId ? 1 : 0 }
 		};
 		api.IsDisplayModalIfFailed = true;
 		yield return api.Send();
@@ -368,7 +368,7 @@ public class SceneRoot : BehaviourBase
 		{
 			UserGetTakeoverCodeOther api = new UserGetTakeoverCodeOther();
 			api.IsDisplayModalIfFailed = true;
-			api.post_data.takeover_type = 2;
+			api.post_data.takeover_type = (int)TakeoverType.Facebook;
 			api.post_data.takeover_code = facebookId;
 			yield return api.Send();
 			if (api.response_data != null && api.response_data.takeover_status != null)

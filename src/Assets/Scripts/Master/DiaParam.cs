@@ -49,7 +49,7 @@ public class DiaParam : Singleton<DiaParam>
 
 		for (int i = 0; i < use_dia; ++i)
 		{
-			Network.QuestManager.UpdateItemQuestProgress(2);
+			Network.QuestManager.UpdateItemQuestProgress((int)Network.ItemId.Diamond);
 		}
 	}
 	

@@ -48,7 +48,7 @@ public class KeyParam : Singleton<KeyParam>
 
 		for (int i = 0; i < use_key; ++i)
 		{
-			Network.QuestManager.UpdateItemQuestProgress(1);
+			Network.QuestManager.UpdateItemQuestProgress((int)Network.ItemId.Key);
 		}
 	}
 	

@@ -70,7 +70,7 @@ namespace Common.Modal
 		{
 			buttonCheckR.SetButtonListener( SetCallback( onClickCheck ), true );
 			buttonCancelL.SetButtonListener( SetCallback( onClickCancel ), true );
-			buttonCheckR.SetButtonSE( 2 );
+			buttonCheckR.SetButtonSE( (int)Sound.ButtonInfo.eType.decide );
 			buttonCheckR.SetPlayTweenFinished( OnFinished );
 			buttonCancelL.SetPlayTweenFinished( OnFinished );
 
@@ -89,7 +89,7 @@ namespace Common.Modal
 			buttonTextL.SetText( textL );
 			buttonTextR.SetButtonListener( SetCallback( onClickR ), true );
 			buttonTextL.SetButtonListener( SetCallback( onClickL ), true );
-			buttonTextR.SetButtonSE( 2 );
+			buttonTextR.SetButtonSE( (int)Sound.ButtonInfo.eType.decide );
 			buttonTextR.SetPlayTweenFinished( OnFinished );
 			buttonTextL.SetPlayTweenFinished( OnFinished );
 
@@ -106,7 +106,7 @@ namespace Common.Modal
 		{
 			buttonTextCenter.SetText( text );
 			buttonTextCenter.SetButtonListener( SetCallback( onClick ), true );
-			buttonTextCenter.SetButtonSE( 2 );
+			buttonTextCenter.SetButtonSE( (int)Sound.ButtonInfo.eType.decide );
 			buttonTextCenter.SetPlayTweenFinished( OnFinished );
 
 			SetActive( buttonCheckR, false );
