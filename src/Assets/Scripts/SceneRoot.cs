@@ -58,7 +58,7 @@ public class SceneRoot : BehaviourBase
 		foreach(IEnumerator ie in procs)
 		{
 			yield return ie;
-			if(progress != null) progress.AddCurrent((float)80 / (float)procs.Length);
+			if(progress != null) progress.AddCurrent(80f / procs.Length);
 		}
 
 		//最初の作品が選ばれていなければ

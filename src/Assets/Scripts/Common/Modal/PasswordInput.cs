@@ -103,7 +103,7 @@ namespace Common.Modal
 		private IEnumerator ExecuteDataTransfer()
 		{
 			var api = new Network.Api.UserInputTakeoverCode();
-			api.post_data.platform_id = (int)SgpPlugin.PlatformId;
+			api.post_data.platform_id = SgpPlugin.PlatformId;
 			api.post_data.takeover_code = this.input.value;
 			api.post_data.takeover_type = (int)Network.TakeoverType.Sid;
 			api.post_data.term_id = SgpPlugin.TermId;

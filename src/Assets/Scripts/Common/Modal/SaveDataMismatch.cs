@@ -133,7 +133,7 @@ namespace Common.Modal
 			}
 
 			var api = new Network.Api.UserInputTakeoverCode();
-			api.post_data.platform_id = (int)SgpPlugin.PlatformId;
+			api.post_data.platform_id = SgpPlugin.PlatformId;
 			api.post_data.takeover_code = this.TakeoverCode;
 			api.post_data.takeover_type = (int)this.TakeoverType;
 			api.post_data.term_id = SgpPlugin.TermId;
