@@ -91,11 +91,11 @@ public class SceneRoot : BehaviourBase
 					remaining = 100f - progress.Current;
 					progress.AddCurrent(remaining / 3f);
 				}
-				Network.Api.InfoGetHomeData.ResponseData _homeCache = InGamePollingManager.HomeDataChache;
+				Network.Api.InfoGetHomeData.ResponseData homeCache = InGamePollingManager.HomeDataChache;
 
-				if (_homeCache != null)
+				if (homeCache != null)
 				{
-					Network.Api.InfoGetHomeData.Book homeBook = _homeCache.GetBook(firstBookId);
+					Network.Api.InfoGetHomeData.Book homeBook = homeCache.GetBook(firstBookId);
 
 					if (homeBook != null && homeBook.chapter != null)
 					{
@@ -470,10 +470,10 @@ public class SceneRoot : BehaviourBase
 				{
 					InGamePollingManager.HomeDataChache.book_list.AppendMyBookshelf(bookId);
 					
-					Network.Api.InfoGetHomeData.Book b = InGamePollingManager.HomeDataChache.GetBook(bookId);
-					if (b != null)
+					Network.Api.InfoGetHomeData.Book homeBook = InGamePollingManager.HomeDataChache.GetBook(bookId);
+					if (homeBook != null)
 					{
-						b.my_bookshelf = 1;
+						homeBook.my_bookshelf = 1;
 					}
 				}
 				
