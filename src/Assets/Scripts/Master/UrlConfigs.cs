@@ -15,9 +15,9 @@ public class UrlConfigs : Singleton<UrlConfigs>
 		if (server_url == null) return;
 		if (server_url.list == null) return;
 
-		foreach (ServerUrlList d in server_url.list)
+		foreach (ServerUrlList entry in server_url.list)
 		{
-			Instance.ServerUrlDictionary[d.type] = d.url;
+			Instance.ServerUrlDictionary[entry.type] = entry.url;
 		}
 	}
 

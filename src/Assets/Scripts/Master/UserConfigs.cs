@@ -25,31 +25,31 @@ public class UserConfigs : Singleton<UserConfigs>
             return;
         }
 
-		foreach (var d in user_configs.list)
+		foreach (var config in user_configs.list)
 		{
-            if (d == null)
+            if (config == null)
             {
                 continue;
             }
 
-			switch ((ConfigTypeId)d.id)
+			switch ((ConfigTypeId)config.id)
 			{
 			case ConfigTypeId.Language:
-				Instance._languageId = (LanguageId)d.value;
+				Instance._languageId = (LanguageId)config.value;
 				break;
 			case ConfigTypeId.JpyMode:
-				Instance._jpyMode = d.value;
+				Instance._jpyMode = config.value;
 				break;
 			case ConfigTypeId.PushFlag:
                 if( !Notification.Manager.IsDeviceSettingEnabled )
                 {
-                    UserData.IsNotification = d.value != 0 ? true : false;
+                    UserData.IsNotification = config.value != 0 ? true : false;
                     // 保存
                     UserData.Instance.Save();
                 }
 				break;
 			case ConfigTypeId.ExistingUserFlag:
-				Instance._isExistUser=d.value != 0;
+				Instance._isExistUser=config.value != 0;
 				break;
 			}
 		}
