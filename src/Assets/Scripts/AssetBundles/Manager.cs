@@ -202,12 +202,12 @@ namespace AssetBundles
 				yield break;
 			}
 
-			var list = new Dictionary<string, BundleInfo>();
+			var byName = new Dictionary<string, BundleInfo>();
 			foreach( var info in md.bundles )
 			{
-				if( info != null && !string.IsNullOrEmpty( info.name ) ) { list[info.name] = info; }
+				if( info != null && !string.IsNullOrEmpty( info.name ) ) { byName[info.name] = info; }
 			}
-			manifest = list;
+			manifest = byName;
 			ope.Finish( AssetBundleError.None );
 		}
 

@@ -61,9 +61,9 @@ namespace Common.Loading
 		{
 			if( slider != null )
 			{
-				var d = _current / 100.0f;
-				slider.value += ( d - slider.value ) / ( _current >= 100.0f ? 8.0f : 32.0f );
-				if( Mathf.Abs( slider.value - d ) < 0.01f ) { slider.value = d; }
+				var target = _current / 100.0f;
+				slider.value += ( target - slider.value ) / ( _current >= 100.0f ? 8.0f : 32.0f );
+				if( Mathf.Abs( slider.value - target ) < 0.01f ) { slider.value = target; }
 
 				SetText( labelSlash, string.Format( "{0:0.00}%", slider.value * 100 ) );
 			}

@@ -136,11 +136,11 @@ namespace Root.Modal
             }
             else
             {
-                var api2 = new UserUpdateTakeoverCode();
-                api2.IsDisplayModalIfFailed = true;
-                api2.post_data.takeover_type = (int)type;
-                api2.post_data.takeover_code = userId;
-                yield return api2.Send();
+                var updateApi = new UserUpdateTakeoverCode();
+                updateApi.IsDisplayModalIfFailed = true;
+                updateApi.post_data.takeover_type = (int)type;
+                updateApi.post_data.takeover_code = userId;
+                yield return updateApi.Send();
 
                 if (bHomeSetting == false)
                 {
