@@ -58,7 +58,7 @@ public class SceneRoot : BehaviourBase
 		foreach(IEnumerator ie in procs)
 		{
 			yield return ie;
-			if(progress != null) progress.AddCurrent((float)80 / (float)procs.Length);
+			if(progress != null) progress.AddCurrent(80f / procs.Length);
 		}
 
 		//最初の作品が選ばれていなければ
@@ -91,11 +91,11 @@ public class SceneRoot : BehaviourBase
 					remaining = 100f - progress.Current;
 					progress.AddCurrent(remaining / 3f);
 				}
-				Network.Api.InfoGetHomeData.ResponseData _homeCache = InGamePollingManager.HomeDataChache;
+				Network.Api.InfoGetHomeData.ResponseData homeCache = InGamePollingManager.HomeDataChache;
 
-				if (_homeCache != null)
+				if (homeCache != null)
 				{
-					Network.Api.InfoGetHomeData.Book homeBook = _homeCache.GetBook(firstBookId);
+					Network.Api.InfoGetHomeData.Book homeBook = homeCache.GetBook(firstBookId);
 
 					if (homeBook != null && homeBook.chapter != null)
 					{
@@ -343,8 +343,8 @@ public class SceneRoot : BehaviourBase
 		api.post_data.platform_id = 2;
 		api.post_data.config = new Network.Api.UserLogin.Config[]
 		{
-			new Network.Api.UserLogin.Config{ id = 1, value = (int)UserData.Language },
-			new Network.Api.UserLogin.Config{ id = 4, value = bExistTermId ? 1 : 0 }
+			new Network.Api.UserLogin.Config{ id = (int)ConfigTypeId.Language, value = (int)UserData.Language },
+			new Network.Api.UserLogin.Config{ id = (int)ConfigTypeId.ExistingUserFlag, value = bExistTermId ? 1 : 0 }
 		};
 		api.IsDisplayModalIfFailed = true;
 		yield return api.Send();
@@ -368,7 +368,7 @@ public class SceneRoot : BehaviourBase
 		{
 			UserGetTakeoverCodeOther api = new UserGetTakeoverCodeOther();
 			api.IsDisplayModalIfFailed = true;
-			api.post_data.takeover_type = 2;
+			api.post_data.takeover_type = (int)TakeoverType.Facebook;
 			api.post_data.takeover_code = facebookId;
 			yield return api.Send();
 			if (api.response_data != null && api.response_data.takeover_status != null)
@@ -470,10 +470,10 @@ public class SceneRoot : BehaviourBase
 				{
 					InGamePollingManager.HomeDataChache.book_list.AppendMyBookshelf(bookId);
 					
-					Network.Api.InfoGetHomeData.Book b = InGamePollingManager.HomeDataChache.GetBook(bookId);
-					if (b != null)
+					Network.Api.InfoGetHomeData.Book homeBook = InGamePollingManager.HomeDataChache.GetBook(bookId);
+					if (homeBook != null)
 					{
-						b.my_bookshelf = 1;
+						homeBook.my_bookshelf = 1;
 					}
 				}
 				
