@@ -186,15 +186,15 @@ namespace Network.Api
 						//ログボ設定
 						if (response_data.item != null && response_data.item.list != null)
 						{
-							foreach (ItemList i in response_data.item.list)
+							foreach (ItemList item in response_data.item.list)
 							{
-								if (i == null) { continue; }
-								switch (i.id)
+								if (item == null) { continue; }
+								switch (item.id)
 								{
-									case 2: DiaParam.SetDiaParameters(i.free_count, i.paid_count); break;
-									case 1: KeyParam.SetKeyParameters(i.free_count, i.paid_count); break;
-									case 3: NoADParam.SetNoAD(i.free_count + i.paid_count); break;
-									case 4: break;
+									case (int)ItemId.Diamond: DiaParam.SetDiaParameters(item.free_count, item.paid_count); break;
+									case (int)ItemId.Key: KeyParam.SetKeyParameters(item.free_count, item.paid_count); break;
+									case (int)ItemId.NoAd: NoADParam.SetNoAD(item.free_count + item.paid_count); break;
+									case (int)ItemId.KeyRecoveryCount: break;
 								}
 							}
 						}
