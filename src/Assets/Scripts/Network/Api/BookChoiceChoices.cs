@@ -58,13 +58,13 @@ namespace Network.Api
 			// 有料選択肢で減ったダイヤを反映
 			if( error == Error.None && response_data != null && response_data.item != null && response_data.item.list != null )
 			{
-				foreach( List list in response_data.item.list )
+				foreach( List item in response_data.item.list )
 				{
-					if( list == null ) { continue; }
-					switch( list.id )
+					if( item == null ) { continue; }
+					switch( item.id )
 					{
-					case (int)ItemId.Diamond:	DiaParam.SetDiaParameters( list.free_count ,list.paid_count );	break;
-					case (int)ItemId.Key:		KeyParam.SetKeyParameters( list.free_count ,list.paid_count );	break;
+					case (int)ItemId.Diamond:	DiaParam.SetDiaParameters( item.free_count ,item.paid_count );	break;
+					case (int)ItemId.Key:		KeyParam.SetKeyParameters( item.free_count ,item.paid_count );	break;
 					}
 				}
 			}

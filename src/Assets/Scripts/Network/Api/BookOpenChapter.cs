@@ -65,21 +65,21 @@ namespace Network.Api
 				{
 					if( response_data.item.list != null )
 					{
-						foreach( List list in response_data.item.list )
+						foreach( List item in response_data.item.list )
 						{
-							if( list == null )
+							if( item == null )
 							{
 								continue;
 							}
 
-							switch( list.id )
+							switch( item.id )
 							{
 							case (int)ItemId.Diamond:
 								{
 									long before = DiaParam.TotalDia;
 
-									DiaParam.FreeDia = list.free_count;
-									DiaParam.PurchaseDia = list.paid_count;
+									DiaParam.FreeDia = item.free_count;
+									DiaParam.PurchaseDia = item.paid_count;
 
 									if( DiaParam.TotalDia < before )
 									{
@@ -98,8 +98,8 @@ namespace Network.Api
 								{
 									long before = KeyParam.TotalKey;
 
-									KeyParam.FreeKey = list.free_count;
-									KeyParam.PurchaseKey = list.paid_count;
+									KeyParam.FreeKey = item.free_count;
+									KeyParam.PurchaseKey = item.paid_count;
 
 									if( KeyParam.TotalKey < before )
 									{
@@ -111,7 +111,7 @@ namespace Network.Api
 
 							case (int)ItemId.NoAd:
 							{
-								NoADParam.SetNoAD( list.free_count + list.paid_count );
+								NoADParam.SetNoAD( item.free_count + item.paid_count );
 							}
 							break;
 
