@@ -99,9 +99,9 @@ namespace Network.Api {
                     if (null == genre.book)
                         continue;
 
-                    var first_book = genre.book.Any(a => a.id == book_id);
+                    var has_book = genre.book.Any(a => a.id == book_id);
 
-                    if (first_book)
+                    if (has_book)
                         return true;
                 }
 
@@ -183,9 +183,9 @@ namespace Network.Api {
                             if (book ==  null || book.chapter == null)
                                 continue;
 
-                            var chapter = book.chapter.Any(c => c.id == chapterId);
+                            var hasChapter = book.chapter.Any(c => c.id == chapterId);
                             
-                            if (chapter)
+                            if (hasChapter)
                                 return book.id;
                         }
                     }
@@ -257,11 +257,11 @@ namespace Network.Api {
                     this.RemoveMyBookshelf(book_id);
                     newBookshelf.Add(new MyBookshelf { id = book_id, asc_order = 1 });
 
-                    var orderedChapters = this.my_bookshelf.OrderBy ( (MyBookshelf bookshelf) => { return bookshelf.asc_order; });
+                    var orderedBookshelf = this.my_bookshelf.OrderBy ( (MyBookshelf bookshelf) => { return bookshelf.asc_order; });
 
-                    foreach (var a in orderedChapters) a.asc_order++;
+                    foreach (var a in orderedBookshelf) a.asc_order++;
 
-                    newBookshelf.AddRange(orderedChapters);
+                    newBookshelf.AddRange(orderedBookshelf);
                 }
 
                 this.my_bookshelf = newBookshelf.ToArray();
