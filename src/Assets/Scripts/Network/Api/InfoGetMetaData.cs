@@ -19,7 +19,7 @@ namespace Network.Api
 
         public override string PostToJson()
         {
-            var json = JsonUtility.ToJson(this.post_data); return json;
+            return JsonUtility.ToJson(this.post_data);
         }
 
         public override void PostFromJson(string json)

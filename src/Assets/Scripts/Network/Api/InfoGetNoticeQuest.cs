@@ -83,8 +83,7 @@ namespace Network.Api
         private InfoGetHomeData.Quest ConvertTo(InfoGetNoticeQuest.Quest quest)
         {
             string json = JsonUtility.ToJson(quest);
-            InfoGetHomeData.Quest result = JsonUtility.FromJson<InfoGetHomeData.Quest>(json);
-            return result;
+            return JsonUtility.FromJson<InfoGetHomeData.Quest>(json);
         }
 
         //InfoGetNoticeQuest.Target[]を変換してInfoGetHomeDataHome.Target[]を返す
@@ -111,8 +110,7 @@ namespace Network.Api
         private InfoGetHomeData.Target ConvertTo(InfoGetNoticeQuest.Target target)
         {
             string json = JsonUtility.ToJson(target);
-            InfoGetHomeData.Target result = JsonUtility.FromJson<InfoGetHomeData.Target>(json);
-            return result;
+            return JsonUtility.FromJson<InfoGetHomeData.Target>(json);
         }
 
         //InfoGetNoticeQuest.Item[]を変換してInfoGetHomeDataHome.Item[]を返す
@@ -139,8 +137,7 @@ namespace Network.Api
         private InfoGetHomeData.Item ConvertTo(InfoGetNoticeQuest.QuestItem item)
         {
             string json = JsonUtility.ToJson(item);
-            InfoGetHomeData.Item result = JsonUtility.FromJson<InfoGetHomeData.Item>(json);
-            return result;
+            return JsonUtility.FromJson<InfoGetHomeData.Item>(json);
         }
 
         public override string ApiPath { get { return "info/getNoticeQuest"; } }
@@ -151,7 +148,7 @@ namespace Network.Api
 
         public override string PostToJson()
         {
-            var json = JsonUtility.ToJson(this.post_data); return json;
+            return JsonUtility.ToJson(this.post_data);
         }
 
         public override void PostFromJson(string json)

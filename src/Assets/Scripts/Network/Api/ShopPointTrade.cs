@@ -48,7 +48,7 @@ namespace Network.Api {
         public override ResponseBase Response { get { return this.response_data; } }
 
         public override string PostToJson() {
-            var json = JsonUtility.ToJson(this.post_data); return json;
+            return JsonUtility.ToJson(this.post_data);
         }
 
         public override void PostFromJson(string json) {
