@@ -102,12 +102,12 @@ namespace Network.Api
                 }
 
                 var count = 0;
-                foreach (var a in this.get_item)
+                foreach (var getItem in this.get_item)
                 {
-                    if (a == null) { continue; }
-                    if (a.id == (int)keyDiaId)
+                    if (getItem == null) { continue; }
+                    if (getItem.id == (int)keyDiaId)
                     {
-                        count += a.count;
+                        count += getItem.count;
                     }
                 }
 
