@@ -393,7 +393,7 @@ namespace Network.Api
         [Serializable]
         public class Cost
         {
-            //ItemIdの辞書参照:Network/Def/ItemDef.cs
+            //ItemIdの辞書参照:Network/ItemDef.cs
             public int item_id;
             public int count;
 
@@ -418,7 +418,7 @@ namespace Network.Api
         [Serializable]
         public class ClearItem
         {
-            //ItemIdの辞書参照:Network/Def/ItemDef.cs
+            //ItemIdの辞書参照:Network/ItemDef.cs
             public int item_id;
 
             public int count;
