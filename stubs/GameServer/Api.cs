@@ -313,17 +313,17 @@ namespace GameServer
         object InputTakeoverCode(Ctx c)
         {
             var u = c.User; int type = c.Int("takeover_type");
-            var a = FindByCode(type, c.Str("takeover_code"));
-            if (a == null) return null;   // an unknown code: takeover_user.id 0, which the client reads as "wrong password"
-            if (a != u)
+            var owner = FindByCode(type, c.Str("takeover_code"));
+            if (owner == null) return null;   // an unknown code: takeover_user.id 0, which the client reads as "wrong password"
+            if (owner != u)
             {
                 string term = c.Str("term_id");
-                a.AuthCode = u.AuthCode; a.TermId = term != "" ? term : u.TermId;
-                u.AuthCode = ""; u.TermId = ""; u.SessionId = null; a.SessionId = null;
-                if (type != 2) a.TakeoverCode = null;
+                owner.AuthCode = u.AuthCode; owner.TermId = term != "" ? term : u.TermId;
+                u.AuthCode = ""; u.TermId = ""; u.SessionId = null; owner.SessionId = null;
+                if (type != 2) owner.TakeoverCode = null;
             }
-            SetConfigs(a, c.Arr("user_config"));
-            return new { takeover_user = new { id = a.Id } };
+            SetConfigs(owner, c.Arr("user_config"));
+            return new { takeover_user = new { id = owner.Id } };
         }
 
         object UpdateTakeoverCode(Ctx c)
