@@ -176,9 +176,9 @@ namespace GameServer
         {
             var kr = Catalogue.key_recovery; var now = Now; var keys = u.Item(1);
             if (kr.seconds <= 0 || keys.free_count >= kr.max) { u.KeyRecoveredAt = now; return now; }
-            int n = (int)Math.Min(kr.max - keys.free_count, (now - u.KeyRecoveredAt).TotalSeconds / kr.seconds);
-            keys.free_count += n;
-            u.KeyRecoveredAt = keys.free_count >= kr.max ? now : u.KeyRecoveredAt.AddSeconds(n * (double)kr.seconds);
+            int recovered = (int)Math.Min(kr.max - keys.free_count, (now - u.KeyRecoveredAt).TotalSeconds / kr.seconds);
+            keys.free_count += recovered;
+            u.KeyRecoveredAt = keys.free_count >= kr.max ? now : u.KeyRecoveredAt.AddSeconds(recovered * (double)kr.seconds);
             return keys.free_count >= kr.max ? now : u.KeyRecoveredAt.AddSeconds((kr.max - keys.free_count) * (double)kr.seconds);
         }
     }
