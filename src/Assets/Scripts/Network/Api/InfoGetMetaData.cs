@@ -19,7 +19,7 @@ namespace Network.Api
 
         public override string PostToJson()
         {
-            var json = JsonUtility.ToJson(this.post_data); return json;
+            return JsonUtility.ToJson(this.post_data);
         }
 
         public override void PostFromJson(string json)
@@ -393,7 +393,7 @@ namespace Network.Api
         [Serializable]
         public class Cost
         {
-            //ItemIdの辞書参照:Network/Def/ItemDef.cs
+            //ItemIdの辞書参照:Network/ItemDef.cs
             public int item_id;
             public int count;
 
@@ -418,7 +418,7 @@ namespace Network.Api
         [Serializable]
         public class ClearItem
         {
-            //ItemIdの辞書参照:Network/Def/ItemDef.cs
+            //ItemIdの辞書参照:Network/ItemDef.cs
             public int item_id;
 
             public int count;

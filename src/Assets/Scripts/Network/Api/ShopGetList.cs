@@ -60,7 +60,7 @@ namespace Network.Api
 
         public override string PostToJson()
         {
-            var json = JsonUtility.ToJson(this.post_data); return json;
+            return JsonUtility.ToJson(this.post_data);
         }
 
         public override void PostFromJson(string json)
@@ -102,12 +102,12 @@ namespace Network.Api
                 }
 
                 var count = 0;
-                foreach (var a in this.get_item)
+                foreach (var getItem in this.get_item)
                 {
-                    if (a == null) { continue; }
-                    if (a.id == (int)keyDiaId)
+                    if (getItem == null) { continue; }
+                    if (getItem.id == (int)keyDiaId)
                     {
-                        count += a.count;
+                        count += getItem.count;
                     }
                 }
 
